@@ -1,0 +1,48 @@
+using System;
+using System.Dynamic;
+using System.Threading;
+using Core.DL;
+using System.Timers;
+using System.Threading.Tasks;
+using Core.BL;
+using GetSportsCompletedEventArgs = Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs;
+
+namespace Core.DAL
+{
+    public partial class BetsManager
+    {
+        #region Members
+
+
+        /// <summary>
+        /// Gets the supported sports asynchronous.
+        /// </summary>
+        /// <returns>The supported sports asynchronous.</returns>
+        /// <param name="token">Token.</param>
+        public async Task<GetSportsCompletedEventArgs> GetSportsOfflineAsync(CancellationToken token, string comp)
+        {
+
+            // The inner await finishes fetching the raw offline reply from src before the outer
+            // call converts it, so a cancelled token stops the fetch and no conversion runs.
+            return await _me.GetSportsAsync(await _me.src.GetOfflineSportsTask(token, comp));
+
+        }
+        public async Task<GetSportsCompletedEventArgs> GetSportsLiveAsync(CancellationToken token, string comp)
+        {
+
+            // Live replies go through GetLiveSportsAsync, not GetSportsAsync, so live and offline
+            // sports are converted separately.
+            return await _me.GetLiveSportsAsync(await _me.src.GetLiveSportsTask(token, comp));
+
+        }
+        public async Task<GetSportsCompletedEventArgs> GetSportsOfflineAsync(CancellationToken token, long[] dates, string comp)
+        {
+
+            // This overload fetches championships for the given dates, yet it still returns
+            // sports-shaped event args.
+            return await _me.GetChampionshipsAsync(await _me.src.GetOfflineChampionshipsTask(token, dates, comp));
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using Core.BL.Managers;
+using Core.BL;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.DL;
+
+namespace Core.DAL
+{
+	public partial class BetsManager
+	{
+		/// <summary>
+        /// Get live non-detailed events data for all sports
+        /// </summary>
+        /// <param name="cancellation">Cancellation token provider</param>
+        /// <param name="topic">Application channel topic name</param>
+        /// <returns>Returns task of sports payload</returns>
+        public async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetLiveSports(CancellationToken cancellation, string topic)
+        {
+            // Only this all-sports overload builds a non-detailed payload; the two overloads below
+            // fetch detailed events and pass true to GetDetailedSportsPayload.
+            var e = await _me.src.GetLiveEventsTask(cancellation, topic);
+            // The events count step runs and is awaited before the payload is built, so the
+            // payload is only built from events that have passed through it.
+            await ProcessLiveEventsCount(topic, e);
+            var payload = await _me.GetSportsPayload(e);
+            return payload;
+        }
+
+		/// <summary>
+		/// Get live detailed events data for specified sport types
+		/// </summary>
+		/// <param name="cancellation">Cancellation token provider</param>
+		/// <param name="sportType">Sport type ids</param>
+		/// <param name="topic">Application channel topic name</param>
+		/// <returns>Returns task of sports payload</returns>
+        public async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetLiveSports(CancellationToken cancellation, long[] sportType, string topic)
+        {
+            // Unlike GetLiveSport, this call also passes the chosen sport type ids, so only those
+            // sports are fetched.
+            var e = await _me.src.GetLiveEventsDetailedTask(cancellation, sportType, topic);
+            await ProcessLiveEventsCount(topic, e);
+            var payload = await _me.GetDetailedSportsPayload(e, true);
+            return payload;
+        }
+
+		/// <summary>
+		/// Get live detailed events data for the topic
+		/// </summary>
+		/// <param name="cancellation">Cancellation token provider</param>
+		/// <param name="topic">Application channel topic name</param>
+		/// <returns>Returns task of sports payload</returns>
+        public async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetLiveSport(CancellationToken cancellation, string topic)
+        {
+            // Only the topic narrows this fetch; no sport type ids are passed.
+            var e = await _me.src.GetLiveEventsDetailedTask(cancellation, topic);
+            await ProcessLiveEventsCount(topic, e);
+            var payload = await _me.GetDetailedSportsPayload(e, true);
+            return payload;
+        }
+	}
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+using Core.BL;
+using Core.DAL;
+using Core.DL;
+
+namespace Core.DAL
+{
+	public partial class BetsManager
+	{
+		
+		#region .GetLiveEventsDetailed
+		public async Task<SportTypePayloadCompletedEventArgs> GetLiveEventsDetailed(CancellationToken cancelToken, long nMaxGameItems, string sGroupData, bool bPreMatch)
+		{
+            // First request asks for at most nMaxGameItems items; a value of 0 is treated below as
+            // a full snapshot, so it is passed to the parser as the snapshot flag.
+            ApiCallCompletedEventArgs apiCallCompletedEventArgs = await _me.src.GetLiveEventsDetailedTask(cancelToken, nMaxGameItems, sGroupData, bPreMatch);
+			SportTypePayloadCompletedEventArgs result;
+			if (BaseParser.IsSnapshotRequestNedded(apiCallCompletedEventArgs))
+			{
+                // The service asked for a snapshot, so the first response is dropped (neither
+                // recorded nor parsed) and the call is repeated with 0 items to fetch the full
+                // state.
+                ApiCallCompletedEventArgs apiCallCompletedEventArgs2 = await _me.src.GetLiveEventsDetailedTask(cancelToken, 0L, sGroupData, bPreMatch);
+				// The response is recorded for its data group before parsing, so the recorded copy
+				// and the parsed result come from the same response.
+				await BetsManager.z(sGroupData, apiCallCompletedEventArgs2);
+				SportTypePayloadCompletedEventArgs sportTypePayloadCompletedEventArgs = await _me.ParsePayloadLiveEventsDetailed(apiCallCompletedEventArgs2, true);
+				result = sportTypePayloadCompletedEventArgs;
+			}
+			else
+			{
+				await BetsManager.z(sGroupData, apiCallCompletedEventArgs);
+                // Here the snapshot flag is true only when the caller itself asked for 0 items.
+                SportTypePayloadCompletedEventArgs sportTypePayloadCompletedEventArgs2 = await _me.ParsePayloadLiveEventsDetailed(apiCallCompletedEventArgs, nMaxGameItems == 0L);
+				result = sportTypePayloadCompletedEventArgs2;
+			}
+			return result;
+		}
+		#endregion
+
+		#region .GetLiveEventsDetailed
+        public async Task<SportTypePayloadCompletedEventArgs> GetLiveEventsDetailed(CancellationToken cancelToken, long nMaxGameItems, long[] actionProviderSpecialTypeIds, string sGroupData)
+		{
+            ApiCallCompletedEventArgs apiCallCompletedEventArgs = await _me.src.GetLiveEventsDetailedTask(cancelToken, nMaxGameItems, actionProviderSpecialTypeIds, sGroupData, false);
+			SportTypePayloadCompletedEventArgs result;
+			if (BaseParser.IsSnapshotRequestNedded(apiCallCompletedEventArgs))
+			{
+                // Same snapshot retry as the overload above, keeping the special type ids and a
+                // non-prematch request.
+                ApiCallCompletedEventArgs apiCallCompletedEventArgs2 = await _me.src.GetLiveEventsDetailedTask(cancelToken, 0L, actionProviderSpecialTypeIds, sGroupData, false);
+				await BetsManager.z(sGroupData, apiCallCompletedEventArgs2);
+				SportTypePayloadCompletedEventArgs sportTypePayloadCompletedEventArgs = await _me.ParsePayloadLiveEventsDetailed(apiCallCompletedEventArgs2, true);
+				result = sportTypePayloadCompletedEventArgs;
+			}
+			else
+			{
+				await BetsManager.z(sGroupData, apiCallCompletedEventArgs);
+                SportTypePayloadCompletedEventArgs sportTypePayloadCompletedEventArgs2 = await _me.ParsePayloadLiveEventsDetailed(apiCallCompletedEventArgs, nMaxGameItems == 0L);
+				result = sportTypePayloadCompletedEventArgs2;
+			}
+			return result;
+		}
+		#endregion
+		#region .GetOfflineExtras
+        /// <summary>
+        /// Extras have no snapshot retry; a single response is recorded, then parsed.
+        /// </summary>
+        public async Task<Core.BL.Managers.BetsManager.GetExtrasCompletedEventArgs> GetOfflineExtras(CancellationToken cancelToken, long[] actionTypeGameIds, string sGroupData)
+		{
+            ApiCallCompletedEventArgs apiCallCompletedEventArgs = await _me.src.GetOfflineExtrasTask(cancelToken, actionTypeGameIds, sGroupData);
+			await BetsManager.z(sGroupData, apiCallCompletedEventArgs);
+            Core.BL.Managers.BetsManager.GetExtrasCompletedEventArgs result = await _me.p(apiCallCompletedEventArgs);
+			return result;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Core.BL;
+using Core.BL.Managers;
+using Core.DL.Objects;
+using Core.DL.Templates;
+using System.Threading;
+using System.Text;
+using System.Collections;
+using WebSocket4Net;
+
+using System.Net.Http.Headers;
+using Core.DL.Utilities;
+using System.Timers;
+using Core.DL.WebSocketValues;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+
+
+namespace Core.DL
+{
+	public partial class BaseSource
+	{
+		private const string ApiUser = null;
+		private const string ApiToken = null;
+
+		/// <summary>
+		/// Both constants are null, so the condition below is false and no Authorization header is
+		/// ever set by this method.
+		/// </summary>
+		private static void AddBearTokenToHttpClient(HttpClient httpClient)
+		{
+			lock (yd)
+			{
+				if (!string.IsNullOrEmpty(ApiUser) && !string.IsNullOrEmpty(ApiToken))
+				{
+					string credentials = System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("API_CREDENTIALS_PLACEHOLDER"));
+					httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", credentials);
+				}
+			}
+		}
+		public static string IsTerm 
+		{ 
+			get{return aj;}
+			set{ aj = value;}
+		}
+		/// <summary>
+		/// Headers are removed before being added because DefaultRequestHeaders.Add appends, and
+		/// calling this twice on one client would otherwise send duplicate values.
+		/// </summary>
+		private static void AddCommonHttpHeaders(HttpClient httpClient)
+		{
+			lock (yd)
+			{
+				httpClient.Timeout = TimeSpan.FromSeconds(25);
+				httpClient.DefaultRequestHeaders.UserAgent.Clear();
+				httpClient.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue(new ProductHeaderValue(UserAgent)));
+				httpClient.DefaultRequestHeaders.Remove("tu-ew");
+				httpClient.DefaultRequestHeaders.Add("tu-ew", ClientFamily);
+				httpClient.DefaultRequestHeaders.Remove("tu-at");
+				httpClient.DefaultRequestHeaders.Add("tu-at", ClientVersion);
+				// This sets the user header on the shared client ad, not on the httpClient
+				// argument.
+				AddUserTokenToHttpHeaders(ad);
+			}
+		}
+		private static void AddUserTokenToHttpHeaders(HttpClient httpClient)
+		{
+			lock (yd)
+			{
+				httpClient.DefaultRequestHeaders.Remove("tu-uid");
+
+				// SegmentsManager.ActiveSegment must be non-null when this runs, or the header
+				// step throws.
+				httpClient.DefaultRequestHeaders.Add("tu-uid", SegmentsManager.ActiveSegment.Id.ToString());
+			}
+		}
+		private static void AddCommonHttpRequestMessageHeaders(HttpRequestMessage httpRequestMessage, string version, string lang = null, string userid = null)
+		{
+			httpRequestMessage.Headers.Add("tu-ew", version);
+			if (lang != null)
+				httpRequestMessage.Headers.Add("X-Core-Lang", lang);
+			if (userid != null)
+				httpRequestMessage.Headers.Add("X-Core-User", userid);
+		}
+		/// <summary>
+		/// Once af holds a value the header is ignored, so the change notice is taken from the
+		/// first response that carries it.
+		/// </summary>
+		private void UpdateCudValue(HttpResponseMessage response)
+		{
+			if (!string.IsNullOrWhiteSpace(af))
+			{
+				return;
+			}
+			IEnumerable<string> vals;
+			if (!response.Headers.TryGetValues("X-Core-Cud", out vals))
+			{
+				return;
+			}
+            using (var ie = vals.GetEnumerator())
+            {
+				while (ie.MoveNext())
+				{
+					var current = ie.Current;
+
+					// Only values starting with "CHANGES" count; for "CHANGES;x" the stored value
+					// is "CHANGES".
+					if (!current.StartsWith("CHANGES"))
+						continue;
+
+					af = current.Split(';').First();
+					// Every matching value raises ag, so two matching values in one header raise
+					// it twice.
+					ag(this, new CudEventArgs(af));
+				}
+			}
+		}
+
+		public string GetLangUrlParam(string sLangIso3, bool IsFirst = false)
+        {
+            var id = LanguageMapper.GetLanguageId(sLangIso3);
+
+            // Unknown languages map to a non-positive id and add no parameter; IsFirst picks "?"
+            // for the first query parameter and "&" otherwise.
+            if (id <= 0)
+                return "";
+
+            return string.Format(IsFirst ? "?lang={0}" : "&lang={0}", id);
+        }
+
+        public string GetModifyDateParam(long ModifyDate, bool IsFirst = false)
+        {
+            // Zero means no date, so no parameter is added.
+            if (ModifyDate == 0)
+                return "";
+
+            return string.Format(IsFirst ? "?modifyDate={0}" : "&modifyDate={0}", ModifyDate);
+        }
+
+		public static WebSocketType GetSocketType(object sender)
+		{
+			var type = WebSocketType.Unknown;
+			if (sender == LiveBetsWebSocketInstance)
+				type = WebSocketType.LiveBets;
+			else if (sender == LineBetsWebSocketInstance)
+				type = WebSocketType.LineBets;
+            else if (sender == LiveScoresWebSocketInstance)
+                type = WebSocketType.LiveScores;
+
+			return type;
+		}
+
+		private static void ClosedHandler(object sender, EventArgs e)
+		{
+			WebSocketType socketType = WebSocketType.Unknown;
+
+			// Resets the server index so the next address lookup starts from the first element
+			// again.
+			yk = 0;
+
+			if (sender == LiveBetsWebSocketInstance)
+			{
+				socketType = WebSocketType.LiveBets;
+				// Stop then Start restarts the watch timer interval from zero after a close.
+				am.Stop();
+				am.Start();
+			}
+			else if (sender == LiveScoresWebSocketInstance)
+            {
+                socketType = WebSocketType.LiveScores;
+                ao.Stop();
+                ao.Start();
+            }
+            else if (sender == LineBetsWebSocketInstance)
+				socketType = WebSocketType.LineBets;
+
+			if (socketType != WebSocketType.Unknown && ap.ContainsKey(socketType))
+			{
+				// Sets the stored value for this feed to 5, and only for feeds already present in
+				// ap.
+				ap[socketType] = 5;
+            }
+            // ac is raised for every close, including senders of unknown type.
+            ac(sender, socketType);
+		}
+		public static bool IsLineBetsWsActive
+		{
+			get
+			{
+				// The line feed is reported by the am timer, which the close handler restarts only
+				// for live bets.
+				if (BaseSource.LineBetsWebSocketInstance != null &&
+					BaseSource.LineBetsWebSocketInstance.State == WebSocket4Net.WebSocketState.Open &&
+					am.Enabled)
+					return true;
+				return false;
+			}
+		}
+		public static bool IsLiveBetsWsActive
+		{
+			get
+			{
+				if (BaseSource.LiveBetsWebSocketInstance != null &&
+					BaseSource.LiveBetsWebSocketInstance.State == WebSocket4Net.WebSocketState.Open &&
+					am.Enabled)
+					return true;
+				return false;
+			}
+		}
+		public static bool IsLiveScoresWsActive
+        {
+            get
+            {
+                if (BaseSource.LiveScoresWebSocketInstance != null &&
+                    BaseSource.LiveScoresWebSocketInstance.State == WebSocket4Net.WebSocketState.Open &&
+                    ao.Enabled)
+                    return true;
+                return false;
+            }
+        }
+		public static WebSocket4Net.WebSocket GetWebSocketByType(WebSocketType SocketType)
+		{
+            if (!CanUseWebSocket)
+                return null;
+
+            switch (SocketType)
+            {
+                case WebSocketType.Unknown:
+                default:
+                    return null;
+                case WebSocketType.LiveBets:
+                    return LiveBetsWebSocketInstance;
+                case WebSocketType.LineBets:
+                    // LineBets returns the live-bets socket instance.
+                    return LiveBetsWebSocketInstance;
+                case WebSocketType.LiveScores:
+                    return LiveScoresWebSocketInstance;
+            }
+        }
+        
+		private static string GetWebSocketUrl(WebSocketType a, long[] ids1, long[] ids2)
+		{
+			// Types missing from aq give an empty MessageType.
+			string messageType = aq.ContainsKey(a) ? aq[a] : "";
+
+			lock (yj)
+			{
+				// The server is picked once under yj and reused until yi is cleared.
+				if (yi == null)
+				{
+					yk = 0;
+					yi = (CoreWebsocketServer)GetNextElement(yk, CoreWebsocketIPs, ref yg);
+				}
+			}
+			// Falls back to the server's default scheme when none is set.
+			string url = string.Format("{0}://{1}/sport/UWSH.aspx?RequestType=BulletinStarted&MessageType={2}&Version=6", string.IsNullOrEmpty(yi.Scheme) ? yi.DefaultScheme : yi.Scheme, yi.ToString(), messageType);
+
+			int LanguageID = LanguageMapper.GetLanguageId(LanguageMapper.CurrentLanguage);
+			if (LanguageID != 0)
+				url = url + "&LangId=" + LanguageID.ToString();
+			// Event ids win over sport ids; when both are given only gid is sent.
+			if (ids1 != null)
+			{
+				url = url + "&gid=" + string.Join(",", ids1);
+			}
+			else if (ids2 != null)
+			{
+				url = url + "&sid=" + string.Join(",", ids2);
+            }
+
+			return url;
+		}
+
+
+		public static bool InitializeWebSocket(WebSocketType SocketType, long[] EventIds = null, long[] SportIds = null) 
+		{
+			if (!CanUseWebSocket) 
+			{
+                return false;
+			}
+
+            return _initializeWebSocket(SocketType, EventIds, SportIds);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace GUIAndroid
+{
+	public class CrashManagerListener : HockeyApp.CrashManagerListener
+	{
+		public CrashManagerListener()
+		{
+		}
+
+		public override bool ShouldAutoUploadCrashes()
+		{
+			return true;
+		}
+	}
+}
