@@ -16,6 +16,7 @@ namespace Core.BL
             this.Key = key;
             this.Parent = parent;
             this.Coefficients = new Dictionary<string, BetCoefficient>();
+            this.Created = DateTime.Now;
         }
 
         public long Id { get; set; }
@@ -24,6 +25,7 @@ namespace Core.BL
         public string Key { get; set; }
         public SportEvent.GroupsRow Parent { get; set; }
         public Dictionary<string, BetCoefficient> Coefficients { get; set; }
+        public DateTime Created { get; set; }
         /// <summary>
         /// A group counts as removed once it has no live Common coefficients; Fora, Total and Team
         /// entries alone never keep it alive. An empty group is deleted too.

@@ -305,7 +305,7 @@ namespace Core.BL
         /// </summary>
         /// <param name="WebSocketMessage">Объект с данными об изменениях</param>
         /// <returns></returns>
-        public virtual async Task ApplyWebSocketChanges(BetsManager.WebSocketMessageReceivedEventArgs WebSocketMessage)
+        public virtual async Task ApplyWebSocketChanges(Core.BL.Managers.BetsManager.WebSocketMessageReceivedEventArgs WebSocketMessage)
         {
         }
         

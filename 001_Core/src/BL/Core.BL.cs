@@ -8,9 +8,9 @@ namespace Core.BL
     {
         static SportTypePayloadCompletedEventArgs()
         {
-            // An empty delegate is assigned so that invoking mg never needs a subscriber to be
-            // attached.
-            mg = delegate
+            // An empty delegate is assigned so that invoking NamesSynchronisedEvent never needs a
+            // subscriber to be attached.
+            NamesSynchronisedEvent = delegate
             { };
             // Both semaphores have a count of one, so each admits a single holder at a time.
             SnapshotRequestingLock = new System.Threading.SemaphoreSlim(1);
@@ -73,17 +73,17 @@ namespace Core.BL
         
         private void OnMergeSports(System.Collections.Generic.Dictionary<long, SportType> sports, bool isUpdate)
         {
-            c(sports, isUpdate);
+            MergeSportsDictionary(sports, isUpdate);
         }
         
         private void OnMergeMains(System.Collections.Generic.Dictionary<long, System.Collections.Generic.Dictionary<long, SportEvent.GroupsContainer>> mains)
         {
-            d(mains);
+            MergeMainsDictionary(mains);
         }
         
         private void OnMergeExtras(System.Collections.Generic.Dictionary<long, System.Collections.Generic.Dictionary<long, SportEvent.GroupsContainer>> extras)
         {
-            this.e(extras);
+            MergeExtrasDictionary(extras);
         }
         
         private bool IsKnownEvent(SportEvent sportEvent)
@@ -136,9 +136,9 @@ namespace Core.BL
                                 UnknownEventsIds.Clear();
                             }
                             
-                            if (mg != null)
+                            if (NamesSynchronisedEvent != null)
                             {
-                                mg.Invoke(result.Reply, this);
+                                NamesSynchronisedEvent.Invoke(result.Reply, this);
                             }
                         }
                     }
@@ -243,6 +243,113 @@ namespace Core.BL
                     System.GC.Collect();
                 }
             }
+        }
+        
+        /// <summary>
+        /// A snapshot replaces the held data and any other payload is merged into it; the buffered
+        /// websocket messages that are not older than the payload are then applied on top.
+        /// </summary>
+        public override async System.Threading.Tasks.Task ApplyChanges(BasePayloadCompletedEventArgs<SportType> modifyInfo, bool GcCollect = false)
+        {
+            await MergePayloadAsync(modifyInfo, GcCollect);
+        }
+        
+        /// <summary>
+        /// Buffers the message and applies the buffered ones in counter order. A counter that
+        /// skips the one after the highest received means a message was missed, so the changes
+        /// since the last modify date are asked for.
+        /// </summary>
+        public override async System.Threading.Tasks.Task ApplyWebSocketChanges(BetsManager.WebSocketMessageReceivedEventArgs WebSocketMessage)
+        {
+            long counter = WebSocketMessage.WebSocketMessageArgs.Counter;
+            if (WebSocketCurrentMessageCounter > 0 && counter > WebSocketCurrentMessageCounter + 1)
+            {
+                SocketDesync();
+            }
+            
+            if (counter > WebSocketCurrentMessageCounter)
+            {
+                WebSocketCurrentMessageCounter = counter;
+            }
+            
+            AddToWebSocketBuffer(WebSocketMessage);
+            ProcessWebSocketBuffer();
+        }
+        
+        /// <summary>
+        /// Merges sports into the held ones. A sport, championship or event not held yet is added;
+        /// a held event is replaced by the incoming one, which takes over the held odds merged with
+        /// its own (and the held name when it comes without one). Odds buffered for an event that
+        /// was not known yet are merged in when it arrives. In an update (a websocket message), an
+        /// event without a name has its name fetched in the background.
+        /// </summary>
+        private void MergeSportsDictionary(System.Collections.Generic.Dictionary<long, SportType> sports, bool isUpdate)
+        {
+            foreach (SportType sportType in sports.Values)
+            {
+                SportType heldSportType;
+                if (!NewOrModifiedItems.TryGetValue(sportType.Id, out heldSportType))
+                {
+                    heldSportType = new SportType(sportType.Id, sportType.Name) { Order = sportType.Order };
+                    NewOrModifiedItems.Add(heldSportType.Id, heldSportType);
+                }
+                
+                foreach (Championship championship in sportType.Championships.Values)
+                {
+                    Championship heldChampionship;
+                    if (!heldSportType.Championships.TryGetValue(championship.Id, out heldChampionship))
+                    {
+                        // The constructor adds the championship to the held sport.
+                        heldChampionship = new Championship(championship.Id, championship.Name, heldSportType) { Order = championship.Order, IsLongTerm = championship.IsLongTerm };
+                    }
+                    
+                    foreach (SportEvent sportEvent in championship.Events.Values)
+                    {
+                        SportEvent heldEvent;
+                        if (heldChampionship.Events.TryGetValue(sportEvent.Id, out heldEvent))
+                        {
+                            if (string.IsNullOrEmpty(sportEvent.Name))
+                            {
+                                sportEvent.Name = heldEvent.Name;
+                            }
+                            
+                            UpdateCoeffGroupCounters(heldEvent.MainCoefficients, sportEvent.MainCoefficients);
+                            UpdateCoeffGroupCounters(heldEvent.ExtraCoefficients, sportEvent.ExtraCoefficients);
+                            sportEvent.MainCoefficients = heldEvent.MainCoefficients;
+                            sportEvent.ExtraCoefficients = heldEvent.ExtraCoefficients;
+                        }
+                        
+                        sportEvent.Parent = heldChampionship;
+                        heldChampionship.Events[sportEvent.Id] = sportEvent;
+                        
+                        if (HasUnknownCoeffs(sportEvent))
+                        {
+                            UpdateCoeffGroupCounters(sportEvent.MainCoefficients, UnknownCoeffsBufferDictionary[sportEvent.Id].Mains);
+                            UpdateCoeffGroupCounters(sportEvent.ExtraCoefficients, UnknownCoeffsBufferDictionary[sportEvent.Id].Extras);
+                            UnknownCoeffsBufferDictionary.Remove(sportEvent.Id);
+                        }
+                        
+                        if (isUpdate && !IsKnownEvent(sportEvent) && !UnknownEventsIds.Contains(sportEvent.Id))
+                        {
+                            UnknownEventsIds.Add(sportEvent.Id);
+                        }
+                    }
+                }
+            }
+            
+            if (NeedsUnknownEventNamesProcessing)
+            {
+                UnknownEventNamesProccessTask = System.Threading.Tasks.Task.Run(() => SynchroniseUnknownEvents());
+            }
+        }
+        
+        /// <summary>
+        /// Asks the listeners for everything again. It follows a failed merge, which has cleared
+        /// the modify date, so GetChangesNeededEvent carries 0.
+        /// </summary>
+        private void RequestFullUpdate()
+        {
+            SocketDesync();
         }
         
         protected class UnknownCoeffsBuffer

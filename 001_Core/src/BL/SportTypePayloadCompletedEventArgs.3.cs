@@ -8,14 +8,14 @@ namespace Core.BL
 {
     public partial class SportTypePayloadCompletedEventArgs : BasePayloadCompletedEventArgs<SportType>
     {
-        private void DoActionOnSportType(Dictionary<long, Dictionary<long, SportEvent.GroupsContainer>> coeffs)
+        private void MergeMainsDictionary(Dictionary<long, Dictionary<long, SportEvent.GroupsContainer>> coeffs)
         {
             try
             {
                 // Indexes every event in this payload by Id; ToDictionary throws on a duplicate
                 // Id, which lands in the catch and forces a full reload.
                 var events =
-                    NewOrModifiedItems.Values.SelectMany(s => s.Leagues.Values).SelectMany(c => c.Events.Values).ToDictionary(e => e.Id);
+                    NewOrModifiedItems.Values.SelectMany(s => s.Championships.Values).SelectMany(c => c.Events.Values).ToDictionary(e => e.Id);
                 foreach (var c in coeffs)
                 {
                     if (events.ContainsKey(c.Key))
@@ -43,12 +43,12 @@ namespace Core.BL
             }
         }
 
-        private void DoActionOnSportTypeExtra(Dictionary<long, Dictionary<long, SportEvent.GroupsContainer>> coeffs)
+        private void MergeExtrasDictionary(Dictionary<long, Dictionary<long, SportEvent.GroupsContainer>> coeffs)
         {
             try
             {
                 var events =
-                    NewOrModifiedItems.Values.SelectMany(s => s.Leagues.Values).SelectMany(c => c.Events.Values).ToDictionary(e => e.Id);
+                    NewOrModifiedItems.Values.SelectMany(s => s.Championships.Values).SelectMany(c => c.Events.Values).ToDictionary(e => e.Id);
                 foreach (var c in coeffs)
                 {
                     if (events.ContainsKey(c.Key))
@@ -91,13 +91,13 @@ namespace Core.BL
                             // Keeps only odds above 1; an odd of 1 or less is treated as empty or
                             // invalid.
                             b.Coefficients =
-                                b.Coefficients.Values.Where(coeff => coeff.Value > 1).ToDictionary(i => i.Id);
+                                b.Coefficients.Values.Where(coeff => coeff.Value > 1).ToDictionary(i => i.Name);
                         }
                         // Pruning runs bottom-up, so a group emptied by the odds filter is dropped
                         // here, and a row left with no groups is dropped below.
-                        ci.Groups = ci.Groups.Values.Where(group => group.Coefficients.Count > 0).ToDictionary(i => i.Id);
+                        ci.Groups = ci.Groups.Values.Where(group => group.Coefficients.Count > 0).ToDictionary(i => i.Name);
                     }
-                    item.Rows = item.Rows.Values.Where(row => row.Groups.Count > 0).ToDictionary(i => i.Id);
+                    item.Rows = item.Rows.Values.Where(row => row.Groups.Count > 0).ToDictionary(i => i.Name);
                 }
                 groupsContainers = groupsContainers.Values.Where(container => container.Rows.Count > 0).ToDictionary(i => i.Id);
             }

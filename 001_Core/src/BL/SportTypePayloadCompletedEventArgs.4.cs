@@ -8,8 +8,8 @@ namespace Core.BL
     {
         #region Utility methods
 
-        private void MergeGroups(Dictionary<long, SportEvent.GroupsContainer> receiverDictionary,
-                                 Dictionary<long, SportEvent.GroupsContainer> containersListInput)
+        private void UpdateCoeffGroupCounters(Dictionary<long, SportEvent.GroupsContainer> receiverDictionary,
+                                              Dictionary<long, SportEvent.GroupsContainer> containersListInput)
         {
             try
             {
@@ -97,28 +97,28 @@ namespace Core.BL
                                 }
                                 // Re-keying by Name throws on duplicate names. The catch below
                                 // then abandons the rest of the merge.
-                                groupLocal.Coefficients = groupLocal.Coefficients.Values.OrderBy(_ => _.Ordinal).ToDictionary(_ => _.Name, _ => _);
+                                groupLocal.Coefficients = groupLocal.Coefficients.Values.OrderBy(_ => _.Order).ToDictionary(_ => _.Name, _ => _);
                             }
                         }
                         if (rowLocal.Groups.Count > 0)
                         {
                             // A group whose name contains any of these markers is dropped.
-                            var keysToRemove = rowLocal.Groups.Values.Where(_ => _.GroupName.Contains("В) ДРУГОЙ ИСХОД ИЛИ РАЗМЕН") ||
-                                                                                 _.GroupName.Contains("C) ДРАМАТИЧЕСКИЙ ИСХОД") ||
-                                                                                 _.GroupName.Contains("СМОТРИ НИЖЕ ДЛЯ КОНКРЕТНОГО СЧЕТА") ||
-                                                                                 _.GroupName.Contains("★3") ||
-                                                                                 _.GroupName.Contains("★2") ||
-                                                                                 _.GroupName.Contains("★1") ||
-                                                                                 _.GroupName.Contains("ПОКАЗАТЬ ЕЩЕ"))
-                                                                    .Select(_ => _.GroupName)
+                            var keysToRemove = rowLocal.Groups.Values.Where(_ => _.Name.Contains("В) ДРУГОЙ ИСХОД ИЛИ РАЗМЕН") ||
+                                                                                 _.Name.Contains("C) ДРАМАТИЧЕСКИЙ ИСХОД") ||
+                                                                                 _.Name.Contains("СМОТРИ НИЖЕ ДЛЯ КОНКРЕТНОГО СЧЕТА") ||
+                                                                                 _.Name.Contains("★3") ||
+                                                                                 _.Name.Contains("★2") ||
+                                                                                 _.Name.Contains("★1") ||
+                                                                                 _.Name.Contains("ПОКАЗАТЬ ЕЩЕ"))
+                                                                    .Select(_ => _.Name)
                                                                     .ToList();
                             foreach (var key in keysToRemove)
                             {
                                 if (rowLocal.Groups.ContainsKey(key)) { rowLocal.Groups.Remove(key); }
                             }
-                            // Groups are rebuilt in Created order and keyed by GroupName, so the
+                            // Groups are rebuilt in Created order and keyed by Name, so the
                             // removal above relies on that keying.
-                            rowLocal.Groups = rowLocal.Groups.Values.OrderBy(_ => _.Created).ToDictionary(_ => _.GroupName, _ => _);
+                            rowLocal.Groups = rowLocal.Groups.Values.OrderBy(_ => _.Created).ToDictionary(_ => _.Name, _ => _);
                         }
                     }
                     if (containerLocal.Rows.Count > 0)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.BL.Managers.BetsManager;
+using static Core.BL.Managers.BetsManager;
 using Core.DL;
 using System.Threading;
 using System.Threading.Tasks;
@@ -36,12 +36,12 @@ namespace Core.BL
         private long CounterLowerBound
         {
             // An empty buffer reports zero, the same value ResetSocketState gives the counters.
-            get { return WebSocketBuffer.Count < 1 ? 0 : WebSocketBuffer.Min(m => m.Counter); }
+            get { return WebSocketBuffer.Count < 1 ? 0 : WebSocketBuffer.Min(m => m.WebSocketMessageArgs.Counter); }
         }
 
         private long CounterUpperBound
         {
-            get { return WebSocketBuffer.Count < 1 ? 0 : WebSocketBuffer.Max(m => m.Counter); }
+            get { return WebSocketBuffer.Count < 1 ? 0 : WebSocketBuffer.Max(m => m.WebSocketMessageArgs.Counter); }
         }
 
         protected List<WebSocketMessageReceivedEventArgs> WebSocketBuffer;
@@ -162,7 +162,7 @@ namespace Core.BL
             {
                 // Event dates are distinct and sorted ascending, e.g. events at 10:00 and 18:00 on
                 // one day give one entry.
-                EventDatesCollection = NewOrModifiedItems.Values.SelectMany(c => c.Championships).SelectMany(c => c.Events).Select(c => c.Timestamp.Date).Distinct().OrderBy(c => c).ToList();
+                EventDatesCollection = NewOrModifiedItems.Values.SelectMany(c => c.Championships.Values).SelectMany(c => c.Events.Values).Select(c => c.Timestamp.Date).Distinct().OrderBy(c => c).ToList();
             }
 
             if ((CollectionChangedEvent == null))

@@ -12,6 +12,22 @@ namespace Core.DAL
     {
         private sealed partial class fr
         {
+            /// <summary>
+            /// wd: sport and championship names are required; b: the call whose reply is parsed;
+            /// c: the parsed sports; d: the manager that parses the odds groups.
+            /// </summary>
+            private readonly bool wd;
+            private readonly ApiCallCompletedEventArgs b;
+            internal Dictionary<long, SportType> c;
+            private readonly BetsManager d;
+
+            internal fr(BetsManager d, ApiCallCompletedEventArgs b, bool wd)
+            {
+                this.d = d;
+                this.b = b;
+                this.wd = wd;
+            }
+
             internal async Task ParseLineAsync()
             {
                 // The flag is read once here and decides, for the whole parse, whether sport and
@@ -345,12 +361,12 @@ namespace Core.DAL
                                                 await d.ParseCommonExtrasLine(sportEvent.MainCoefficients, eventData[global::e.a(36608)] as Dictionary<string, object>, eventPath, sportEvent, b);
                                             }
 
-                                            // The groups are rebuilt in key order so that
+                                            // The groups are rebuilt in priority order so that
                                             // enumeration follows the sort order. ToDictionary
                                             // throws on a duplicate key, which drops the event.
                                             sportEvent.MainCoefficients = sportEvent.MainCoefficients.Values
-                                                .OrderBy<SportEvent.GroupsContainer, long>(es.un.k)
-                                                .ToDictionary<SportEvent.GroupsContainer, long>(es.un.l);
+                                                .OrderBy<SportEvent.GroupsContainer, long>(x => x.PriorityOrder)
+                                                .ToDictionary<SportEvent.GroupsContainer, long>(x => x.Id);
 
                                             if (BaseParser.HasOptionalAttribute(eventPair.Value, global::e.a(36640), typeof(Dictionary<string, object>), eventPath))
                                             {
@@ -360,8 +376,8 @@ namespace Core.DAL
                                             // This applies the same reordering to the extra
                                             // groups, which are kept separate from the main ones.
                                             sportEvent.ExtraCoefficients = sportEvent.ExtraCoefficients.Values
-                                                .OrderBy<SportEvent.GroupsContainer, long>(es.un.m)
-                                                .ToDictionary<SportEvent.GroupsContainer, long>(es.un.n);
+                                                .OrderBy<SportEvent.GroupsContainer, long>(x => x.PriorityOrder)
+                                                .ToDictionary<SportEvent.GroupsContainer, long>(x => x.Id);
 
                                             // The event is added only after every field has
                                             // parsed, so a failure at any earlier step leaves the

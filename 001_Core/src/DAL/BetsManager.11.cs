@@ -68,7 +68,7 @@ namespace Core.DAL
                                                 // missing or mistyped attribute throws into the
                                                 // per-event catch below.
                                                 BaseParser.CheckAttribute(eventPair.Value, global::e.a(36484), typeof(long), eventPath);
-                                                BaseParser.CheckAttribute(eventPair.Value, global::e.a(36591), typeof(long), eventPath);
+                                                BaseParser.CheckAttribute(eventPair.Value, global::e.a(36591), typeof(bool), eventPath);
                                                 BaseParser.CheckAttribute(eventPair.Value, global::e.a(36598), typeof(string), eventPath);
                                                 BaseParser.CheckAttribute(eventPair.Value, global::e.a(36618), typeof(long), eventPath);
                                                 BaseParser.CheckAttribute(eventPair.Value, global::e.a(36619), typeof(long), eventPath);
@@ -77,7 +77,7 @@ namespace Core.DAL
                                                 // boxed type, and the "?? 0L" forms turn that into
                                                 // 0, so only the bool cast below can throw on a
                                                 // wrong type.
-                                                e.Score = (eventPair.Value as Dictionary<string, object>)[global::e.a(36487)] as long?;
+                                                e.Score = Convert.ToString((eventPair.Value as Dictionary<string, object>)[global::e.a(36487)] as long?);
                                                 e.isFinished = (bool)(eventPair.Value as Dictionary<string, object>)[global::e.a(36591)];
                                                 e.GameId = (eventPair.Value as Dictionary<string, object>)[global::e.a(36484)] as long?;
                                                 e.StartDate = (eventPair.Value as Dictionary<string, object>)[global::e.a(36619)] as long? ?? 0L;
@@ -129,6 +129,18 @@ namespace Core.DAL
             });
 
             return new BL.Managers.BetsManager.GetSportsCompletedEventArgs(sports, ea.Error);
+        }
+
+        /// <summary>
+        /// Puts the event's sport into sports, then parses the event's line (its odds groups) into
+        /// the event's main coefficients.
+        /// </summary>
+        private async Task ParseLine(Dictionary<long, SportType> sports, Dictionary<string, object> line, string path, SportEvent ev, BL.BaseApiCallCompletedEventArgs args)
+        {
+            var sport = ev.Parent.Parent;
+            if (!sports.ContainsKey(sport.Id))
+                sports.Add(sport.Id, sport);
+            await ParseCommonExtrasLine(ev.MainCoefficients, line, path, ev, args);
         }
 
         /// <summary>

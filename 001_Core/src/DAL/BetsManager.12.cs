@@ -82,7 +82,7 @@ namespace Core.DAL
 				
 				payload = new Dictionary<long, SportType>();
 				
-				var sports = await ParseSports(handle, ids);
+				var sports = await ParseSports(handle, isSnapshot);
 				
 				if (sports.Error != null)
 					handle.Error = sports.Error;

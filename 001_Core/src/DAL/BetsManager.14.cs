@@ -7,8 +7,6 @@ using System.Globalization;
 using Core.BL;
 using Core.DAL;
 using Core.BL.Managers;
-using Core.DAL.Parsers;
-using Core.Utils;
 
 namespace Core.DAL
 {
@@ -268,14 +266,13 @@ namespace Core.DAL
                     catch (Exception ex){
                         Logging.Error(ex.Message);
                         // On a parse failure the status stays at its default and the error text
-                        // may be null. a.Error is set here but is not passed into the returned
-                        // args.
+                        // may be null; the parse error goes into the returned args.
                         a.Error = new CallError(CallError.ErrorTypes.Parse, 2, a.Url, ex.Message, null, null);
                     }
                 }
                 });
 
-            return new Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs(saleStatus, error);
+            return new Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs(saleStatus, error, a.Error);
         }
     }
 }

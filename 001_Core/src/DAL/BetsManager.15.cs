@@ -33,7 +33,7 @@ namespace Core.DAL
                         if (BaseParser.HasOptionalAttribute(item.Value, "Name", typeof(string), location))
                             marketName = Convert.ToString((item.Value as Dictionary<string, object>)["Name"]);
 
-                        if(BaseParser.HasOptionalAttribute(item.Value, "DisplayPriority", typeof(string), location))
+                        if(BaseParser.HasOptionalAttribute(item.Value, "DisplayPriority", typeof(long), location))
                             displaypriority = (long)((item.Value as Dictionary<string,object>)["DisplayPriority"]);
 
                         long gameIdKey;
@@ -65,22 +65,22 @@ namespace Core.DAL
                         // rowNumber, "_", key. For example rowNumber "3" and key 12 give "3_12".
                         var r = new Core.BL.SportEvent.GroupsRow(string.IsNullOrEmpty(rowNumber) ? gameIdKey.ToString() : rowNumber + "_" + gameIdKey.ToString(), marketName, groupid, totalnumber, displaypriority, null);
 
-                        if (_me.uj.ContainsKey(regionid))
+                        if (_me.templates.ContainsKey(regionid))
                         {
-                            var allGroups = _me.uj[regionid].FillByData(gameIdKey, (item.Value as Dictionary<string, object>)["GameData"] as Dictionary<string,object>);
+                            var allGroups = _me.templates[regionid].FillByData(gameIdKey, (item.Value as Dictionary<string, object>)["GameData"] as Dictionary<string,object>);
                             // Any lookup failure, such as no entry for container.Id or no entry
                             // for key 0, falls back to the fixed list in the catch.
                             try
                             {
                                 // The entry for the great-grandparent container is used only when
                                 // it is present and non-empty. Otherwise key 0 is used.
-                                if (_me.uj[container.Id].VisualGroupsDictionary.ContainsKey(container.Parent.Parent.Parent.Id) && _me.uj[container.Id].VisualGroupsDictionary[container.Parent.Parent.Parent.Id].Count > 0)
+                                if (_me.templates[container.Id].VisualGroupsDictionary.ContainsKey(container.Parent.Parent.Parent.Id) && _me.templates[container.Id].VisualGroupsDictionary[container.Parent.Parent.Parent.Id].Count > 0)
                                 {
-                                    container.VisualGroupIdsList = _me.uj[container.Id].VisualGroupsDictionary[container.Parent.Parent.Parent.Id];
+                                    container.VisualGroupIdsList = _me.templates[container.Id].VisualGroupsDictionary[container.Parent.Parent.Parent.Id];
                                 }
                                 else
                                 {
-                                    container.VisualGroupIdsList = _me.uj[container.Id].VisualGroupsDictionary[0];
+                                    container.VisualGroupIdsList = _me.templates[container.Id].VisualGroupsDictionary[0];
                                 }
                             }
                             catch(Exception)
@@ -107,7 +107,7 @@ namespace Core.DAL
                             }
 
                         }
-                        // Rows with no groups are dropped, so regions missing from uj never
+                        // Rows with no groups are dropped, so regions missing from templates never
                         // produce rows.
                         if (r.Groups.Count > 0)
                         {
@@ -145,17 +145,9 @@ namespace Core.DAL
 
         public async Task<Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs> TotoCheckout(ApiCallCompletedEventArgs wl)
         {
-            var status = Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs.Status.GeneralError;
-            var error = "";
-            
-            await Task.Factory.StartNew(() =>
-            {
-
-            });
-
-            // The error from the original API call is passed through next to this method's status
-            // and message.
-            return new Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs(status, error, wl.Error);
+            // The sale result is read by TotoSaleCheckoutHandlerAsync, which passes the error of
+            // the call on next to the status and message.
+            return await TotoSaleCheckoutHandlerAsync(wl);
         }
     }
 }

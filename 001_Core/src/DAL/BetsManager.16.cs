@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.BL;
-using Core.BL.SportEvent;
-using C=Core.BL.Constants;
+using static Core.BL.SportEvent;
 using Core.DL;
-using Core.BL.Managers.TimeZoneManager;
-using Core.BL.Managers.LocalizationManager;
-using Core.BL.Managers.BetsManager;
-using Core.BL.Toto;
-using Core.BL.Managers.CurrenciesManager;
+using static Core.BL.Managers.BetsManager;
 
 
 namespace Core.DAL
@@ -19,7 +14,7 @@ namespace Core.DAL
     {
 
 #region 子函数
-        private async Task AfterConfirmBet(BaseApiCallCompletedEventArgs e, Dictionary<string, object> parameter, string errorString, SportEvent.SportEvent ev, Dictionary<long, GroupsContainer> dictionary)
+        private async Task AfterConfirmBet(BaseApiCallCompletedEventArgs e, Dictionary<string, object> parameter, string errorString, SportEvent ev, Dictionary<long, GroupsContainer> dictionary)
         {
             // StartNew with an async delegate returns a Task<Task>, so the double await waits for
             // the inner work to finish, not just for it to start.
@@ -78,7 +73,7 @@ namespace Core.DAL
                                 if (BaseParser.HasOptionalAttribute(pairBetElement.Value, "name", typeof(string), groupsErrorString))
                                     odId = Convert.ToString((pairBetElement.Value as Dictionary<string, object>)["name"]);
 
-                                if (BaseParser.HasOptionalAttribute(pairBetElement.Value, "otId", typeof(string), groupsErrorString))
+                                if (BaseParser.HasOptionalAttribute(pairBetElement.Value, "otId", typeof(long), groupsErrorString))
                                     odTypeId = (long)(pairBetElement.Value as Dictionary<string, object>)["otId"];
 
                                 await AddBetElement(groups, groupsSportId, pairBetElement.Key, odId, odTypeId, (pairBetElement.Value as Dictionary<string, object>)["si"] as Dictionary<string, object>, groupsErrorString);
@@ -117,6 +112,26 @@ namespace Core.DAL
                     ++localOrder;
                 }
             });
+        }
+
+        /// <summary>
+        /// Fills one market from an si block: each entry of si is a row, read through the template
+        /// whose id is groupsSportId (see PopulateDataFromGetBetsData). The market keeps
+        /// groupsSportId as its SportId. Its rows, their groups and their coefficients are then
+        /// keyed by name, as the payload merges (UpdateCoeffGroupCounters) key them; a repeated or
+        /// missing name throws, and AfterConfirmBet reports the market.
+        /// </summary>
+        private async Task AddBetElement(GroupsContainer groups, long groupsSportId, string key, string name, long? typeId, Dictionary<string, object> si, string errorString)
+        {
+            groups.SportId = groupsSportId;
+            await PopulateDataFromGetBetsData(si, errorString, name, typeId, key, groupsSportId, groups);
+            foreach (var row in groups.Rows.Values)
+            {
+                foreach (var betsGroup in row.Groups.Values)
+                    betsGroup.Coefficients = betsGroup.Coefficients.Values.ToDictionary(coefficient => coefficient.Name);
+                row.Groups = row.Groups.Values.ToDictionary(betsGroup => betsGroup.Name);
+            }
+            groups.Rows = groups.Rows.Values.ToDictionary(row => row.Name);
         }
 #endregion
 

@@ -24,15 +24,14 @@ namespace Core.DAL
 
             // The inner await finishes fetching the raw offline reply from src before the outer
             // call converts it, so a cancelled token stops the fetch and no conversion runs.
-            return await _me.GetSportsAsync(await _me.src.GetOfflineSportsTask(token, comp));
+            return await _me.ParseSports(await _me.src.GetOfflineSportsTask(token, comp), false);
 
         }
         public async Task<GetSportsCompletedEventArgs> GetSportsLiveAsync(CancellationToken token, string comp)
         {
 
-            // Live replies go through GetLiveSportsAsync, not GetSportsAsync, so live and offline
-            // sports are converted separately.
-            return await _me.GetLiveSportsAsync(await _me.src.GetLiveSportsTask(token, comp));
+            // Live replies are parsed as the offline ones, with the live flag set.
+            return await _me.ParseSports(await _me.src.GetLiveSportsTask(token, comp), true);
 
         }
         public async Task<GetSportsCompletedEventArgs> GetSportsOfflineAsync(CancellationToken token, long[] dates, string comp)
@@ -40,7 +39,7 @@ namespace Core.DAL
 
             // This overload fetches championships for the given dates, yet it still returns
             // sports-shaped event args.
-            return await _me.GetChampionshipsAsync(await _me.src.GetOfflineChampionshipsTask(token, dates, comp));
+            return await _me.ParseSports(await _me.src.GetOfflineChampionshipsTask(token, dates, comp), false);
         }
         #endregion
 

@@ -2,55 +2,55 @@ using System.Threading.Tasks;
 using Core.BL;
 
 using Core.BL.Managers;
-using Core.DAL.BL;
-using SQLite;
 
 namespace Core.DAL
 {
     public partial class BetsManager
     {
         /// <summary>
-        /// Background refresh, gated so that two runs can never overlap.
+        /// Background refresh of the market templates for the language e, gated so that two runs
+        /// can never overlap. It runs when no template is held, when the held ones are of another
+        /// language, or when the reply carries a newer template version than the held one.
         /// </summary>
-        private async Task AS(string e = null, Core.DL.ApiCallCompletedEventArgs completedArgs = null)
+        private static async Task ProcessTokenResponse(string e = null, Core.DL.ApiCallCompletedEventArgs completedArgs = null)
         {
-            if (!d_ || !y(e, completedArgs))
-                return;
+            bool entered = false;
             try
             {
+                if (!OfflineLoadIdle || !NeedsReload(e, completedArgs))
+                    return;
                 // Waits at most 10 ms for the gate. If another refresh holds it, this call returns
                 // instead of queueing.
-                if ((!um.Wait(10)))
+                entered = templatesLock.Wait(10);
+                if (!entered)
                     return;
                 // Checks the same conditions again after the gate is taken, since they may have
                 // changed during the wait.
-                if (!d_ || !y(e, completedArgs))
+                if (!OfflineLoadIdle || !NeedsReload(e, completedArgs))
                     return;
                 // StartNew with an async lambda yields Task<Task>. Awaiting it here only hands
-                // back the inner task, kept in ul, which keeps running.
-                ul = await Task
+                // back the inner task, kept in templatesTask, which keeps running.
+                templatesTask = await Task
                     .Factory
                     .StartNew(async () =>
                     {
-                        // Nothing is deleted in welcome mode or when Template.AR is set.
-                        if (Template.Settings.WelcomeMode || Template.AR)
-                            return;
-                        if (E.l)
-                        {
-                            using (BetAppContext f = BetAppContext.e)
-                            {
-                                await f.Core.f().DeleteAllAsync<BusinessInfoData>();
-                            }
-                        }
+                        await LoadTemplates(e);
                     });
-                // With a nonzero ntime the inner task in ul is left running and is never awaited.
+                // With a nonzero ntime (templates were loaded before) the reload in templatesTask
+                // is left running and is not awaited.
                 if (Template.ntime != 0L)
                     return;
-                await ul;
+                await templatesTask;
             }
             catch
             {
-                um.Release();
+                // A reply that cannot be read (a failed call has none) leaves the held templates
+                // as they are.
+            }
+            finally
+            {
+                if (entered)
+                    templatesLock.Release();
             }
         }
 
@@ -58,25 +58,25 @@ namespace Core.DAL
             System.Threading.CancellationToken ct, long[] lineIDs, bool IDorder, string calcBase = null)
         {
             var result = await _me.src.GetOfflineEventsByChampTask(ct, lineIDs, IDorder, calcBase);
-            // z prepares the result locally before m turns it into sports results.
-            await z(calcBase, result);
-            return await _me.m(result, null);
+            // The templates are brought up to date before the result is parsed into sports.
+            await ProcessTokenResponse(calcBase, result);
+            return await _me.ParseSports(result, false);
         }
 
         public async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetOfflineEventsBySportTask(
           System.Threading.CancellationToken ct, long[] lineIDs, bool IDorder, string calcBase = null)
         {
             var result = await _me.src.GetOfflineEventsBySportTask(ct, lineIDs, IDorder, calcBase);
-            await z(calcBase, result);
-            return await _me.m(result, null);
+            await ProcessTokenResponse(calcBase, result);
+            return await _me.ParseSports(result, false);
         }
 
         public async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetOfflineEventsTask(
             System.Threading.CancellationToken ct, string calcBase = null)
         {
             var result = await _me.src.GetOfflineEventsTask(ct, calcBase);
-            await z(calcBase, result);
-            return await _me.m(result, null);
+            await ProcessTokenResponse(calcBase, result);
+            return await _me.ParseSports(result, false);
         }
     }
 }

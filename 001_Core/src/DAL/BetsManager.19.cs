@@ -6,11 +6,6 @@ using Core.DL;
 using fastJSON;
 using WebSocket4Net;
 using System.Threading.Tasks;
-using Core.Common;
-using Core.Common.Enums;
-using Core.DL.Models;
-using Core.Common.Extensions;
-using Core.Common.Helpers;
 using GetSportsCompletedEventArgs = Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs;
 
 namespace Core.DAL
@@ -88,7 +83,7 @@ namespace Core.DAL
             // is not passed through ProcessTokenResponse.
             var resp = await _me.src.GetLiveEventsTask(cancellationToken, new long[] { 0 }, token);
 
-             return await _me.ParseSportsPayload(resp);
+             return await _me.ParseSports(resp, true);
 
         }
 

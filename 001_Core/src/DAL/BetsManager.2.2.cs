@@ -1,7 +1,5 @@
 using Core.BL;
-using Core.BL.EventArgs;
-using Core.BL.SportEvent;
-using Core.Common.Enums;
+using static Core.BL.SportEvent;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -25,7 +23,7 @@ namespace Core.DAL
             // Token processing runs before parsing, as in the live-event loaders.
             await ProcessTokenResponse(token, resp);
 
-            return await _me.ParseSportsPayload(resp);
+            return await _me.ParseSports(resp, true);
         }
 
         #endregion

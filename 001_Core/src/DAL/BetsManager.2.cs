@@ -19,16 +19,16 @@ namespace Core.DAL
     public partial class BetsManager
     {
         /// <summary>
-        /// The reply must already be a list of string-to-string dictionaries, or the cast throws
-        /// InvalidCastException. The result never carries an error.
+        /// Parses the sports tree of the reply (sports, championships, events and their odds) with
+        /// the SportsParser. The result carries the call's error, or the parse error.
         /// </summary>
         private async Task<GetSportsCompletedEventArgs> ParseSports(BaseApiCallCompletedEventArgs callResult, bool isLive)
         {
-            object obj = callResult.jsonResult;
-            IList<Dictionary<string, string>> listOfDicts = (IList<Dictionary<string, string>>) obj;
-            var result = new GetSportsCompletedEventArgs(listOfDicts, null);
+            var parser = new SportsParser(callResult, this);
+            await parser.Parse();
+            var result = new GetSportsCompletedEventArgs(parser.b, callResult.Error);
 
-            return await Task.Run(() => result);
+            return result;
         }
 
         /// <summary>
@@ -64,11 +64,10 @@ namespace Core.DAL
             return
                 Task.Run(
                     () =>
-                        RestClient.GetAsync(string.Empty, new { SpecId = 0, Lang = LangIso3, SportId = 0},
-                            RestClient.GetGetSports).ContinueWith<Task<GetSportsCompletedEventArgs>>(
+                        _me.src.GetOfflineSportsTask(token, LangIso3).ContinueWith<Task<GetSportsCompletedEventArgs>>(
                                 task =>
-                                    new BetsManager().ParseSports(task.Result, false)).Unwrap().ContinueWith(
-                                        task => new GetSportsCompletedEventArgs(task.Result.Result, null),
+                                    _me.ParseSports(task.Result, false)).Unwrap().ContinueWith(
+                                        task => new GetSportsCompletedEventArgs(task.Result.Reply, task.Result.Error),
                                         token),
                     token);
         }
@@ -87,15 +86,14 @@ namespace Core.DAL
         /// </returns>
         public static Task<GetSportsCompletedEventArgs> GetLiveSportsTaskAsync(CancellationToken token, string LangIso3)
         {
-            // Same chain as the offline call; only the query differs, adding VirtualSports = true.
+            // Same chain as the offline call; only the request differs.
             return
                 Task.Run(
                     () =>
-                        RestClient.GetAsync(string.Empty, new {SportId = 0, VirtualSports = true, Lang = LangIso3,},
-                            RestClient.GetGetSports).ContinueWith<Task<GetSportsCompletedEventArgs>>(
+                        _me.src.GetLiveSportsTask(token, LangIso3).ContinueWith<Task<GetSportsCompletedEventArgs>>(
                                 task =>
-                                    new BetsManager().ParseSports(task.Result, true)).Unwrap().ContinueWith(
-                                        task => new GetSportsCompletedEventArgs(task.Result.Result, null),
+                                    _me.ParseSports(task.Result, true)).Unwrap().ContinueWith(
+                                        task => new GetSportsCompletedEventArgs(task.Result.Reply, task.Result.Error),
                                         token),
                     token);
         }
@@ -104,19 +102,14 @@ namespace Core.DAL
         /// <param name="isSnapshot">if set to <c>true</c> [is snapshot].</param>
         public async Task<SportTypePayloadCompletedEventArgs> ParsePayloadLiveEventsDetailed(ApiCallCompletedEventArgs args, bool isSnapshot)
         {
-            // The result comes only from the current CompetitionList and the caller's userState.
-            // The reply body and isSnapshot do not change it, so it reflects whatever the list
-            // holds right now.
-            var eventsResult = await Task.Run(() => new SportTypePayloadCompletedEventArgs(CompetitionList, args.userState))
+            var eventsResult = await ParseSportTypePayload(args, isSnapshot)
                 .ConfigureAwait(false);
 
             return eventsResult;
         }
         public async Task<BasePayloadCompletedEventArgs<SportType>> ParseOfflineEventsWithExtras(ApiCallCompletedEventArgs args, bool isSnapshot, long[] eventIds = null)
         {
-            // Like the detailed live result, but it also passes on args.Error, so a failed call
-            // still reaches the caller.
-            var eventsResult = await Task.Run(() => new BasePayloadCompletedEventArgs<SportType>(CompetitionList, args.userState, args.Error))
+            var eventsResult = await ParseSportTypePayload(args, eventIds, isSnapshot)
                 .ConfigureAwait(false);
 
             return eventsResult;
@@ -125,10 +118,9 @@ namespace Core.DAL
         private async Task<GetTotoWinBetsCompletedEventArgs> ParseTotoWinBet(ApiCallCompletedEventArgs a)
         {
          
-            // The reply is turned back into text and parsed again. A null jsonResult throws before
-            // any result is built.
-            var json = fastJSON.JSON.Instance.Parse(a.jsonResult.ToString());
-            var totowinbets = new GetTotoWinBetsCompletedEventArgs(json, null);
+            // No parser of the winning bets exists, so the reply is handed on as it came.
+            var json = a.Reply;
+            var totowinbets = new GetTotoWinBetsCompletedEventArgs(json, a.Error);
 
             return await Task.Run(()=> totowinbets);
 
@@ -137,10 +129,7 @@ namespace Core.DAL
         private async Task<GetTotoBetsCompletedEventArgs> ParseTotoBet(ApiCallCompletedEventArgs a)
         {
 
-            var json = fastJSON.JSON.Instance.Parse(a.jsonResult.ToString());
-            var totobets = new GetTotoBetsCompletedEventArgs(json, null);
-
-            return await Task.Run(() => totobets);
+            return await GetTotoBetsAsync(a);
 
 
         }
@@ -148,41 +137,27 @@ namespace Core.DAL
         private async Task<GetTotoListCompletedEventArgs> ParseTotoList(ApiCallCompletedEventArgs a)
         {
 
-            var json = fastJSON.JSON.Instance.Parse(a.jsonResult.ToString());
-            var totolist = new GetTotoListCompletedEventArgs(json, null);
-            return await Task.Run(() => totolist);
+            return await GetTotoListAsync(a);
 
         }
 
         private async Task<GetTotoListCompletedEventArgs> ParseIdTotoList(ApiCallCompletedEventArgs a)
         {
 
-            var json = fastJSON.JSON.Instance.Parse(a.jsonResult.ToString());
-            // "RESULT_CODE" must be in the top-level object; a missing key throws
-            // KeyNotFoundException. Any nonzero code, for example 3, gives a result with no data
-            // and the message "Result code != 0 3".
-            var resultCode = Convert.ToInt32(((Dictionary<string, object>)json)["RESULT_CODE"]);
-            var idTotoList = resultCode != 0 ? new GetTotoListCompletedEventArgs(null, $"Result code != 0 {resultCode}") : new GetTotoListCompletedEventArgs(json, null);
-    
-            return await Task.Run(() => idTotoList);
+            // A failed call comes with its error in a.Error, which the coupon parser passes on.
+            return await CorrectTotoListHandlerAsync(a);
 
         }
 
         private async Task<TotoCheckoutCompletedEventArgs> ParseTotoCheckout(ApiCallCompletedEventArgs a)
         {
-            // Both checkout fields are always null here, whatever the reply holds.
-            TotoCheckoutCompletedEventArgs result = await Task.Run(() => new TotoCheckoutCompletedEventArgs(null, null));
-
-            return result;
+            return await TotoSaleCheckoutHandlerAsync(a);
         }
 
        
         public async Task ParseCommonExtrasLine(Dictionary<long, GroupsContainer> eventCoeffs, Dictionary<string, object> jsonEventExtras, string nowParsingEvent, SportEvent sportEvent, BaseApiCallCompletedEventArgs args)
         {
-            var taskEventsParsed = Task.Run(() =>
-            {
-                
-            });
+            var taskEventsParsed = Task.Run(() => AfterConfirmBet(args, jsonEventExtras, nowParsingEvent, sportEvent, eventCoeffs));
 
             // Rethrowing in the continuation makes the awaited task fault, so the caller sees the
             // error. The exception is an AggregateException, which gets wrapped again.
@@ -193,12 +168,11 @@ namespace Core.DAL
         });
         }
 
-        private async Task<GetFutureLiveEventsCompletedEventArgs> ParseFutureLiveEvents(ApiCallCompletedEventArgs a)
+        private async Task<Dictionary<long, SportType>> ParseFutureLiveEvents(ApiCallCompletedEventArgs a)
         {
-            var result = fastJSON.JSON.Instance.Parse(a.jsonResult.ToString());
-            // The parsed JSON must be an object at the top level; an array fails the cast. This
-            // work runs on the calling thread.
-            return new GetFutureLiveEventsCompletedEventArgs((Dictionary<string, object>)result);
+            // The reply is the sports tree of the line and live replies.
+            var result = await ParseSports(a, true);
+            return result.Reply;
         }
 
         private async Task<GetExtrasCompletedEventArgs> MapExtraData(ApiCallCompletedEventArgs e)

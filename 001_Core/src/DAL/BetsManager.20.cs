@@ -17,13 +17,13 @@ namespace Core.DAL
         /// <returns>Returns task of sports payload</returns>
         public async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetLiveSports(CancellationToken cancellation, string topic)
         {
-            // Only this all-sports overload builds a non-detailed payload; the two overloads below
-            // fetch detailed events and pass true to GetDetailedSportsPayload.
+            // Only this all-sports overload fetches non-detailed events; the two overloads below
+            // fetch detailed events.
             var e = await _me.src.GetLiveEventsTask(cancellation, topic);
-            // The events count step runs and is awaited before the payload is built, so the
-            // payload is only built from events that have passed through it.
-            await ProcessLiveEventsCount(topic, e);
-            var payload = await _me.GetSportsPayload(e);
+            // The templates are brought up to date and awaited before the payload is built, so
+            // the odds are read with the current templates.
+            await ProcessTokenResponse(topic, e);
+            var payload = await _me.ParseSports(e, true);
             return payload;
         }
 
@@ -39,8 +39,8 @@ namespace Core.DAL
             // Unlike GetLiveSport, this call also passes the chosen sport type ids, so only those
             // sports are fetched.
             var e = await _me.src.GetLiveEventsDetailedTask(cancellation, sportType, topic);
-            await ProcessLiveEventsCount(topic, e);
-            var payload = await _me.GetDetailedSportsPayload(e, true);
+            await ProcessTokenResponse(topic, e);
+            var payload = await _me.ParseSports(e, true);
             return payload;
         }
 
@@ -54,8 +54,8 @@ namespace Core.DAL
         {
             // Only the topic narrows this fetch; no sport type ids are passed.
             var e = await _me.src.GetLiveEventsDetailedTask(cancellation, topic);
-            await ProcessLiveEventsCount(topic, e);
-            var payload = await _me.GetDetailedSportsPayload(e, true);
+            await ProcessTokenResponse(topic, e);
+            var payload = await _me.ParseSports(e, true);
             return payload;
         }
 	}

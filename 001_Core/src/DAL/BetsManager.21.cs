@@ -20,19 +20,18 @@ namespace Core.DAL
 			SportTypePayloadCompletedEventArgs result;
 			if (BaseParser.IsSnapshotRequestNedded(apiCallCompletedEventArgs))
 			{
-                // The service asked for a snapshot, so the first response is dropped (neither
-                // recorded nor parsed) and the call is repeated with 0 items to fetch the full
-                // state.
+                // The service asked for a snapshot, so the first response is dropped (not parsed)
+                // and the call is repeated with 0 items to fetch the full state.
                 ApiCallCompletedEventArgs apiCallCompletedEventArgs2 = await _me.src.GetLiveEventsDetailedTask(cancelToken, 0L, sGroupData, bPreMatch);
-				// The response is recorded for its data group before parsing, so the recorded copy
-				// and the parsed result come from the same response.
-				await BetsManager.z(sGroupData, apiCallCompletedEventArgs2);
+				// The templates are brought up to date for the language before the response is
+				// parsed.
+				await BetsManager.ProcessTokenResponse(sGroupData, apiCallCompletedEventArgs2);
 				SportTypePayloadCompletedEventArgs sportTypePayloadCompletedEventArgs = await _me.ParsePayloadLiveEventsDetailed(apiCallCompletedEventArgs2, true);
 				result = sportTypePayloadCompletedEventArgs;
 			}
 			else
 			{
-				await BetsManager.z(sGroupData, apiCallCompletedEventArgs);
+				await BetsManager.ProcessTokenResponse(sGroupData, apiCallCompletedEventArgs);
                 // Here the snapshot flag is true only when the caller itself asked for 0 items.
                 SportTypePayloadCompletedEventArgs sportTypePayloadCompletedEventArgs2 = await _me.ParsePayloadLiveEventsDetailed(apiCallCompletedEventArgs, nMaxGameItems == 0L);
 				result = sportTypePayloadCompletedEventArgs2;
@@ -51,13 +50,13 @@ namespace Core.DAL
                 // Same snapshot retry as the overload above, keeping the special type ids and a
                 // non-prematch request.
                 ApiCallCompletedEventArgs apiCallCompletedEventArgs2 = await _me.src.GetLiveEventsDetailedTask(cancelToken, 0L, actionProviderSpecialTypeIds, sGroupData, false);
-				await BetsManager.z(sGroupData, apiCallCompletedEventArgs2);
+				await BetsManager.ProcessTokenResponse(sGroupData, apiCallCompletedEventArgs2);
 				SportTypePayloadCompletedEventArgs sportTypePayloadCompletedEventArgs = await _me.ParsePayloadLiveEventsDetailed(apiCallCompletedEventArgs2, true);
 				result = sportTypePayloadCompletedEventArgs;
 			}
 			else
 			{
-				await BetsManager.z(sGroupData, apiCallCompletedEventArgs);
+				await BetsManager.ProcessTokenResponse(sGroupData, apiCallCompletedEventArgs);
                 SportTypePayloadCompletedEventArgs sportTypePayloadCompletedEventArgs2 = await _me.ParsePayloadLiveEventsDetailed(apiCallCompletedEventArgs, nMaxGameItems == 0L);
 				result = sportTypePayloadCompletedEventArgs2;
 			}
@@ -66,13 +65,14 @@ namespace Core.DAL
 		#endregion
 		#region .GetOfflineExtras
         /// <summary>
-        /// Extras have no snapshot retry; a single response is recorded, then parsed.
+        /// Extras have no snapshot retry; the templates are brought up to date, then the single
+        /// response is parsed.
         /// </summary>
         public async Task<Core.BL.Managers.BetsManager.GetExtrasCompletedEventArgs> GetOfflineExtras(CancellationToken cancelToken, long[] actionTypeGameIds, string sGroupData)
 		{
             ApiCallCompletedEventArgs apiCallCompletedEventArgs = await _me.src.GetOfflineExtrasTask(cancelToken, actionTypeGameIds, sGroupData);
-			await BetsManager.z(sGroupData, apiCallCompletedEventArgs);
-            Core.BL.Managers.BetsManager.GetExtrasCompletedEventArgs result = await _me.p(apiCallCompletedEventArgs);
+			await BetsManager.ProcessTokenResponse(sGroupData, apiCallCompletedEventArgs);
+            Core.BL.Managers.BetsManager.GetExtrasCompletedEventArgs result = await _me.GetExtras(apiCallCompletedEventArgs);
 			return result;
 		}
 		#endregion

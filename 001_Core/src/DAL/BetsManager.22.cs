@@ -23,12 +23,12 @@ namespace Core.DAL
             {
                 // Version 0 asks for a full snapshot rather than changes since the given version.
                 result = await _me.src.GetOfflineEventsWithExtrasTask(cancellationToken, sportIds, 0L, language);
-                await z(language, result);
+                await ProcessTokenResponse(language, result);
                 // The snapshot flag is always true here because the request was made with version
                 // 0.
                 return await _me.ParseOfflineEventsWithExtras(result, true, sportIds);
             }
-            await z(language, result);
+            await ProcessTokenResponse(language, result);
             // Only a request at version 0 counts as a full snapshot; any other version is parsed
             // as a delta.
             return await _me.ParseOfflineEventsWithExtras(result, version == 0L, sportIds);
@@ -40,20 +40,20 @@ namespace Core.DAL
             if (BaseParser.IsSnapshotRequestNedded(result))
             {
                 result = await _me.src.GetOfflineEventsWithExtrasByEventTask(cancellationToken, eventIds, 0L, language);
-                await z(language, result);
+                await ProcessTokenResponse(language, result);
                 // Null instead of sport ids, since this lookup is by event.
                 return await _me.ParseOfflineEventsWithExtras(result, true, null);
             }
-            await z(language, result);
+            await ProcessTokenResponse(language, result);
             return await _me.ParseOfflineEventsWithExtras(result, version == 0L, null);
         }
 
         private static async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetLiveExtrasAsync(CancellationToken cancellationToken, long version, string language)
         {
-            // No snapshot check is made here, so the response is stored and parsed as returned.
+            // No snapshot check is made here, so the response is parsed as returned.
             ApiCallCompletedEventArgs result = await _me.src.GetLiveExtrasTask(cancellationToken, version, language);
-            await z(language, result);
-            return _me.x(result);
+            await ProcessTokenResponse(language, result);
+            return await _me.ParseSports(result, true);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Core.DAL
 		{
 			var manager = _me;
 			var apiCall = await _me.src.GetTotoBets(cancellationToken, comp_id, round_id, page, limit, search);
-			var completedEventArgs = await manager.ParseTotoBetsResponse(apiCall);
+			var completedEventArgs = await manager.ParseTotoBet(apiCall);
 			return completedEventArgs;
 		}
 		
@@ -34,7 +34,7 @@ namespace Core.DAL
 		{
 			var manager = _me;
 			var apiCall = await _me.src.GetTotoWinBets(cancellationToken, comp_id, round_id, page, search);
-			var completedEventArgs = await manager.ParseTotoWinBetsResponse(apiCall);
+			var completedEventArgs = await manager.ParseTotoWinBet(apiCall);
 			return completedEventArgs;
 		}
 	}

@@ -2,12 +2,8 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Core.BL.SportEvent;
-using Core.BL.BetTypes;
-using Core.DS.HttpData;
-using Core.BL.Serialization;
+using static Core.BL.SportEvent;
 using Core.DL;
-using Core.BL.Queries;
 using Core.BL;
 
 namespace Core.DAL
@@ -58,7 +54,7 @@ namespace Core.DAL
 							var sport = new SportType(events.ContainsKey(id) ? events[id] : 0,"");
 							var champ = new Championship(0,"Svg",sport);
 							var gIG = new Dictionary<long, GroupsContainer>();
-							var sportEvent = new Core.BL.SportEvent.SportEvent(id, "Event", null, champ);
+							var sportEvent = new SportEvent(id, "Event", null, champ);
 							var name = string.Format("epg{0}",item.Key);
 
 							await _me.ParseCommonExtrasLine(
@@ -84,7 +80,7 @@ namespace Core.DAL
 							var sport = new SportType(events.ContainsKey(id) ? events[id] : 0,"");
 							var champ = new Championship(0,"Svg",sport);
 							var gIG = new Dictionary<long, GroupsContainer>();
-							var sportEvent = new Core.BL.SportEvent.SportEvent(id, "Event", null, champ);
+							var sportEvent = new SportEvent(id, "Event", null, champ);
 							var name = string.Format("epg{0}",item.Key);
 
 							await _me.ParseCommonExtrasLine(

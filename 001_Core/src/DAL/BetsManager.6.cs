@@ -4,10 +4,8 @@ namespace Core.DAL
   using System.Collections.Generic;
   using System.Globalization;
   using System.Threading.Tasks;
-  using Core.AL;
   using Core.BL;
   using Core.DL;
-  using Core.AL.ClientAppInterface;
   using WebSocketMessageReceivedEventArgs = Core.BL.Managers.BetsManager.WebSocketMessageReceivedEventArgs;
 
   public partial class BetsManager
@@ -29,19 +27,19 @@ namespace Core.DAL
             break;
 
           case WebSocketMessageRawDataReceivedEventArgs.WebSocketMessageType.Coeffs:
-            oResult = await OnWebSocketCoeffMessageReceived(e);
+            oResult = await ProcessMessageReceived(e);
             break;
         }
 
         // oResult stays null for any message type other than Events or Coeffs, and null is still
         // passed to the UI.
-        BetsManager.ui.Invoke(oResult);
+        WebSocketMessageReceivedEvent.Invoke(oResult);
       }
       else
       {
         // A connection error skips parsing entirely; the UI gets empty sports and message with
         // only the error set.
-        BetsManager.ui.Invoke(new WebSocketMessageReceivedEventArgs(null, null, e.Error));
+        WebSocketMessageReceivedEvent.Invoke(new WebSocketMessageReceivedEventArgs(null, null, e.Error));
       }
     }
 
@@ -51,11 +49,11 @@ namespace Core.DAL
 
       try
       {
-        if (BaseParser.HasOptionalAttribute(e.Reply, "Sports", typeof(Dictionary<string, object>), "Sports"))
+        if (BaseParser.HasOptionalAttribute(e.Reply, "sports", typeof(Dictionary<string, object>), "sports"))
         {
           // Called with false as its second argument; the parsed dictionary comes back in Reply,
           // which may be null after a parse failure.
-          var GetSportsCompleted = await BetsManager._me.ProcessGetSports(e, false);
+          var GetSportsCompleted = await BetsManager._me.ParseSports(e, false);
           result = GetSportsCompleted.Reply;
         }
       }

@@ -26,12 +26,6 @@ namespace Core.DAL
             return new GetSportsCompletedEventArgs(sportsDict, e.Error);
         }
 
-        public async Task<GetSportsCompletedEventArgs> GetSportsAsync(ApiCallCompletedEventArgs e)
-        {
-            var sportsDict = await Parse(e);
-
-            return new GetSportsCompletedEventArgs(sportsDict, e.Error);
-        }
 
         #endregion
 

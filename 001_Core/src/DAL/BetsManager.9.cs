@@ -14,7 +14,7 @@ namespace Core.DAL
         {
             // Sports are parsed before the error is read, so the args carry both the parsed data
             // and any service error together.
-            Dictionary<long, SportType> sports = await this.g(args);
+            Dictionary<long, SportType> sports = await this.GetSportTypesAsync(args);
             return new GetSportsCompletedEventArgs(sports, args.Error);
         }
 
@@ -145,8 +145,8 @@ namespace Core.DAL
             ApiCallCompletedEventArgs result = await BetsManager._me.src.GetApiRequestTask(url, CancellationToken.None, null, null, 0, false);
             if (result.Error == null)
             {
-                BetsManager._me.uj = await BetsManager.ParseTemplates(result);
-                BetsManager._me.uk = cacheKey;
+                BetsManager._me.templates = await BetsManager.ParseTemplates(result);
+                BetsManager._me.templatesKey = cacheKey;
             }
         }
     }

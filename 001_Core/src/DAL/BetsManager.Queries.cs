@@ -4,7 +4,7 @@ using Core.DL;
 using Core.BL;
 using System.Threading;
 using Core.BL.Managers;
-using Core.BL.SportEvent;
+using static Core.BL.SportEvent;
 using BLBetsManager = Core.BL.Managers.BetsManager;
 
 namespace Core.DAL
@@ -23,7 +23,7 @@ namespace Core.DAL
             string organizationERPCode)
         {
             ApiCallCompletedEventArgs args = await _me.src.GetFutureLiveEventsTask(token, isCurrentState, dt, organizationERPCode);
-            BLBetsManager.GetFutureLiveEventsCompletedEventArgs res = await _me.GetFutureLiveEvents(args);
+            BLBetsManager.GetFutureLiveEventsCompletedEventArgs res = await _me.FutureLiveEventsNotificationHandler(args);
 
             return res;
         }
@@ -35,19 +35,19 @@ namespace Core.DAL
         public async Task<BLBetsManager.GetTotoListCompletedEventArgs> GetTotoList(CancellationToken token, bool isTotoWin, long skipTo, long take, string organizationERPCode)
         {
             ApiCallCompletedEventArgs args = await _me.src.GetTotoListTask(token, isTotoWin, skipTo, take, organizationERPCode);
-            BLBetsManager.GetTotoListCompletedEventArgs res = await _me.GetTotoList(args);
+            BLBetsManager.GetTotoListCompletedEventArgs res = await _me.GetTotoListAsync(args);
 
             return res;
         }
 
         /// <summary>
         /// Gives back the same result type as GetTotoList, but its conversion is done by
-        /// _me.GetTotoBetsList.
+        /// _me.CorrectTotoListHandlerAsync.
         /// </summary>
         public async Task<BLBetsManager.GetTotoListCompletedEventArgs> GetTotoBetsList(CancellationToken token, long totoWinId, string organizationERPCode, string playerLogin)
         {
             ApiCallCompletedEventArgs args = await _me.src.GetTotoBetsListTask(token, totoWinId, organizationERPCode, playerLogin);
-            BLBetsManager.GetTotoListCompletedEventArgs res = await _me.GetTotoBetsList(args);
+            BLBetsManager.GetTotoListCompletedEventArgs res = await _me.CorrectTotoListHandlerAsync(args);
 
             return res;
         }

@@ -34,9 +34,19 @@ namespace Core.DAL {
 			templatesLock = new SemaphoreSlim(1);
 		}
 
+		/// <summary>
+		/// Creates the request source and relays the raw websocket messages of BaseSource to
+		/// OnWebSocketRawDataReceived.
+		/// </summary>
+		protected BetsManager()
+		{
+			src = new BetsSource();
+			BaseSource.WebSocketMessageReceivedEvent += (sender, rawArgs) => OnWebSocketRawDataReceived(rawArgs);
+		}
+
 		private static async Task<BlBetsManager.WebSocketMessageReceivedEventArgs> ConvertRawMessage(WebSocketMessageRawDataReceivedEventArgs rawArgs)
 		{
-			return new BlBetsManager.WebSocketMessageReceivedEventArgs(rawArgs.MessageType, rawArgs.MessageArgs, rawArgs.Success, rawArgs.Error);
+			return await ProcessMessageReceived(rawArgs);
         }
 
         /// <summary>
@@ -49,12 +59,12 @@ namespace Core.DAL {
             if (WebSocketMessageReceivedEvent != null)
             {
                 var messageArgs = await BetsManager.CreateMessageArgs(rawArgs);
-                WebSocketMessageReceivedEvent(_me, messageArgs);
+                WebSocketMessageReceivedEvent(messageArgs);
             }
         }
         private static async Task<BlBetsManager.WebSocketMessageReceivedEventArgs> CreateMessageArgs(WebSocketMessageRawDataReceivedEventArgs rawArgs)
         {
-            return new BlBetsManager.WebSocketMessageReceivedEventArgs(rawArgs.MessageType, rawArgs.MessageArgs, rawArgs.Success, rawArgs.Error);
+            return await ProcessMessageReceived(rawArgs);
         }
 
         public static double TimeShift
@@ -73,9 +83,9 @@ namespace Core.DAL {
         {
             Dictionary<long, SportType> sports = null;
 
-            if (args.Success)
+            if (args.Error == null)
             {
-                var message = args.MessageArgs;
+                var message = args.Reply;
 
                 // A missing ResponseCode skips parsing instead of throwing on ToString.
                 if (message["ResponseCode"] != null)
@@ -83,8 +93,7 @@ namespace Core.DAL {
                     String responseCode = message["ResponseCode"].ToString();
                     if ("0".Equals(responseCode))
                     {
-                        var sportsRow = message["Sports"];
-                        sports = await AllSportsCollectionJsonParser.ParseSportsRow(sportsRow);
+                        sports = (await ParseSports(args, false)).Reply;
                     }
                 }
             }
@@ -148,17 +157,16 @@ namespace Core.DAL {
         {
             Dictionary<long, SportType> sports = new Dictionary<long, SportType>();
 
-            if (args.Success)
+            if (args.Error == null)
             {
-                var message = args.MessageArgs;
+                var message = args.Reply;
 
                 if (message["ResponseCode"] != null)
                 {
                     String responseCode = message["ResponseCode"].ToString();
                     if ("0".Equals(responseCode))
                     {
-                        var sportsRow = message["Sports"];
-                        sports = await AllSportsCollectionJsonParser.ParseSportsRow(sportsRow);
+                        sports = (await ParseSports(args, false)).Reply;
                     }
                 }
             }
@@ -194,32 +202,6 @@ namespace Core.DAL {
             return new BlBetsManager.GetSportsCompletedEventArgs(sports, true, dates, null);
         }
 
-		/// <summary>
-		/// Same reply rules as ParseSports: any failure, a missing code or a non-zero code gives
-		/// null.
-		/// </summary>
-		private static async Task<Dictionary<long, Template>> ParseTemplates(ApiCallCompletedEventArgs args)
-        {
-			Dictionary<long, Template> templates = null;
-
-            if (args.Success)
-			{
-                var message = args.MessageArgs;
-
-                if (message["ResponseCode"] != null)
-				{
-					String responseCode = message["ResponseCode"].ToString();
-					if ("0".Equals(responseCode))
-					{
-						var templatesRow = message["Templates"];
-
-						templates = await TemplatesJsonParser.parseTemplatesRow(templatesRow);
-					}
-				}
-			}
-
-			return templates;
-		}
 
 		/// <summary>
 		/// Created with a count of 1, so one holder at a time.
@@ -227,124 +209,9 @@ namespace Core.DAL {
 		private static SemaphoreSlim templatesLock;
 		private static Task templatesTask;
 
-		private Dictionary<long, Template> templates;
+		private Dictionary<long, Template> templates = new Dictionary<long, Template>();
 		private String templatesKey;
 
-		private async Task LoadTemplates(String path)
-		{
-		}
-
-        private async Task<BlBetsManager.GetSportsCompletedEventArgs> CreateFilteredSportsArgs(ApiCallCompletedEventArgs args, long[] sportIds = null)
-        {
-            BlBetsManager.GetSportsCompletedEventArgs result = null;
-
-            Boolean success = true;
-            Dictionary<DateTime, Int32> dates = null;
-
-            Dictionary<long, SportType> sports;
-
-            sports = await ParseSports(args);
-            // Null here means the reply failed, had no ResponseCode or had a code other than "0".
-            if (sports != null)
-            {
-                Dictionary<long, int> betCounts = new Dictionary<long, int>();
-
-                foreach (var sport in sports)
-                {
-                    // A sport with no known bet count is kept with a count of 0. The key is cast
-                    // to int, so ids beyond int range are truncated before lookup.
-                    betCounts.Add(sport.Key, BetsManager.GetBetsCount((int)sport.Key) ?? default(int));
-                }
-
-                String matchedIds = "";
-
-                if (sportIds != null)
-                {
-                    foreach (var sportId in sportIds)
-                    {
-                        foreach (var betCount in betCounts)
-                        {
-                            String key = betCount.Key.ToString();
-                            // Matches on substrings of the decimal text, so requested id 3 matches
-                            // keys 3, 13, 30 and 1003. A key matched by several requested ids
-                            // lands in the list more than once.
-                            if (key.Contains(sportId.ToString()))
-                            {
-                                matchedIds += key + "-";
-                                continue;
-                            }
-                        }
-                    }
-                }
-
-                Boolean allAdded = false;
-                Dictionary<long, int> filtered = new Dictionary<long, int>();
-
-                // With no sportIds, or no match, the result holds an empty filtered set but still
-                // reports success.
-                if (matchedIds.Length > 0)
-                {
-                    // A trailing "-" leaves an empty last entry, skipped by the length check
-                    // below.
-                    String[] ids = matchedIds.Split('-');
-
-                    foreach (String id in ids)
-                    {
-                        if (id.Length > 0)
-                        {
-                            if (!allAdded)
-                            {
-                                // Runs only for the first matched id, and only when it has four
-                                // digits containing a 3: that id pulls in every bet count except
-                                // keys 1 to 29, and the id itself is never added.
-                                if (id.Length == 4 && id.Contains("3"))
-                                {
-                                    foreach (var betCount in betCounts)
-                                    {
-                                        if (betCount.Key < 30 && betCount.Key > 0)
-                                        {
-                                            continue;
-                                        }
-                                        filtered.Add(betCount.Key, betCount.Value);
-                                    }
-                                    allAdded = true;
-                                    continue;
-                                }
-                            }
-
-                            // Duplicates from the substring match reach this Add, which throws
-                            // ArgumentException on the repeated key.
-                            filtered.Add(Int64.Parse(id), betCounts[Int64.Parse(id)]);
-                        }
-                    }
-                }
-
-                try
-                {
-                    result = new BlBetsManager.GetSportsCompletedEventArgs(filtered, success, dates, null);
-                }
-                catch (Exception)
-                {
-                }
-
-            }
-            else
-            {
-                Boolean failed = false;
-                Dictionary<DateTime, int> noDates = null;
-
-                try
-                {
-                    // A failed or unparsable reply is reported as not successful, with no sports.
-                    result = new BlBetsManager.GetSportsCompletedEventArgs(null, failed, noDates, null);
-                }
-                catch (Exception)
-                {
-                }
-            }
-
-            return result;
-        }
 
         private async Task<BlBetsManager.GetSportsCompletedEventArgs> CreateFailedSportsArgs(ApiCallCompletedEventArgs args)
         {

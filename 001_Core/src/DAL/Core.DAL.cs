@@ -15,6 +15,20 @@ namespace Core.DAL
         private sealed partial class SportsParser
         {
             /// <summary>
+            /// The call whose reply is parsed, the parsed sports, and the manager that parses the
+            /// odds groups.
+            /// </summary>
+            private readonly BaseApiCallCompletedEventArgs wb;
+            internal Dictionary<long, SportType> b;
+            private readonly BetsManager c;
+
+            public SportsParser(BaseApiCallCompletedEventArgs wb, BetsManager c)
+            {
+                this.wb = wb;
+                this.c = c;
+            }
+
+            /// <summary>
             /// Fills b with sports keyed by id from wb.Reply. A bad sport, championship or event is
             /// reported through CallError.ProcessNotification and skipped, so one broken entry
             /// never drops its siblings. Only an exception escaping the inner handlers sets

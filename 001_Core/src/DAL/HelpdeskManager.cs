@@ -5,13 +5,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Core.BL;
 using Core.DL;
-using Core.BL.Interfaces;
 using Core.BL.Managers;
 
-using e=Translate.DAL.Translate;
 
 namespace Core.DAL
 {
+    using e = Translate.DAL.Translate;
+
     public class HelpdeskManager
     {
         protected HelpdeskManager() {

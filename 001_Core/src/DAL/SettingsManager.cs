@@ -8,7 +8,7 @@ namespace Core.DAL
 {
 	public class SettingsManager
 	{
-		private DL.d dataSource;
+		private DL.UserSettingsSource dataSource;
 		protected static SettingsManager _me;
 		/// <summary>
 		/// The single instance is created in the static constructor, so every static async method
@@ -20,7 +20,7 @@ namespace Core.DAL
 		}
 		protected SettingsManager()
 		{
-			this.dataSource = new DL.d();
+			this.dataSource = new DL.UserSettingsSource();
 		}
 
 		public static Core.BL.Managers.SettingsManager.GeneralSettings ParseUserSettings(Dictionary<string, object> json)
@@ -307,7 +307,7 @@ namespace Core.DAL
 			SettingsManager manager = SettingsManager._me;
 			// Cancelling the token affects only the data-source call; ParseUpdateReply still runs
 			// on whatever reply comes back.
-			DL.ApiCallCompletedEventArgs reply = await SettingsManager._me.dataSource.b(token, accessToken, json);
+			DL.ApiCallCompletedEventArgs reply = await SettingsManager._me.dataSource.UpdateUserSettingsTask(token, accessToken, json);
 			return manager.ParseUpdateReply(reply);
 		}
 
@@ -318,7 +318,7 @@ namespace Core.DAL
 		public static async Task<Core.BL.Managers.SettingsManager.GeneralSettings> GetUserSettingsTaskAsync(CancellationToken token, long md, string accessToken = null)
 		{
 			SettingsManager manager = SettingsManager._me;
-			DL.ApiCallCompletedEventArgs reply = await SettingsManager._me.dataSource.a(token, md, accessToken);
+			DL.ApiCallCompletedEventArgs reply = await SettingsManager._me.dataSource.GetUserSettingsTask(token, md, accessToken);
 			return manager.ParseSettingsReply(reply);
 		}
 	}

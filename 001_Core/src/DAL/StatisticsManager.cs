@@ -62,10 +62,10 @@ namespace Core.DAL
 		}
 		#endregion
 
-		#region internal static async Task<GetStatisticCompletedEventArgs> GetPlayerStatistic(CancellationToken cancellationToken, Dictionary<String, String> fData, string id)
-		internal static async Task<GetStatisticCompletedEventArgs> GetPlayerStatistic(CancellationToken cancellationToken, Dictionary<String, String> fData, string id)
+		#region internal static async Task<GetStatisticCompletedEventArgs> GetPageStatistic(CancellationToken cancellationToken, Dictionary<String, String> fData, string id)
+		internal static async Task<GetStatisticCompletedEventArgs> GetPageStatistic(CancellationToken cancellationToken, Dictionary<String, String> fData, string id)
 		{
-			var ret = _me.m_source.GetPlayerStat(cancellationToken, fData, m_playerStatisticData.TimeStart, id);
+			var ret = _me.m_source.GetEventStatisticsPageTask(cancellationToken, fData, m_playerStatisticData.TimeStart, id);
 			return _me.HandleGetEventStatisticCompleted(await ret, m_playerStatisticData);
 		}
 		#endregion

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Core.API;
 using Core.BL;
-using fastJSON;
 
 namespace Core.DL
 {

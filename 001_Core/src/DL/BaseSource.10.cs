@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.BL;
-using WebSocket4Net;
 
 namespace Core.DL
 {
@@ -15,6 +14,37 @@ namespace Core.DL
 	/// </summary>
 	public partial class BaseSource
 	{
+        /// <summary>
+        /// Backlog control of the socket messages: the number of handlers waiting, the token that
+        /// drops them, and the semaphore that lets one message be processed at a time.
+        /// </summary>
+        private static readonly object WebSocketsCheckSyncObject = new object();
+        private static int WebSocketsCheckWaitingCount = 0;
+        private static CancellationTokenSource WebSocketsCheckCtSource = new CancellationTokenSource();
+        private static readonly SemaphoreSlim WebSocketsCheckSemaphore = new SemaphoreSlim(1);
+
+        /// <summary>
+        /// Position in CoreIPs of the server that API calls start from; it moves on when a server
+        /// fails or the server asks to switch, so later calls start from the next one.
+        /// </summary>
+        private static int NextValidCoreIpIndex = 0;
+
+        /// <summary>
+        /// Lets one API call of this source run at a time.
+        /// </summary>
+        private readonly SemaphoreSlim FirstApiCallSemaphore = new SemaphoreSlim(1);
+
+        /// <summary>
+        /// Held while the user message of error 566 is shown and the API check runs, so only one
+        /// caller shows it.
+        /// </summary>
+        private static readonly SemaphoreSlim ApiCallsAvailabilitySemaphore = new SemaphoreSlim(1);
+
+        /// <summary>
+        /// The platform the core runs on, sent in the User-Agent of every API call.
+        /// </summary>
+        private static readonly string CurrentRuntimePlatform = Environment.OSVersion.Platform.ToString();
+
         #region methods
         /// <summary>
         /// WebSocket backgound worker which manages the received data messages
@@ -53,28 +83,28 @@ namespace Core.DL
                     // processing below fails.
                     LiveBetsWsMessageReceived = true;
 
-                    WebSocketMessageRawDataReceivedEventArgs messageRaw = await WebSocketsDataManagementBackgroundWork((e as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveBets);
-                    WebSocketRawDataReceived.Invoke(sender, messageRaw);
+                    WebSocketMessageRawDataReceivedEventArgs messageRaw = await ParseWebsocketRawData((e as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveBets);
+                    _receivedMessage.Invoke(sender, messageRaw);
                     // Restarting the timer after each processed message keeps it from elapsing
                     // while live bets messages keep arriving; line bets have no such timer.
-                    LiveBetsWsTimer.Stop();
-                    LiveBetsWsTimer.Start();
+                    am.Stop();
+                    am.Start();
                 }
                 else if (sender == Core.DL.BaseSource.LiveScoresWebSocketInstance)
                 {
                     LiveScoresWsMessageReceived = true;
 
-                    WebSocketMessageRawDataReceivedEventArgs messageRaw = await WebSocketsDataManagementBackgroundWork((e as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveScores);
-                    WebSocketRawDataReceived.Invoke(sender, messageRaw);
-                    LiveScoresWsTimer.Stop();
-                    LiveScoresWsTimer.Start();
+                    WebSocketMessageRawDataReceivedEventArgs messageRaw = await ParseWebsocketRawData((e as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveScores);
+                    _receivedMessage.Invoke(sender, messageRaw);
+                    ao.Stop();
+                    ao.Start();
                 }
                 else if (sender == Core.DL.BaseSource.LineBetsWebSocketInstance)
                 {
                     LineBetsWsMessageReceived = true;
 
-                    WebSocketMessageRawDataReceivedEventArgs messageRaw = await WebSocketsDataManagementBackgroundWork((e as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LineBets);
-                    WebSocketRawDataReceived.Invoke(sender, messageRaw);
+                    WebSocketMessageRawDataReceivedEventArgs messageRaw = await ParseWebsocketRawData((e as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LineBets);
+                    _receivedMessage.Invoke(sender, messageRaw);
                 }
             }
             catch (OperationCanceledException)
@@ -118,6 +148,7 @@ namespace Core.DL
             // check if another first api action is executed, if yes cancel, if not set busy
             if (firstApiCall > 0 && !CheckIsAvailable(firstApiCall, ct, out callCt))
                 return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.BL, 4, apiHostAndRequest, null, source, ServerTypeMethodType), APIActionCodes.NoAction);
+            LockAvailable(firstApiCall);
 
             CallError internalCallError = null;
             string requestInformation = apiHostAndRequest;
@@ -181,7 +212,7 @@ namespace Core.DL
                         bool retryCallError = false;
                         retryCallErrorMessage = "";
                         callsIterator++;
-                        effectiveHostAndRequest = apiHostAndRequest.Replace(HostNamePlaceholder, urlIterValue.ToString());
+                        effectiveHostAndRequest = apiHostAndRequest.Replace(SERVER_IP_TAG, urlIterValue.ToString());
                         requestInformation = effectiveHostAndRequest;
 
                         try
@@ -205,22 +236,22 @@ namespace Core.DL
 
                                 response.EnsureSuccessStatusCode();
 
-                                ProcessResponseHeaders(response);
+                                UpdateCudValue(response);
                                 string responseContent = await response.Content.ReadAsStringAsync();
 
-                                ApiCallCompletedEventArgs apiCallCompletedEventArgs = await HandleCallResultAsync(effectiveHostAndRequest, responseContent, source, ServerTypeMethodType);
+                                ApiCallCompletedEventArgs apiCallCompletedEventArgs = await ParseApiResponse(responseContent, ServerTypeMethodType, effectiveHostAndRequest, source);
 
                                 // Show the API message to the user
                                 if (apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.API && apiCallCompletedEventArgs.Error.Code == 566)
                                 {
-                                    if (ShowModalMessage != null)
+                                    if (ModalUserMessageEvent != null)
                                     {
                                         // The 10 ms wait lets only one caller show the message and
                                         // start the API check; others skip it while the semaphore
                                         // is held.
                                         if (ApiCallsAvailabilitySemaphore.Wait(10))
                                         {
-                                            ShowModalMessage.Invoke(this, new ModalUserMessageEventArgs(null, apiCallCompletedEventArgs.Error.Message, false));
+                                            ModalUserMessageEvent.Invoke(this, new ModalUserMessageEventArgs(null, apiCallCompletedEventArgs.Error.Message, false));
                                             StartApiCheck();
                                         }
                                     }
@@ -248,7 +279,7 @@ namespace Core.DL
                                                 urlIterValue = GetNextValidCoreIp(callsIterator, CoreIPs, ref NextValidCoreIpIndex) as CoreServer;
                                                 break;
                                             case APIActionCodes.ReSelectSegment:
-                                                ReSelectSegmentRequested.Invoke(this, null);
+                                                z.Invoke(this, null);
                                                 break;
                                         }
                                     }
@@ -286,7 +317,7 @@ namespace Core.DL
                             urlIterValue = GetNextValidCoreIp(callsIterator, CoreIPs, ref NextValidCoreIpIndex) as CoreServer;
 
                             // all servers were tried
-                            if (callsIterator >= AvailableCoreIPs.Count())
+                            if (callsIterator >= CoreIPs.Count())
                             {
                                 bool? serverOnline = await CheckServerIsOnlineAsync(item, callCt, source, ServerTypeMethodType);
                                 // Only a definite false means no network; null or true falls
@@ -297,7 +328,7 @@ namespace Core.DL
                                 // A recorded HTTP status or parse error takes priority over the
                                 // last exception message.
                                 CallError callError = internalCallError ?? new CallError(CallError.ErrorTypes.Network, 0, requestInformation, retryCallErrorMessage, source, ServerTypeMethodType);
-                                ApiCallFailed.Invoke(this, null);
+                                _networkTroubles.Invoke(this, null);
                                 return new ApiCallCompletedEventArgs(callError, APIActionCodes.NoAction);
                             }
                         }
@@ -307,7 +338,7 @@ namespace Core.DL
                     }
 
                     CallError finalCallError = internalCallError ?? new CallError(CallError.ErrorTypes.Network, 0, requestInformation, "Too many timeout attempts or retries for API call", source, ServerTypeMethodType);
-                    ApiCallFailed.Invoke(this, null);
+                    _networkTroubles.Invoke(this, null);
                     return new ApiCallCompletedEventArgs(finalCallError, APIActionCodes.NoAction);
                 }
                 catch (OperationCanceledException)
@@ -327,6 +358,57 @@ namespace Core.DL
                 // Runs on every exit, including the early user-agent exception, so the first API
                 // action is always marked free again.
                 ReleaseIsAvailable(firstApiCall);
+            }
+        }
+        /// <summary>
+        /// The server to try: on the first try of a call (iteration 0) the one at index, on every
+        /// later try the next one, wrapping around the list, and index keeps that position for later
+        /// calls. Null for an empty list.
+        /// </summary>
+        private static CommonCoreServer GetNextValidCoreIp(int iteration, IEnumerable<CommonCoreServer> servers, ref int index)
+        {
+            lock (yh)
+            {
+                int count = servers.Count();
+                if (count == 0)
+                    return null;
+
+                if (iteration > 0)
+                    index++;
+                index = index % count;
+                return servers.ElementAt(index);
+            }
+        }
+
+        /// <summary>
+        /// Each request carries the client's UserAgent with the platform after it as a comment. The
+        /// source and the call type only name the caller and add nothing to the header.
+        /// </summary>
+        private static void SetUserAgentHeader(HttpRequestMessage request, string platform, string source, string serverTypeMethodType)
+        {
+            request.Headers.TryAddWithoutValidation("User-Agent", string.Format("{0} ({1})", UserAgent, platform));
+        }
+
+        /// <summary>
+        /// Asks the server's SERVER_CHECK_URL: true when it answers with a success status, false when
+        /// it answers otherwise or cannot be reached. Cancelling the call's token cancels the check.
+        /// </summary>
+        private async Task<bool?> CheckServerIsOnlineAsync(CoreServer server, CancellationToken ct, string source, string serverTypeMethodType)
+        {
+            try
+            {
+                using (HttpResponseMessage response = await ServerRequestsHttpClient.GetAsync(SERVER_CHECK_URL.Replace(SERVER_IP_TAG, server.ToString()), ct))
+                {
+                    return response.IsSuccessStatusCode;
+                }
+            }
+            catch (OperationCanceledException) when (ct.IsCancellationRequested)
+            {
+                throw;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
         #endregion

@@ -1,21 +1,11 @@
 using Android.OS;
-using Core.BL;
 using Core.BL.Managers;
-using Core.Client.Common;
-using Core.CoreUtils;
-using Core.CoreUtils.Extensions;
-using Core.CoreUtils.Helpers;
-using Core.Net;
-using Core.Net.Http;
-using Core.Net.WebSocket;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.NetworkInformation;
 using System.Threading;
 using System.Timers;
-using Timer = System.Timers.Timer;
 
 namespace Core.DL
 {
@@ -31,15 +21,15 @@ namespace Core.DL
 
             if (CanUseWebSocket)
             {
-                _liveBetsTimer.Elapsed += new ElapsedEventHandler(LiveBetsTimerTickCallback);
-                _lineBetsTimer.Elapsed += new ElapsedEventHandler(LineBetsTimerTickCallback);
+                am.Elapsed += new ElapsedEventHandler(LiveBetsWebSocket_Timer_Elapsed);
+                ao.Elapsed += new ElapsedEventHandler(LiveScoresWebSocket_Timer_Elapsed);
             }
 
             // Reachable servers sort ahead of unreachable ones and are shuffled only among
             // themselves. The result is a new list, so the field is replaced rather than reordered
             // in place.
-            _servers = ShuffleIps(_servers).Cast<CoreServer>().ToList();
-            _webSocketServers = ShuffleIps(_webSocketServers).Cast<CoreWebsocketServer>().ToList();
+            _ips = ShuffleIps(_ips).Cast<CoreServer>().ToList();
+            _webSocketIps = ShuffleIps(_webSocketIps).Cast<CoreWebsocketServer>().ToList();
 
             // The alternate compression path is enabled only above API level 10.
             if (Build.VERSION.SdkInt > BuildVersionCodes.GingerbreadMr1)
@@ -51,6 +41,35 @@ namespace Core.DL
         }
 
         #endregion
+
+        /// <summary>
+        /// Creates the shared instance that GetInstance returns. The built-in server lists of
+        /// InitializeConfig need configCihper, which is not set here, so the servers come from
+        /// CoreIPs and CoreWebsocketIPs.
+        /// </summary>
+        private static void Initialize()
+        {
+            _me = new BaseSource();
+        }
+
+        /// <summary>
+        /// Set by the static constructor on API levels above 10.
+        /// </summary>
+        public static bool UseAltCompressMethod;
+
+        private static readonly object _userAgentLock = new object();
+
+        /// <summary>
+        /// Raised when the server reports an API version mismatch (code 600). Null until something
+        /// subscribes.
+        /// </summary>
+        private static EventHandler _updateNeeded;
+
+        /// <summary>
+        /// Raised when an API call failed on every core server. Starts as an empty delegate, so it
+        /// can be raised without a null check.
+        /// </summary>
+        private static EventHandler _networkTroubles = delegate { };
 
         protected static IEnumerable<CommonCoreServer> ShuffleIps(IEnumerable<CommonCoreServer> ips)
         {
@@ -79,7 +98,7 @@ namespace Core.DL
             }
 
             // The lock keeps UserAgent, ClientFamily and ClientVersion consistent with each other
-            // while the placeholders are rebuilt.
+            // while the shared client and its headers are rebuilt.
             lock (_userAgentLock)
             {
                 // Family and version are joined with no separator, so "A" + "1.2" gives "A1.2".
@@ -88,7 +107,7 @@ namespace Core.DL
                 ClientFamily = family;
                 ClientVersion = version;
 
-                UpdateMessagePlaceholders();
+                ResetHttpClient();
             }
         }
 

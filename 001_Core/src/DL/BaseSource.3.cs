@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Cache;
-using System.Net.Http.Headers;
-using WebSocket4Net;
-using Core.BL;
 
 namespace Core.DL
 {
     public partial class BaseSource
     {
+        private static readonly object yd = new object();
+        private static EventHandler yu = delegate { };
+        private static EventHandler z = delegate { };
+        private static string af;
+
         /// <summary>
         /// Each event's handler list is changed only under the lock on yd, so subscribers added or
         /// removed from different threads do not lose each other's changes.
@@ -27,23 +27,23 @@ namespace Core.DL
         }
         public static event WebSocketMessageReceivedEventHandler WebSocketMessageReceivedEvent
         {
-            add { lock (yd) { aa += value; } }
-            remove { lock (yd) { aa -= value; } }
+            add { lock (yd) { _receivedMessage += value; } }
+            remove { lock (yd) { _receivedMessage -= value; } }
         }
         public static event WebSocketEventHandler WebSocketConnectionLostEvent
         {
-            add { lock (yd) { ab += value; } }
-            remove { lock (yd) { ab -= value; } }
+            add { lock (yd) { _webSocketClosed += value; } }
+            remove { lock (yd) { _webSocketClosed -= value; } }
         }
         public static event WebSocketEventHandler WebSocketConnectionSetEvent
         {
-            add { lock (yd) { ac += value; } }
-            remove { lock (yd) { ac -= value; } }
+            add { lock (yd) { _webSocketOpened += value; } }
+            remove { lock (yd) { _webSocketOpened -= value; } }
         }
         public static event EventHandler<CudEventArgs> CudValueReceived
         {
-            add { lock (yd) { ag += value; } }
-            remove { lock (yd) { ag -= value; } }
+            add { lock (yd) { _cudRequest += value; } }
+            remove { lock (yd) { _cudRequest -= value; } }
         }
         public static string CUD
         {

@@ -5,8 +5,6 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Core.DAL;
-using Core.BL.Managers;
 using ModernHttpClient;
 
 namespace Core.DL
@@ -14,6 +12,8 @@ namespace Core.DL
     public partial class BaseSource
     {
         #region Singleton Members
+
+        private static readonly object yh = new object();
 
         /// <summary>
         /// Advances the shared rotation index and returns the server at the new position, or the
@@ -137,7 +137,7 @@ namespace Core.DL
         /// </returns>
         public async Task GetSources(CancellationToken token)
         {
-            await Task.Run(async () => {});
+            await RefreshSources(token);
         }
 
         /// <summary>
@@ -238,31 +238,47 @@ namespace Core.DL
             // paired with an old client.
             lock (yd)
             {
-                // yl selects the native handler over the managed HttpClientHandler. Both get the
-                // same proxy and cookie settings.
-                if (yl)
-                    ae = new NativeMessageHandler(false, true, null) {
+                // UseNativeHttpHandler selects the native handler over the managed
+                // HttpClientHandler. Both get the same proxy and cookie settings.
+                if (UseNativeHttpHandler)
+                    _httpClientHandler = new NativeMessageHandler(false, true, null) {
                             Proxy          = WebProxy,
                             UseProxy       = WebProxy != null,
                             UseCookies     = false
                     };
                 else
-                    ae = new HttpClientHandler {
+                    _httpClientHandler = new HttpClientHandler {
                             Proxy          = WebProxy,
                             UseProxy       = WebProxy != null,
                             UseCookies     = false
                     };
 
                 // Compression is set only when the handler reports support for it.
-                if (ae.SupportsAutomaticDecompression)
-                    ae.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
+                if (_httpClientHandler.SupportsAutomaticDecompression)
+                    _httpClientHandler.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 
-                ad = new HttpClient(ae);
+                _httpClient = new HttpClient(_httpClientHandler);
 
-                // k and l run on the new client inside the lock, before any other caller can get
-                // the lock.
-                k(ad);
-                l(ad);
+                // The headers are set on the new client inside the lock, before any other caller
+                // can get the lock.
+                AddCommonHttpHeaders(_httpClient);
+                AddBearTokenToHttpClient(_httpClient);
+            }
+        }
+
+        /// <summary>
+        /// The shared client of the API calls, built on first use.
+        /// </summary>
+        private static HttpClient ServerRequestsHttpClient
+        {
+            get
+            {
+                lock (yd)
+                {
+                    if (_httpClient == null)
+                        ResetHttpClient();
+                    return _httpClient;
+                }
             }
         }
 
@@ -283,12 +299,29 @@ namespace Core.DL
         }
 
         /// <summary>
+        /// Posts the JSON text, as JSON when no media type is given, to the current core server and
+        /// parses the reply envelope. A given token is sent as a Bearer authorization.
+        /// </summary>
+        private async Task<ApiCallCompletedEventArgs> SendPostWithinTask(string url, string jsonContentRequest, string mediaType, string token)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, url.Replace(SERVER_IP_TAG, GetNextValidCoreIp(0, CoreIPs, ref NextValidCoreIpIndex).ToString()));
+            request.Content = new StringContent(jsonContentRequest, System.Text.Encoding.UTF8, mediaType ?? "application/json");
+            if (token != null)
+                request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+
+            using (HttpResponseMessage response = await ServerRequestsHttpClient.SendAsync(request))
+            {
+                return await ParseApiResponse(await response.Content.ReadAsStringAsync(), jsonContentRequest, url, null);
+            }
+        }
+
+        /// <summary>
         ///     Starts the API check.
         /// </summary>
         /// <returns>The async.</returns>
         public async Task StartApiCheck()
         {
-            await Task.Run(async ()  => {});
+            await Task.Run(async ()  => await RunApiCheckTask());
         }
 
         private static async Task<WebSocketMessageRawDataReceivedEventArgs> SendWebSocketWithinTask(String jsonContentRequest, WebSocketType type)

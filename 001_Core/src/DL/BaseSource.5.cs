@@ -4,19 +4,8 @@ using System.Linq;
 
 using Core.BL;
 using Core.BL.Managers;
-using Core.DL.Objects;
-using Core.DL.Templates;
-using System.Threading;
-using System.Text;
-using System.Collections;
-using WebSocket4Net;
 
-using System.Net.Http.Headers;
-using Core.DL.Utilities;
-using System.Timers;
-using Core.DL.WebSocketValues;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 
 
 namespace Core.DL
@@ -25,6 +14,37 @@ namespace Core.DL
 	{
 		private const string ApiUser = null;
 		private const string ApiToken = null;
+
+		private static string aj;
+
+		/// <summary>
+		/// The websocket server in use. It is picked under the lock yj from CoreWebsocketIPs by
+		/// GetNextValue, with yk the step asked for and yg the saved rotation position.
+		/// </summary>
+		private static CoreWebsocketServer yi;
+		private static readonly object yj = new object();
+		private static int yk;
+		private static int yg;
+
+		/// <summary>
+		/// Watchdogs of the live bets (am) and live scores (ao) sockets, restarted when the socket
+		/// opens and on every message. One elapses after a minute without messages and moves its
+		/// socket to the next server.
+		/// </summary>
+		private static System.Timers.Timer am = new System.Timers.Timer(60000);
+		private static System.Timers.Timer ao = new System.Timers.Timer(60000);
+
+		/// <summary>
+		/// Seconds to wait before reconnecting a socket after an error, per socket type. The wait
+		/// doubles after each retry up to maxCoreWebsocketRetryInterval and is set back to 5 when
+		/// the socket opens.
+		/// </summary>
+		private static Dictionary<WebSocketType, long> ap = new Dictionary<WebSocketType, long>() { { WebSocketType.LiveBets, 5 }, { WebSocketType.LiveScores, 5 } };
+
+		/// <summary>
+		/// The MessageType each socket type asks for in its URL.
+		/// </summary>
+		private static readonly Dictionary<WebSocketType, string> aq = new Dictionary<WebSocketType, string>() { { WebSocketType.LiveBets, "LiveBets" }, { WebSocketType.LineBets, "LineBets" }, { WebSocketType.LiveScores, "LiveScores" } };
 
 		/// <summary>
 		/// Both constants are null, so the condition below is false and no Authorization header is
@@ -56,14 +76,16 @@ namespace Core.DL
 			{
 				httpClient.Timeout = TimeSpan.FromSeconds(25);
 				httpClient.DefaultRequestHeaders.UserAgent.Clear();
-				httpClient.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue(new ProductHeaderValue(UserAgent)));
+				// Added without validation: SetUserAgent accepts any family and version, which need
+				// not form a single product token.
+				httpClient.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", UserAgent);
 				httpClient.DefaultRequestHeaders.Remove("tu-ew");
 				httpClient.DefaultRequestHeaders.Add("tu-ew", ClientFamily);
 				httpClient.DefaultRequestHeaders.Remove("tu-at");
 				httpClient.DefaultRequestHeaders.Add("tu-at", ClientVersion);
-				// This sets the user header on the shared client ad, not on the httpClient
-				// argument.
-				AddUserTokenToHttpHeaders(ad);
+				// This sets the user header on the shared client _httpClient, not on the
+				// httpClient argument.
+				AddUserTokenToHttpHeaders(_httpClient);
 			}
 		}
 		private static void AddUserTokenToHttpHeaders(HttpClient httpClient)
@@ -77,6 +99,14 @@ namespace Core.DL
 				httpClient.DefaultRequestHeaders.Add("tu-uid", SegmentsManager.ActiveSegment.Id.ToString());
 			}
 		}
+		/// <summary>
+		/// The active segment's id travels in the tu-uid header of the shared client, so a change
+		/// rebuilds that client.
+		/// </summary>
+		private void ActiveSegmentChanged(Segment activeSegment)
+		{
+			ResetHttpClient();
+		}
 		private static void AddCommonHttpRequestMessageHeaders(HttpRequestMessage httpRequestMessage, string version, string lang = null, string userid = null)
 		{
 			httpRequestMessage.Headers.Add("tu-ew", version);
@@ -87,7 +117,8 @@ namespace Core.DL
 		}
 		/// <summary>
 		/// Once af holds a value the header is ignored, so the change notice is taken from the
-		/// first response that carries it.
+		/// first response that carries it. CudValueReceived is raised only when something has
+		/// subscribed to it.
 		/// </summary>
 		private void UpdateCudValue(HttpResponseMessage response)
 		{
@@ -112,9 +143,9 @@ namespace Core.DL
 						continue;
 
 					af = current.Split(';').First();
-					// Every matching value raises ag, so two matching values in one header raise
-					// it twice.
-					ag(this, new CudEventArgs(af));
+					// Every matching value raises CudValueReceived, so two matching values in one
+					// header raise it twice.
+					_cudRequest?.Invoke(this, new CudEventArgs(af));
 				}
 			}
 		}
@@ -153,7 +184,7 @@ namespace Core.DL
 			return type;
 		}
 
-		private static void ClosedHandler(object sender, EventArgs e)
+		private static void websocket_Opened(object sender, EventArgs e)
 		{
 			WebSocketType socketType = WebSocketType.Unknown;
 
@@ -164,7 +195,8 @@ namespace Core.DL
 			if (sender == LiveBetsWebSocketInstance)
 			{
 				socketType = WebSocketType.LiveBets;
-				// Stop then Start restarts the watch timer interval from zero after a close.
+				// Stop then Start restarts the watch timer interval from zero once the socket is
+				// open.
 				am.Stop();
 				am.Start();
 			}
@@ -179,18 +211,19 @@ namespace Core.DL
 
 			if (socketType != WebSocketType.Unknown && ap.ContainsKey(socketType))
 			{
-				// Sets the stored value for this feed to 5, and only for feeds already present in
-				// ap.
+				// Sets the retry interval of this feed back to 5, and only for feeds already
+				// present in ap.
 				ap[socketType] = 5;
             }
-            // ac is raised for every close, including senders of unknown type.
-            ac(sender, socketType);
+            // WebSocketConnectionSetEvent is raised for every opened socket, including senders of
+            // unknown type.
+            _webSocketOpened(sender, socketType);
 		}
 		public static bool IsLineBetsWsActive
 		{
 			get
 			{
-				// The line feed is reported by the am timer, which the close handler restarts only
+				// The line feed is reported by the am timer, which the open handler restarts only
 				// for live bets.
 				if (BaseSource.LineBetsWebSocketInstance != null &&
 					BaseSource.LineBetsWebSocketInstance.State == WebSocket4Net.WebSocketState.Open &&
@@ -252,7 +285,7 @@ namespace Core.DL
 				if (yi == null)
 				{
 					yk = 0;
-					yi = (CoreWebsocketServer)GetNextElement(yk, CoreWebsocketIPs, ref yg);
+					yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
 				}
 			}
 			// Falls back to the server's default scheme when none is set.

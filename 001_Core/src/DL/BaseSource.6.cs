@@ -1,18 +1,17 @@
-using System.IO;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using Core;
 using WebSocket4Net;
 
 namespace Core.DL
 {
 	public partial class BaseSource
 	{
+		private static EventHandler av;
+
 		public static event EventHandler ProcessLogEvent
 		{
 			add
@@ -60,7 +59,7 @@ namespace Core.DL
 					if (yi == null)
 					{
 						yk = 0;
-						yi = (CoreWebsocketServer)Corefunctions.GetNextRoundRobin(yk, CoreWebsocketIPs, ref yg);
+						yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
 					}
 				}
 
@@ -68,15 +67,15 @@ namespace Core.DL
 				switch (SocketType)
 				{
 					case WebSocketType.LiveBets:
-						ws = new WebSocket(generateSocketUrl(SocketType, EventIds, SportIds), "", null, null, yo, "", WebSocketVersion.None);
+						ws = new WebSocket(GetWebSocketUrl(SocketType, EventIds, SportIds), "", null, null, UserAgent, "", WebSocketVersion.None);
 						LiveBetsWebSocketInstance = ws;
 						break;
 					case WebSocketType.LineBets:
-						ws = new WebSocket(generateSocketUrl(SocketType, EventIds, SportIds), "", null, null, yo, "", WebSocketVersion.None);
+						ws = new WebSocket(GetWebSocketUrl(SocketType, EventIds, SportIds), "", null, null, UserAgent, "", WebSocketVersion.None);
 						LineBetsWebSocketInstance = ws;
 						break;
 					case WebSocketType.LiveScores:
-						ws = new WebSocket(generateSocketUrl(SocketType, EventIds, SportIds), "", null, null, yo, "", WebSocketVersion.None);
+						ws = new WebSocket(GetWebSocketUrl(SocketType, EventIds, SportIds), "", null, null, UserAgent, "", WebSocketVersion.None);
 						LiveScoresWebSocketInstance = ws;
 						break;
 					default:
@@ -92,10 +91,10 @@ namespace Core.DL
 				ws.EnableAutoSendPing = true;
 				ws.AutoSendPingInterval = 10;
 
-				ws.Closed += new EventHandler(websocket_Closed);
+				ws.Closed += new EventHandler(CoreWebSocketClosed);
 
 				// If your server only sends text messages, we recommend to use this event.
-				ws.MessageReceived += new EventHandler<MessageReceivedEventArgs>(websocket_MessageReceived);
+				ws.MessageReceived += new EventHandler<MessageReceivedEventArgs>(BaseSource_WebSocketRawDataReceived);
 
 				ws.Error += new EventHandler<SuperSocket.ClientEngine.ErrorEventArgs>(websocket_OnError);
 
@@ -155,11 +154,11 @@ namespace Core.DL
 					// so these removals detach the original handlers.
 					sck.Opened -= new EventHandler(websocket_Opened);
 
-					sck.Closed -= new EventHandler(websocket_Closed);
+					sck.Closed -= new EventHandler(CoreWebSocketClosed);
 
 					sck.Error -= new EventHandler<SuperSocket.ClientEngine.ErrorEventArgs>(websocket_OnError);
 
-					sck.MessageReceived -= new EventHandler<MessageReceivedEventArgs>(websocket_MessageReceived);
+					sck.MessageReceived -= new EventHandler<MessageReceivedEventArgs>(BaseSource_WebSocketRawDataReceived);
 
 					// Close comes before Dispose. Errors from either are only logged, so callers
 					// always continue.
@@ -174,14 +173,13 @@ namespace Core.DL
 			}
 		}
 
+		/// <summary>
+		/// A socket error stops the socket's watchdog and reconnects the socket after its retry
+		/// interval (MonitorWebsocket).
+		/// </summary>
 		private static async void websocket_OnError(object websocket, SuperSocket.ClientEngine.ErrorEventArgs e)
 		{
-			return;
-		}
-
-		private static async void websocket_Opened(object websocket, EventArgs e)
-		{
-			return;
+			await MonitorWebsocket(websocket as WebSocket);
 		}
 
 		private static WebSocketType getWebSocketTypeByInstance(object websocket)
@@ -209,11 +207,6 @@ namespace Core.DL
 			return wsType;
 		}
 
-		private static async void websocket_MessageReceived(object websocket, EventArgs e)
-		{
-			return;
-		}
-
 		public Task<ApiCallCompletedEventArgs> ApiCheckTask(CancellationToken token)
 		{
 			string url = "/api-check.cfm/?a=1&t=";
@@ -221,18 +214,27 @@ namespace Core.DL
 		}
 		public async Task<ApiCallCompletedEventArgs> GetApiRequestTask(string sUrl, CancellationToken ExternalToken, string tcua = null, string tch = null, int RequestType = 0, bool forced = false)
 		{
-			return null;
+			return await _MakeAPIRequestCall(tcua, ExternalToken, HttpMethod.Get, sUrl, tch, RequestType);
 		}
 
 		public async Task<ApiCallCompletedEventArgs> PostApiRequestTask(string sUrl, List<KeyValuePair<string, string>> postData, CancellationToken ExternalToken, List<string> files = null, string tcua = null, string tch = null, int RequestType = 0)
 		{
-			return null;
+			return await _MakeAPIRequestCall(tcua, ExternalToken, HttpMethod.Post, sUrl, tch, RequestType, postData, files);
 
 		}
 
+		/// <summary>
+		/// A URL without a scheme and host, such as one starting with a hidden-string base or
+		/// "/api-check.cfm/", is relative to the chosen core server's address, like BASE_URL:
+		/// it gets "https://" and SERVER_IP_TAG in front, which ExecuteApiCallAsync replaces with
+		/// the server's ip:port.
+		/// </summary>
 		private async Task<ApiCallCompletedEventArgs> _MakeAPIRequestCall(string tcua, CancellationToken token, HttpMethod method, string sUrl, string platform, int RequestType, List<KeyValuePair<string, string>> buffers = null, List<string> files = null)
 		{
-			return null;
+			if (!sUrl.Contains("://"))
+				sUrl = "https://" + SERVER_IP_TAG + "/" + sUrl.TrimStart('/');
+
+			return await ExecuteApiCallAsync(sUrl, method, buffers, files, tcua, platform, RequestType, token);
 		}
 
 		public static bool IsWsActive(WebSocketType wsType)

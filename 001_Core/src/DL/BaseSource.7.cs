@@ -1,13 +1,9 @@
 using System;
 using System.Net.Http;
-using WebSocket4Net;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Core.BL;
-using Core.CoreUtils;
-using Core.DAL;
 using System.Threading;
-using ModernHttpClient;
 using System.Reflection;
 using System.Linq;
 using System.Globalization;
@@ -40,7 +36,7 @@ namespace Core.DL
 
             #region CoreSources
 
-            aw = new List<string>
+            _possibleWebsites = new List<string>
             {
                 configCihper.Decrypt("d7/kAIvQjpE82bA+YAwMUyFdR4ULI1J0Of1yrNzVQd2jm9Bx7Vn3YShiH5/a6Q6h")
             };
@@ -49,7 +45,7 @@ namespace Core.DL
 
             #region CoreIps
 
-            ax = new List<CoreServer>
+            _ips = new List<CoreServer>
             {
                 new CoreServer(configCihper.Decrypt("d7/kAIvQjpE82bA+YAwMU7OdxGfYZ6WhHlfkBub3tvA="), null, null, 1, 0),
                 new CoreServer(configCihper.Decrypt("d7/kAIvQjpE82bA+YAwMU5PesMmNU5LwGEQqttDKXKY="), null, null, 1, 0),
@@ -60,7 +56,7 @@ namespace Core.DL
 
             #region CoreWebsocketIps
 
-            ay = new List<CoreWebsocketServer>
+            _webSocketIps = new List<CoreWebsocketServer>
              {
                 new CoreWebsocketServer(configCihper.Decrypt("xx/t99wEAQUJy9hDwjQUsA=="), null, null, 1, 0),
                  new CoreWebsocketServer(configCihper.Decrypt("gblS2qZXAJcvg380GzOlzQ=="), null, null, 1, 0),
@@ -81,10 +77,10 @@ namespace Core.DL
             }
 
             /// <summary>
-            /// Only the setter takes the lock on pregmatch; the constructor and getter read and
-            /// write cud without it.
+            /// Only the setter takes the lock on yd; the constructor and getter read and write cud
+            /// without it.
             /// </summary>
-            public string CUD { get { return cud; } set { lock (pregmatch) cud = value; } }
+            public string CUD { get { return cud; } set { lock (yd) cud = value; } }
         }
 
         public class GetSourcesCompletedEventArgs : BaseApiCallCompletedEventArgs
@@ -101,39 +97,39 @@ namespace Core.DL
                 this.EncSources = EncSources;
                 // Sources is parsed from the decrypted string at construction, so a bad EncSources
                 // fails when the event args are built, not when they are read.
-                this.Sources = ParseSources(configCihper.Decrypt(EncSources));
+                this.Sources = Load(configCihper.Decrypt(EncSources));
             }
 
         }
 
         private static async void LiveBetsWebSocket_Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // The current socket's callback runs before the switch, while
+            // WebSocketConnectionLostEvent is raised before the switch, while
             // LiveBetsWebSocketInstance still refers to the old connection.
-            BaseWebsocketCallCallback(LiveBetsWebSocketInstance, WebSocketType.LiveBets);
+            _webSocketClosed(LiveBetsWebSocketInstance, WebSocketType.LiveBets);
 
             (sender as System.Timers.Timer).Stop();
 
-            // webSocketIndex is shared by the live bets and live scores timers, so each timeout
+            // The server yi is shared by the live bets and live scores sockets, so each timeout
             // moves both sockets one step along the server list.
-            webSocketIndex++;
+            yk++;
 
-            // The next server is picked by priority starting from the advanced index;
-            // indexAsPriority is passed by ref and may be changed by the pick.
-            WebSocketCurrentIp = (CoreWebsocketServer)GetHasMaxPriority(webSocketIndex, CoreWebsocketIPs, ref indexAsPriority);
+            // The next server is picked from the advanced index; yg is passed by ref and is moved
+            // by the pick.
+            yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
 
             InitializeWebSocket(WebSocketType.LiveBets, null, null);
         }
 
         private static async void LiveScoresWebSocket_Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            BaseWebsocketCallCallback(LiveScoresWebSocketInstance, WebSocketType.LiveScores);
+            _webSocketClosed(LiveScoresWebSocketInstance, WebSocketType.LiveScores);
 
             (sender as System.Timers.Timer).Stop();
 
-            webSocketIndex++;
+            yk++;
 
-            WebSocketCurrentIp = (CoreWebsocketServer)GetHasMaxPriority(webSocketIndex, CoreWebsocketIPs, ref indexAsPriority);
+            yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
 
             InitializeWebSocket(WebSocketType.LiveScores, null, null);
         }
@@ -142,13 +138,46 @@ namespace Core.DL
 
         #region Source
 
+        /// <summary>
+        /// Cookies kept by hand between the sources checks, since the handlers are built with
+        /// UseCookies off.
+        /// </summary>
+        private static System.Net.CookieContainer Cookies = new System.Net.CookieContainer();
+
+        /// <summary>
+        /// Sends the cookies kept for the request's address, and the key and token as one header
+        /// when a key is given.
+        /// </summary>
+        private static void SetRequestHeaders(HttpRequestMessage request, System.Net.CookieContainer cookies, string authKey, string authToken)
+        {
+            string cookieHeader = cookies.GetCookieHeader(request.RequestUri);
+            if (!string.IsNullOrEmpty(cookieHeader))
+                request.Headers.Add("Cookie", cookieHeader);
+
+            if (!string.IsNullOrEmpty(authKey))
+                request.Headers.Add(authKey, authToken);
+        }
+
+        /// <summary>
+        /// Keeps the cookies that a reply sets, for the address that was asked.
+        /// </summary>
+        private static void SetResponseCookies(HttpResponseMessage response)
+        {
+            IEnumerable<string> values;
+            if (response.Headers.TryGetValues("Set-Cookie", out values))
+            {
+                foreach (string value in values)
+                    Cookies.SetCookies(response.RequestMessage.RequestUri, value);
+            }
+        }
+
         internal async Task<bool?> GetSources(CoreServer server, string authKey, string authToken, CancellationToken cancellationToken)
         {
-            var hreClient = HttpClient;
+            var hreClient = ServerRequestsHttpClient;
 
-            // HttpClient is read again below, so this relies on CheckHttpClient setting that
-            // property.
-            if (hreClient == null) CheckHttpClient();
+            // ServerRequestsHttpClient is read again below, so this relies on ResetHttpClient
+            // setting the client behind it.
+            if (hreClient == null) ResetHttpClient();
 
             if (string.IsNullOrWhiteSpace(UserAgent))
                 throw new InvalidOperationException("Check Core.dll.config and Add UserAgent Key");
@@ -161,7 +190,7 @@ namespace Core.DL
 
                 SetRequestHeaders(request, Cookies, authKey, authToken);
 
-                var response = await HttpClient.SendAsync(request, cancellationToken);
+                var response = await ServerRequestsHttpClient.SendAsync(request, cancellationToken);
 
                 using (response)
                 {

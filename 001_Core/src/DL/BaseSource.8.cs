@@ -1,28 +1,29 @@
 using Core.BL;
-using Core.BL.Managers;
-using Core.BL.SportEvent;
-using Core.DAL;
-using fastJSON;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using ModernHttpClient;
-using System.Net.NetworkInformation;
 
 namespace Core.DL
 {
     public partial class BaseSource
     {
+		private static bool CanRefreshSources = true;
+
+		/// <summary>
+		/// Selects ModernHttpClient's native handler over the managed HttpClientHandler for the
+		/// shared client and the sources refresh.
+		/// </summary>
+		public static bool UseNativeHttpHandler;
+
 		/// <summary>
 		/// Refreshes the server lists: first from the app's own API; only if that yields nothing
-		/// usable, from every entry in CoreSources at once. SourcesChanged fires once at the end if
-		/// any update reported a change. All exceptions are swallowed.
+		/// usable, from every entry in CoreSources at once. SourcesSyncronized fires once at the end
+		/// if any update reported a change. All exceptions are swallowed.
 		/// </summary>
 		public async Task RefreshSources(CancellationToken cancellationToken)
 		{
@@ -39,7 +40,7 @@ namespace Core.DL
 			{
 				try
 				{
-					string url = "https://api.example/" + API_METHOD_GET_SOURCES;
+					string url = BASE_URL + API_METHOD_GET_SOURCES;
 					ApiCallCompletedEventArgs response = await GetApiRequestTask (url, cancellationToken, null, null, 0, false);
 
 					if (response != null && response.Error == null)
@@ -84,7 +85,7 @@ namespace Core.DL
 
 								if (finished != null)
 								{
-									// Later replies overwrite this flag, so the SourcesChanged
+									// Later replies overwrite this flag, so the SourcesSyncronized
 									// decision follows the last UpdateSources result rather than
 									// any earlier true.
 									changed = UpdateSources (finished.Result);
@@ -96,7 +97,7 @@ namespace Core.DL
 					}
 
 					if (changed)
-						SourcesChanged (null, null);
+						yu (null, null);
 				}
 				catch (Exception)
 				{
@@ -126,7 +127,7 @@ namespace Core.DL
 
 						using (HttpContent HttpContent = Response.Content)
 						{
-							return GetObject (configCihper.Decrypt (await HttpContent.ReadAsStringAsync ()));
+							return Load (configCihper.Decrypt (await HttpContent.ReadAsStringAsync ()));
 						}
 					}
 
@@ -179,11 +180,11 @@ namespace Core.DL
 
 					CallError error = new CallError (CallError.ErrorTypes.API, (long)_body ["code"], url, Convert.ToString(_body ["message"]), api, post);
 
-					// API error code 600 also raises ApiVersionMismatch, in addition to returning
-					// the error.
-					if (ApiVersionMismatch != null && code == 600)
+					// API error code 600 also raises UpdateNeeded, in addition to returning the
+					// error.
+					if (_updateNeeded != null && code == 600)
 					{						
-						ApiVersionMismatch (null, null);
+						_updateNeeded (null, null);
 					}
 
 					return new ApiCallCompletedEventArgs (error, action);

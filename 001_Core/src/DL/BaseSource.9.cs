@@ -1,21 +1,31 @@
 using Core.BL;
-using Core.DAL;
 using fastJSON;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using WebSocket4Net;
 
 namespace Core.DL
 {
 	public partial class BaseSource
 	{
+		/// <summary>
+		/// A socket's reconnect wait in ap doubles up to this many seconds; a socket type without its
+		/// own wait in ap always waits CoreWebsocketDefaultRetryInterval seconds.
+		/// </summary>
+		private const long maxCoreWebsocketRetryInterval = 60;
+		private const double CoreWebsocketDefaultRetryInterval = 5;
+
+		/// <summary>
+		/// Wait between two API checks while the server answers 566.
+		/// </summary>
+		private const int ApiCompletedTriggerRecheckInMilliseconds = 10000;
+
 		private static async void CoreWebSocketClosed(object sender, EventArgs e)
 		{
 			if (CanUseWebSocket)
 			{
-				WebSocketClosed.Invoke(sender, GetWsType(sender));
+				_webSocketClosed.Invoke(sender, getWebSocketTypeByInstance(sender));
 			}
 		}
 
@@ -52,30 +62,20 @@ namespace Core.DL
 			return result;
 		}
 
-		private static async void CoreWebsocketMessageReceived(object sender, EventArgs e)
-		{
-			if (CanUseWebSocket)
-			{
-				// Parsing runs off the socket thread; the event is raised only after it finishes.
-				Task<WebSocketMessageRawDataReceivedEventArgs> rawdatatask = ParseWebsocketRawData(((MessageReceivedEventArgs)e).Message, GetWsType((WebSocket4Net.WebSocket)sender));
-				RaiseWebsocketMessageReceived(await rawdatatask);
-			}
-		}
-
 		private static async void CoreWsServerPortChanged()
 		{
 			if (CanUseWebSocket)
 			{
-				// Moves to the next server address; NextWebsocketServer gets the new index and can
-				// update coreWebsocketHost through the ref.
-				CwsServerIpIndex++;
-				coreWebsocketServer = (CoreWebsocketServer)NextWebsocketServer(CwsServerIpIndex, CoreWebsocketIPs, ref coreWebsocketHost);
+				// Moves to the next server address; GetNextValue gets the new index and updates yg
+				// through the ref.
+				yk++;
+				yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
 			}
 		}
 
 		private static async Task MonitorWebsocket(WebSocket4Net.WebSocket socketToMonitor, params CallError[] errors)
 		{
-			WebSocketType wstype = GetWsType(socketToMonitor);
+			WebSocketType wstype = getWebSocketTypeByInstance(socketToMonitor);
 			try
 			{
 				if (CanUseWebSocket)
@@ -84,31 +84,31 @@ namespace Core.DL
 					{
 					case WebSocketType.LiveBets:
 						LiveBetsWsMessageReceived = false;
-						liveBetsWsOpenerTimer.Stop();
+						am.Stop();
 						break;
 					case WebSocketType.LineBets:
-						LiveScoresWsMessageReceived = false;
+						LineBetsWsMessageReceived = false;
 						break;
 					case WebSocketType.LiveScores:
-						LineBetsWsMessageReceived = false;
-						lineBetsWsOpenerTimer.Stop();
+						LiveScoresWsMessageReceived = false;
+						ao.Stop();
 						break;
 					case WebSocketType.Unknown:
 						break;
 					}
 					// Socket types with their own interval back off per type; any other type
 					// always waits the fixed default.
-					if (millisecondsCoreWebsocketRetryInterval.ContainsKey(wstype))
+					if (ap.ContainsKey(wstype))
 					{
 						await Task.Factory.StartNew(delegate
 						{
-							Thread.Sleep(TimeSpan.FromSeconds((double)millisecondsCoreWebsocketRetryInterval[wstype]));
+							Thread.Sleep(TimeSpan.FromSeconds((double)ap[wstype]));
 						});
 						// Doubles only while below the cap, so it can overshoot once: 40 with a
 						// cap of 60 becomes 80, then stays there.
-						if (millisecondsCoreWebsocketRetryInterval[wstype] < maxCoreWebsocketRetryInterval)
+						if (ap[wstype] < maxCoreWebsocketRetryInterval)
 						{
-							millisecondsCoreWebsocketRetryInterval[wstype] = millisecondsCoreWebsocketRetryInterval[wstype] * 2L;
+							ap[wstype] = ap[wstype] * 2L;
 						}
 					}
 					else
@@ -165,11 +165,11 @@ namespace Core.DL
 			{
 				// Runs however the loop ends: the modal message is dismissed and the semaphore
 				// released, so the caller must have acquired it.
-				if (ModalUserMessage != null)
+				if (ModalUserMessageEvent != null)
 				{
-					ModalUserMessage.Invoke(this, new ModalUserMessageEventArgs(null, null, true));
+					ModalUserMessageEvent.Invoke(this, new ModalUserMessageEventArgs(null, null, true));
 				}
-				apiCheckSemaphore.Release();
+				ApiCallsAvailabilitySemaphore.Release();
 			}
 		}
 	}

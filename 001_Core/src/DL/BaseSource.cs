@@ -8,7 +8,6 @@ using Core.CoreUtils;
 using System.Net.Http;
 using System.Globalization;
 using System.Linq;
-using Core.BL.Managers;
 
 namespace Core.DL
 {
@@ -18,10 +17,11 @@ namespace Core.DL
         private const string SERVER_CHECK_PART = "/_server_check";
 
         /// <summary>
-        /// The format is captured once, when the type is initialized, from the culture
-        /// ClientSettings reports at that time.
+        /// The format is captured once, when the type is initialized, as a copy of the culture
+        /// ClientSettings reports at that time, so the static constructor can set its decimal
+        /// separator even when that culture is read-only.
         /// </summary>
-        public static readonly NumberFormatInfo DOUBLE_FORMAT = ClientSettings.CurrentCultureInfo.NumberFormat;
+        public static readonly NumberFormatInfo DOUBLE_FORMAT = (NumberFormatInfo)ClientSettings.CurrentCultureInfo.NumberFormat.Clone();
         private static readonly string _cachedString1;
         private static readonly string _cachedString2;
         private static readonly string _cachedString3;
@@ -82,7 +82,7 @@ namespace Core.DL
             this.IsAvailable = true;
         }
 
-        protected bool IsAvailable;
+        protected bool IsAvailable = true;
         public static bool TEST = false;
         protected static string TestString;
 
@@ -129,6 +129,23 @@ namespace Core.DL
                     _webProxy = value;
                     ResetServerIpChecked();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Marks every core and websocket host unchecked and drops the shared client, so the next
+        /// call builds one through the current proxy.
+        /// </summary>
+        private static void ResetServerIpChecked()
+        {
+            lock (_coreIPsLock)
+            {
+                _serverIpChecked = 0;
+                _serverWebsocketIpChecked = 0;
+            }
+            lock (yd)
+            {
+                _httpClient = null;
             }
         }
 
@@ -204,11 +221,11 @@ namespace Core.DL
         /// The start ticks are taken when the type is initialized, so every socket type begins with
         /// the same last-action time.
         /// </summary>
-        private static Dictionary<WebSocketType, long> _lastActionOnWsDateTime = new Dictionary<WebSocketType, long>() { { WebSocketType.LIVE, DateTime.Now.Ticks }, { WebSocketType.LINE, DateTime.Now.Ticks }, { WebSocketType.EVENT_DETAILS, DateTime.Now.Ticks } };
+        private static Dictionary<WebSocketType, long> _lastActionOnWsDateTime = new Dictionary<WebSocketType, long>() { { WebSocketType.LiveBets, DateTime.Now.Ticks }, { WebSocketType.LineBets, DateTime.Now.Ticks }, { WebSocketType.LiveScores, DateTime.Now.Ticks } };
         /// <summary>
         /// Each socket type starts with an empty correction string.
         /// </summary>
-        private static Dictionary<WebSocketType, string> _webSocketsConnectionCorrections = new Dictionary<WebSocketType, string>() { { WebSocketType.LIVE, string.Empty }, { WebSocketType.LINE, string.Empty }, { WebSocketType.EVENT_DETAILS, string.Empty } };
+        private static Dictionary<WebSocketType, string> _webSocketsConnectionCorrections = new Dictionary<WebSocketType, string>() { { WebSocketType.LiveBets, string.Empty }, { WebSocketType.LineBets, string.Empty }, { WebSocketType.LiveScores, string.Empty } };
         /// <summary>
         /// The initial count of 1 lets only one reconnect run at a time.
         /// </summary>
@@ -258,74 +275,79 @@ namespace Core.DL
         /// </summary>
         public static int ChannelIsFreeCheckTimeout = 20;
 
-        public static string API_METHOD_RESET_PAYPASS = null;
-        public static string API_METHOD_GET_PAYPASS = null;
-        public static string API_METHOD_CHECK_PAYPASS_STATUS = null;
-        public static string API_METHOD_GET_ADDITIONAL_MENU_PAGE = null;
-        public static string API_METHOD_GET_ADDITIONAL_MENU_CONTENT = null;
-        public static string API_METHOD_GET_OPERATIONS = null;
-        public static string API_METHOD_GET_WITHDRAWALS = null;
-        public static string API_METHOD_GET_CURRENT_BETS = null;
-        public static string API_METHOD_GET_CALCULATED_BETS = null;
-        public static string API_METHOD_CANCEL_WITHDRAWAL = null;
-        public static string API_METHOD_RENEW_TOKEN = null;
-        public static string API_METHOD_GET_ACCOUNT_INFO = null;
-        public static string API_METHOD_GET_ACCOUNT_DETAILS = null;
-        public static string API_METHOD_GET_ACCOUNT_DOC_DETAILS = null;
-        public static string API_METHOD_CHECK_VIDEO_TRANSLATION_AVAILABILITY = null;
-        public static string API_METHOD_CHECK_VIDEO_TRANSLATION_STATE = null;
-        public static string API_METHOD_LIVE_SPORT_TYPES = null;
-        public static string API_METHOD_LIVE_EVENTS = null;
-        public static string API_METHOD_LIVE_EVENTS_DETAILED = null;
-        public static string API_METHOD_LIVE_EXTRAS = null;
-        public static string API_METHOD_LIVE_FUTURE_EVENTS_LIST = null;
-        public static string API_METHOD_TOTO_BETS_LIST = null;
-        public static string API_METHOD_TOTO_CHECKOUT = null;
-        public static string API_METHOD_TOTO_WIN_BETS = null;
-        public static string API_METHOD_TOTO_BETS = null;
-        public static string API_METHOD_TOTOS_ARCHIVE_LIST = null;
-        public static string API_METHOD_TOTOS_CURRENT_LIST = null;
-        public static string API_METHOD_ADD_LIVECART_ITEM = null;
-        public static string API_METHOD_REMOVE_LIVECART_ITEM = null;
-        public static string API_METHOD_CLEAR_LIVECART = null;
-        public static string API_METHOD_MAKE_QUICK_BET = null;
-        public static string API_METHOD_CHECKOUT_CART = null;
-        public static string API_METHOD_CHECKOUT_LIVECART = null;
-        public static string API_METHOD_LIST_LIVECART = null;
-        public static string API_METHOD_REMOVE_CART_ITEM = null;
-        public static string API_METHOD_CLEAR_CART = null;
-        public static string API_METHOD_ADD_CART_ITEM = null;
-        public static string API_METHOD_LIST_CART_ITEMS = null;
-        public static string API_METHOD_CHECKLIST_CART = null;
-        public static string API_METHOD_GET_LIVECART_ITEM_SYMBOLS = null;
-        public static string API_METHOD_GET_NOTIFICATIONS = null;
-        public static string API_METHOD_MARK_NOTIFICATION_READED = null;
-        public static string API_METHOD_GET_SCORES = null;
-        public static string API_METHOD_GET_LIVESCORES = null;
-        public static string API_METHOD_GET_EVENT_STATS = null;
-        public static string API_METHOD_GET_EVENT_STATS_PAGE = null;
-        public static string API_METHOD_GET_TOURNAMENT_GRID = null;
-        public static string API_METHOD_GET_SERVER_TIME = null;
-        public static string API_METHOD_GET_TOKEN = null;
-        public static string API_METHOD_GET_USER_SETTINGS = null;
-        public static string API_METHOD_GET_UPDATE_INFO = null;
-        public static string API_METHOD_OFFLINE_SPORT_TYPES = null;
-        public static string API_METHOD_OFFLINE_CHAMPIONSHIPS = null;
-        public static string API_METHOD_OFFLINE_EVENTS_DETAILED = null;
-        public static string API_METHOD_OFFLINE_EXTRAS = null;
-        public static string API_METHOD_GET_CART_ITEM_SYMBOLS = null;
-        public static string API_METHOD_GET_AVAILABLE_WITHDRAW_SYSTEMS = null;
-        public static string API_METHOD_GET_AVAILABLE_DEPOSIT_SYSTEMS = null;
-        public static string API_METHOD_GET_WITHDRAW_PAYMENT_FORM = null;
-        public static string API_METHOD_GET_DEPOSIT_PAYMENT_FORM = null;
-        public static string API_METHOD_MAKE_WITHDRAW = null;
-        public static string API_METHOD_MAKE_DEPOSIT = null;
-        public static string API_METHOD_UPDATE_USER_SETTINGS = null;
-        public static string API_METHOD_GET_SEGMENTS = null;
-        public static string API_METHOD_GET_OFFLINE_CHECKOUT_STATUS = null;
-        public static string API_METHOD_GET_LIVE_CHECKOUT_STATUS = null;
-        public static string API_METHOD_GET_SOURCES = null;
-        public static string API_METHOD_REFRESH_CAPTURE = null;
+        /// <summary>
+        /// API method paths, appended by the callers to BASE_URL or to another base that the
+        /// transport resolves against the chosen core server. API_METHOD_GET_SCORES ends with "?"
+        /// because its caller appends the first parameter straight after it.
+        /// </summary>
+        public static string API_METHOD_RESET_PAYPASS = "/paypass/reset";
+        public static string API_METHOD_GET_PAYPASS = "/paypass/get";
+        public static string API_METHOD_CHECK_PAYPASS_STATUS = "/paypass/status";
+        public static string API_METHOD_GET_ADDITIONAL_MENU_PAGE = "/menu/page";
+        public static string API_METHOD_GET_ADDITIONAL_MENU_CONTENT = "/menu/content";
+        public static string API_METHOD_GET_OPERATIONS = "/account/operations";
+        public static string API_METHOD_GET_WITHDRAWALS = "/withdrawals/list";
+        public static string API_METHOD_GET_CURRENT_BETS = "/bets/current";
+        public static string API_METHOD_GET_CALCULATED_BETS = "/bets/calculated";
+        public static string API_METHOD_CANCEL_WITHDRAWAL = "/withdrawals/cancel";
+        public static string API_METHOD_RENEW_TOKEN = "/token/renew";
+        public static string API_METHOD_GET_ACCOUNT_INFO = "/account/info";
+        public static string API_METHOD_GET_ACCOUNT_DETAILS = "/account/details";
+        public static string API_METHOD_GET_ACCOUNT_DOC_DETAILS = "/account/docdetails";
+        public static string API_METHOD_CHECK_VIDEO_TRANSLATION_AVAILABILITY = "/video/availability";
+        public static string API_METHOD_CHECK_VIDEO_TRANSLATION_STATE = "/video/state";
+        public static string API_METHOD_LIVE_SPORT_TYPES = "/live/sports";
+        public static string API_METHOD_LIVE_EVENTS = "/live/events";
+        public static string API_METHOD_LIVE_EVENTS_DETAILED = "/live/detailed";
+        public static string API_METHOD_LIVE_EXTRAS = "/live/extras";
+        public static string API_METHOD_LIVE_FUTURE_EVENTS_LIST = "/live/future";
+        public static string API_METHOD_TOTO_BETS_LIST = "/toto/betlist";
+        public static string API_METHOD_TOTO_CHECKOUT = "/toto/checkout";
+        public static string API_METHOD_TOTO_WIN_BETS = "/toto/winbets";
+        public static string API_METHOD_TOTO_BETS = "/toto/bets";
+        public static string API_METHOD_TOTOS_ARCHIVE_LIST = "/toto/archive";
+        public static string API_METHOD_TOTOS_CURRENT_LIST = "/toto/current";
+        public static string API_METHOD_ADD_LIVECART_ITEM = "/livecart/add";
+        public static string API_METHOD_REMOVE_LIVECART_ITEM = "/livecart/remove";
+        public static string API_METHOD_CLEAR_LIVECART = "/livecart/clear";
+        public static string API_METHOD_MAKE_QUICK_BET = "/bets/quick";
+        public static string API_METHOD_CHECKOUT_CART = "/cart/checkout";
+        public static string API_METHOD_CHECKOUT_LIVECART = "/livecart/checkout";
+        public static string API_METHOD_LIST_LIVECART = "/livecart/list";
+        public static string API_METHOD_REMOVE_CART_ITEM = "/cart/remove";
+        public static string API_METHOD_CLEAR_CART = "/cart/clear";
+        public static string API_METHOD_ADD_CART_ITEM = "/cart/add";
+        public static string API_METHOD_LIST_CART_ITEMS = "/cart/list";
+        public static string API_METHOD_CHECKLIST_CART = "/cart/checklist";
+        public static string API_METHOD_GET_LIVECART_ITEM_SYMBOLS = "/livecart/symbols";
+        public static string API_METHOD_GET_NOTIFICATIONS = "/notifications/list";
+        public static string API_METHOD_MARK_NOTIFICATION_READED = "/notifications/read";
+        public static string API_METHOD_GET_SCORES = "/scores?";
+        public static string API_METHOD_GET_LIVESCORES = "/livescores";
+        public static string API_METHOD_GET_EVENT_STATS = "/stats/event";
+        public static string API_METHOD_GET_EVENT_STATS_PAGE = "/stats/page";
+        public static string API_METHOD_GET_TOURNAMENT_GRID = "/stats/grid";
+        public static string API_METHOD_GET_SERVER_TIME = "/time";
+        public static string API_METHOD_GET_TOKEN = "/token/get";
+        public static string API_METHOD_GET_USER_SETTINGS = "/settings/get";
+        public static string API_METHOD_GET_UPDATE_INFO = "/update/info";
+        public static string API_METHOD_OFFLINE_SPORT_TYPES = "/line/sports";
+        public static string API_METHOD_OFFLINE_CHAMPIONSHIPS = "/line/championships";
+        public static string API_METHOD_OFFLINE_EVENTS_DETAILED = "/line/events";
+        public static string API_METHOD_OFFLINE_EXTRAS = "/line/extras";
+        public static string API_METHOD_GET_CART_ITEM_SYMBOLS = "/cart/symbols";
+        public static string API_METHOD_GET_AVAILABLE_WITHDRAW_SYSTEMS = "/payments/withdraw/systems";
+        public static string API_METHOD_GET_AVAILABLE_DEPOSIT_SYSTEMS = "/payments/deposit/systems";
+        public static string API_METHOD_GET_WITHDRAW_PAYMENT_FORM = "/payments/withdraw/form";
+        public static string API_METHOD_GET_DEPOSIT_PAYMENT_FORM = "/payments/deposit/form";
+        public static string API_METHOD_MAKE_WITHDRAW = "/payments/withdraw/make";
+        public static string API_METHOD_MAKE_DEPOSIT = "/payments/deposit/make";
+        public static string API_METHOD_UPDATE_USER_SETTINGS = "/settings/update";
+        public static string API_METHOD_GET_SEGMENTS = "/segments";
+        public static string API_METHOD_GET_OFFLINE_CHECKOUT_STATUS = "/checkout/status/line";
+        public static string API_METHOD_GET_LIVE_CHECKOUT_STATUS = "/checkout/status/live";
+        public static string API_METHOD_GET_SOURCES = "/sources";
+        public static string API_METHOD_REFRESH_CAPTURE = "/capture/refresh";
 
         /// <summary>
         /// Это список, адреса которых подлежат смене на альтернативные (если таковы будут)
@@ -445,13 +467,9 @@ namespace Core.DL
             }
         }
 
-        /// <summary>
-        /// This returns a fixed address with no SERVER_IP_TAG in it, so no host substitution
-        /// applies to it.
-        /// </summary>
         public static string BaseUrl
         {
-            get { return "https://server.example/api/v1"; }
+            get { return BASE_URL; }
         }
     }
 }

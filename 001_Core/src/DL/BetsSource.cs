@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using fastJSON;
-
 namespace Core.DL
 {
     /// <summary>
@@ -23,7 +21,7 @@ namespace Core.DL
         // Upcoming Events (and related stuff, such as Sport Types):
         public Task<ApiCallCompletedEventArgs> GetFutureLiveEventsTask(CancellationToken token, bool ShowEventsAfterDate, DateTime date, string langIso3)
         {
-            string strUrl = BaseUrl + API_METHOD_LIVE_FUTURE_EVENTS_LIST + "?afterDate=%s&afterDateTimestamp=%s";
+            string strUrl = BaseUrl + API_METHOD_LIVE_FUTURE_EVENTS_LIST + "?afterDate={0}&afterDateTimestamp={1}";
             // The first argument is 1 or 0 from ShowEventsAfterDate, and the date is formatted as
             // "yyyy-MM-dd+HH:mm:ss", e.g. "2020-05-01+18:30:00".
             strUrl = String.Format("" + strUrl
@@ -67,7 +65,7 @@ namespace Core.DL
         {
             // Ids are sorted in ascending order before joining. A null sportIds throws
             // ArgumentNullException from OrderBy, and an empty array gives an empty string.
-            string strUrl = BaseUrl + API_METHOD_OFFLINE_CHAMPIONSHIPS + "?sportRlcIds=%s";
+            string strUrl = BaseUrl + API_METHOD_OFFLINE_CHAMPIONSHIPS + "?sportRlcIds={0}";
             strUrl = String.Format("" + strUrl
                                         , string.Join(IDS_DELIMITER, sportIds.OrderBy(p => p).ToArray())
                                         );
@@ -82,7 +80,7 @@ namespace Core.DL
         public Task<ApiCallCompletedEventArgs> GetOfflineEventsByChampTask(CancellationToken token, Int64[] championshipsIds, bool withExtras, string langIso3)
         {
             // withExtras is sent as 1 or 0, not as true or false.
-            string strUrl = BaseUrl + API_METHOD_OFFLINE_EVENTS_DETAILED + "?rlchampids=%s&withresults=%s";
+            string strUrl = BaseUrl + API_METHOD_OFFLINE_EVENTS_DETAILED + "?rlchampids={0}&withresults={1}";
             strUrl = String.Format("" + strUrl
                                         , string.Join(IDS_DELIMITER, championshipsIds.OrderBy(p => p).ToArray())
                                         , (withExtras ? 1 : 0)
@@ -97,7 +95,7 @@ namespace Core.DL
 
         public Task<ApiCallCompletedEventArgs> GetOfflineEventsBySportTask(CancellationToken token, Int64[] sportIds, bool withExtras, string langIso3)
         {
-            string strUrl = BaseUrl + API_METHOD_OFFLINE_EVENTS_DETAILED + "?sportRlcIds=%s&withresults=%s";
+            string strUrl = BaseUrl + API_METHOD_OFFLINE_EVENTS_DETAILED + "?sportRlcIds={0}&withresults={1}";
             strUrl = String.Format("" + strUrl
                                         , string.Join(IDS_DELIMITER, sportIds.OrderBy(p => p).ToArray())
                                         , (withExtras ? 1 : 0)
@@ -136,7 +134,7 @@ namespace Core.DL
         // Asynchronous
         public Task<ApiCallCompletedEventArgs> GetLiveEventsBySportTask(CancellationToken token, Int64[] sportIds, Int64 md, string langIso3)
         {
-            string strUrl = BaseUrl + API_METHOD_LIVE_EVENTS + "?sportRlcIds=%s";
+            string strUrl = BaseUrl + API_METHOD_LIVE_EVENTS + "?sportRlcIds={0}";
             strUrl = String.Format("" + strUrl
                                         , string.Join(IDS_DELIMITER, sportIds.OrderBy(p => p).ToArray())
                                         );
@@ -165,7 +163,7 @@ namespace Core.DL
             // empty list.
             if (eventIds != null)
             {
-                strUrl = strUrl + String.Format("?id=%s"
+                strUrl = strUrl + String.Format("?id={0}"
                                         , string.Join(IDS_DELIMITER, eventIds.OrderBy(p => p).ToArray())
                                         );
             }
@@ -201,7 +199,7 @@ namespace Core.DL
             // appended straight after the method path.
             if (ids != null)
             {
-                strUrl = strUrl + String.Format("?eventids=%s"
+                strUrl = strUrl + String.Format("?eventids={0}"
                                         , string.Join(IDS_DELIMITER, ids.OrderBy(p => p).ToArray())
                                         );
             }
@@ -241,7 +239,7 @@ namespace Core.DL
         // Asynchronous
         public Task<ApiCallCompletedEventArgs> GetOfflineExtrasTask(CancellationToken token, Int64[] eventIds, string langIso3)
         {
-            string strUrl = BaseUrl + API_METHOD_OFFLINE_EXTRAS + "?eventIds=%s";
+            string strUrl = BaseUrl + API_METHOD_OFFLINE_EXTRAS + "?eventIds={0}";
             strUrl = String.Format("" + strUrl
                                         , string.Join(IDS_DELIMITER, eventIds.OrderBy(p => p).ToArray())
                                         );
@@ -259,7 +257,7 @@ namespace Core.DL
         {
             // withresults is "-1" when any ids are given and "1" for an empty array. A null
             // eventIds throws in OrderBy before Count is reached.
-            string strUrl = String.Format("?eventIds=%s&withresults=%s"
+            string strUrl = String.Format("?eventIds={0}&withresults={1}"
                                         , string.Join(IDS_DELIMITER, eventIds.OrderBy(p => p).ToArray())
                                         , (eventIds.Count() > 0 ? "-1" : "1") );
             // In this method the test suffix is added before the URL is wrapped with BaseUrl and
@@ -270,7 +268,7 @@ namespace Core.DL
 
             // The query part built above becomes the last argument, after a "/" that separates it
             // from the method path.
-            strUrl = String.Format("%s%s/%s"
+            strUrl = String.Format("{0}{1}/{2}"
                                         , BaseUrl
                                         , API_METHOD_OFFLINE_EVENTS_DETAILED
                                         , strUrl
@@ -286,16 +284,17 @@ namespace Core.DL
         // (by event ids)
         public Task<ApiCallCompletedEventArgs> GetOfflineEventsWithExtrasByEventTask(CancellationToken token, Int64[] eventIds, Int64 md, string langIso3)
         {
-            // Unlike GetOfflineEventsWithExtrasTask, this method appends both the language and
-            // test parameters before wrapping with BaseUrl.
-            string strUrl = String.Format("?eventids=%s&withresults=%s"
-                                        , string.Join(IDS_DELIMITER, eventIds.OrderBy(p => p).ToArray()) );
+            // withresults is set as in GetOfflineEventsWithExtrasTask. Unlike that method, this
+            // one appends both the language and test parameters before wrapping with BaseUrl.
+            string strUrl = String.Format("?eventids={0}&withresults={1}"
+                                        , string.Join(IDS_DELIMITER, eventIds.OrderBy(p => p).ToArray())
+                                        , (eventIds.Count() > 0 ? "-1" : "1") );
             strUrl = strUrl + GetModifyDateParam(md);
             strUrl = strUrl + GetLangUrlParam(langIso3);
             if (TEST)
                 strUrl += TestString;
 
-            strUrl = String.Format("%s%s/%s"
+            strUrl = String.Format("{0}{1}/{2}"
                                         , BaseUrl
                                         , API_METHOD_OFFLINE_EVENTS_DETAILED
                                         , strUrl
@@ -309,8 +308,7 @@ namespace Core.DL
         // (by event)
         public Task<ApiCallCompletedEventArgs> GetLiveExtrasTask(CancellationToken token, Int64 eventId, string langIso3)
         {
-            string strUrl = BaseUrl + API_METHOD_LIVE_EXTRAS + "/%s%s";
-            // eventId is the only format argument, though the pattern has two placeholders.
+            string strUrl = BaseUrl + API_METHOD_LIVE_EXTRAS + "/{0}";
             strUrl = String.Format(strUrl, eventId);
             strUrl = strUrl + GetLangUrlParam(langIso3);
             if (TEST)
@@ -325,7 +323,7 @@ namespace Core.DL
         {
             // archive selects the archive list method. Otherwise the current list is used, with
             // the same paging parameters.
-            string strUrl = BaseUrl + (archive ? API_METHOD_TOTOS_ARCHIVE_LIST : API_METHOD_TOTOS_CURRENT_LIST) + "?page=%s&perPage=%s";
+            string strUrl = BaseUrl + (archive ? API_METHOD_TOTOS_ARCHIVE_LIST : API_METHOD_TOTOS_CURRENT_LIST) + "?page={0}&perPage={1}";
             strUrl = String.Format(strUrl, page, perPage);
             strUrl = strUrl + GetLangUrlParam(langIso3);
             if (TEST)
@@ -338,7 +336,7 @@ namespace Core.DL
         public Task<ApiCallCompletedEventArgs> GetTotoBetsListTask(CancellationToken token, Int64 Id, string authToken, string langIso3)
         {
             // authToken is sent as device_uuid in the query string.
-            string strUrl = BaseUrl + API_METHOD_TOTO_BETS_LIST + "?2=2&toto_id=%s&device_uuid=%s";
+            string strUrl = BaseUrl + API_METHOD_TOTO_BETS_LIST + "?2=2&toto_id={0}&device_uuid={1}";
             strUrl = String.Format(strUrl
                                         , Id
                                         , authToken
@@ -412,10 +410,9 @@ namespace Core.DL
                 }
             }
 
-            // Only Id is passed as a format argument, even though the pattern also names
-            // device_uuid. device_uuid is always present in the POST body.
-            string strUrl = BaseUrl + API_METHOD_TOTO_CHECKOUT + "?1=1&toto_id=%s&device_uuid=%s";
-            strUrl = String.Format(strUrl, Id);
+            // device_uuid is sent both in the query and in the POST body.
+            string strUrl = BaseUrl + API_METHOD_TOTO_CHECKOUT + "?1=1&toto_id={0}&device_uuid={1}";
+            strUrl = String.Format(strUrl, Id, authToken);
             strUrl = strUrl + GetLangUrlParam(langIso3);
             if (TEST)
                 strUrl += TestString;
@@ -430,7 +427,7 @@ namespace Core.DL
         public Task<ApiCallCompletedEventArgs> GetTotoBets(CancellationToken token, Int64 id, Int64 WinCount, Int64 page, Int64 perPage, string langIso3)
         {
             // The format arguments are given in query order: page, id, perPage, win_count.
-            string strUrl = BaseUrl + API_METHOD_TOTO_BETS + "?page=%s&id=%s&perPage=%s&win_count=%s";
+            string strUrl = BaseUrl + API_METHOD_TOTO_BETS + "?page={0}&id={1}&perPage={2}&win_count={3}";
             strUrl = strUrl + GetLangUrlParam(langIso3);
             if (TEST)
                 strUrl += TestString;
@@ -444,7 +441,7 @@ namespace Core.DL
 
         public Task<ApiCallCompletedEventArgs> GetTotoWinBets(CancellationToken token, Int64 id, Int64 page, Int64 perPage, string langIso3)
         {
-            string strUrl = BaseUrl + API_METHOD_TOTO_WIN_BETS + "?page=%s&id=%s&perPage=%s";
+            string strUrl = BaseUrl + API_METHOD_TOTO_WIN_BETS + "?page={0}&id={1}&perPage={2}";
             strUrl = strUrl + GetLangUrlParam(langIso3);
             if (TEST)
                 strUrl += TestString;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using fastJSON;
-using Core.API;
-using Core.BL;
-using Core.DAL;
 
 namespace Core.DL
 {
@@ -18,6 +15,10 @@ namespace Core.DL
 		public long Priority;
 		public long Weight;
 		public string Scheme;
+		/// <summary>
+		/// Reachable servers are put ahead of the others when a list is shuffled.
+		/// </summary>
+		public bool Reachable;
 
 		public virtual long DefaultPort { get { return 443; } }
 		public virtual string DefaultScheme  { get {return "https";} }
@@ -96,6 +97,15 @@ namespace Core.DL
 				return string.Format("{0}:{1}", Ip, Port.Value);
 			else
 				return string.Format("{0}:{1}", Ip, this.DefaultPort);
+		}
+
+		/// <summary>
+		/// The effective scheme and endpoint, e.g. "https://host:443"; two entries with the same Url
+		/// name the same server.
+		/// </summary>
+		public string Url
+		{
+			get { return string.Format("{0}://{1}", string.IsNullOrEmpty(Scheme) ? DefaultScheme : Scheme, ToString()); }
 		}
 
 		/// <summary>

@@ -1,6 +1,3 @@
-using Core.API;
-using Core.BL;
-using fastJSON;
 
 namespace Core.DL
 {

@@ -9,6 +9,11 @@ namespace Core.DL
   {
     enum RequestType { Scores = 1, LiveScores }
 
+    /// <summary>
+    /// Base of the scores URLs, resolved against the chosen core server like every BASE_URL call.
+    /// </summary>
+    const string ClassSrc = BASE_URL;
+
     Dictionary<int, CancellationTokenSource> tokensource = new Dictionary<int, CancellationTokenSource> {
       {(int)RequestType.Scores, new CancellationTokenSource()},
       {(int)RequestType.LiveScores, new CancellationTokenSource()}

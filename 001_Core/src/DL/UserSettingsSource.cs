@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using fastJSON;
 using System.Threading;
 using System.Threading.Tasks;
 using System;
 
 namespace Core.DL
 {
-    class UserSettingsSource : BaseSource
+    public class UserSettingsSource : BaseSource
     {
         /// <summary>
         /// The modify date is always sent; the device token is added and escaped only when

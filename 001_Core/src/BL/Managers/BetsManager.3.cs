@@ -3,7 +3,7 @@ using System;
 namespace Core.BL.Managers
 {
     using System.Collections.Generic;
-    using SportEvent;
+    using static Core.BL.SportEvent;
     using e = global::e;
 
     public static partial class BetsManager
@@ -458,6 +458,14 @@ namespace Core.BL.Managers
                 : base(error)
             {
                 this.ItemsCount = RowsCount; this.WinBetsList = WinBetsList;
+            }
+            /// <summary>
+            /// Hands the reply on as it came, in Reply; ItemsCount and WinBetsList stay unset.
+            /// </summary>
+            public GetTotoWinBetsCompletedEventArgs(Dictionary<string, object> json, DL.CallError error)
+                : base(error)
+            {
+                this.Reply = json;
             }
         }
 

@@ -14,7 +14,7 @@ namespace Core.BL.Managers
 		/// held; the constructor used decides which of Mains, Extras and Sports are set, and the
 		/// others stay null.
 		/// </summary>
-		public class WebSocketMessageReceivedEventArgs : BaseApiCallCompletedEventArgs 
+		public partial class WebSocketMessageReceivedEventArgs : BaseApiCallCompletedEventArgs 
 		{
 			public DL.WebSocketMessageRawDataReceivedEventArgs WebSocketMessageArgs { get; set; }
 			/// <summary>
@@ -79,6 +79,14 @@ namespace Core.BL.Managers
 				: base(error)
 			{
 				Reply = reply;
+			}
+
+			/// <summary>
+			/// The success flag and the counts by date are not kept, as nothing reads them.
+			/// </summary>
+			public GetSportsCompletedEventArgs(Dictionary<long, SportType> reply, bool success, Dictionary<System.DateTime, int> dates, DL.CallError error)
+				: this(reply, error)
+			{
 			}
 		}
 

@@ -1,14 +1,10 @@
 namespace Core.BL.Managers
 {
-    using Core.BL.Request;
     using Core.DAL;
     using System.Threading;
     using System.Threading.Tasks;
-    using Core.BL.Managers.Headers;
     using System;
     using Core.DL;
-    using Core.DL.Exceptions;
-    using Core.Helpers;
 
     public static partial class BetsManager
     {

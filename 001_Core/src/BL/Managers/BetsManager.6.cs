@@ -3,10 +3,7 @@ using Core.DL;
 using Core.DAL;
 using System.Threading.Tasks;
 using System.Threading;
-using Core.ServiceOperations;
-using Core.BL.SportEvent;
-using Core.BL.SportAction;
-using Core.Services;
+using static Core.BL.SportEvent;
 
 namespace Core.BL.Managers
 {

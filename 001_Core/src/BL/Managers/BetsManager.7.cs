@@ -1,7 +1,5 @@
 using Core.DAL;
 using Core.DL;
-using Core.DL.LanguageResources;
-using Core.DL.Storage;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -62,11 +60,11 @@ namespace Core.BL.Managers
             // disallowed segment gets a business-layer CallError with no list and a zero count,
             // and no request is made.
             if (!SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto))
-                return new GetTotoListCompletedEventArgs(null, 0, new CallError(CallError.ErrorTypes.BL, 6, error: null, errorAdditionalInfo: null, errorSource: null, errorSourceDetail: null));
+                return new GetTotoListCompletedEventArgs(null, 0, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
 
             // Only reached when the Toto section is allowed. The result, including any error from
             // the data layer, is returned unchanged.
-            var getTotoListData = await DAL.BetsManager.GetTotoListTaskAsync(cancellationToken, forceRefresh, competitionId, eventTypeId, languageCode);
+            var getTotoListData = await DAL.BetsManager.GetTotoBetsTaskAsync(cancellationToken, forceRefresh, competitionId, eventTypeId, languageCode);
             return getTotoListData;
         }
         #endregion

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Threading;
 using Core.DAL;
-using Helpers.FastJSON;
 using Core.DL;
-using Core.Messages;
 using WebSocket4Net;
 
 namespace Core.BL.Managers
@@ -18,6 +16,12 @@ namespace Core.BL.Managers
 		/// subscribers.
 		/// </summary>
 		public static event Core.DAL.BetsManager.WebSocketMessageReceivedEventHandler WebSocketMessageReceivedEvent = delegate { };
+
+		/// <summary>
+		/// Separates a coefficient key's block from its column name, as in the templates' value
+		/// paths ("block.value").
+		/// </summary>
+		public const string BET_KEY_FILTER_POSTFIX = ".";
 
 		/// <summary>
 		/// Runs once, on first use of the class, so the data-layer event is relayed to this class's
@@ -60,7 +64,7 @@ namespace Core.BL.Managers
 				{
 					switch (valuedParent.CoefficientType)
 					{
-						case BetCoefficient.ValueType.Handicap:
+						case BetCoefficient.ValueType.Fora:
 							if (result.Count > 0)
 							{
 								result.RemoveAt(0);
@@ -108,41 +112,19 @@ namespace Core.BL.Managers
 
 		public static async Task<BetsManager.GetSportsCompletedEventArgs> GetOfflineSportsTaskAsync( CancellationToken token, string LangIso3)
 		{
-			BetsManager.GetSportsCompletedEventArgs result = null;
-			await Task.Factory.StartNew(delegate
-			{
-				// Cancellation is checked before and after building the result. A cancelled token
-				// surfaces as an OperationCanceledException from the await, so a returned result
-				// normally carries a false cancelled flag.
-				token.ThrowIfCancellationRequested();
-				result = new BetsManager.GetSportsCompletedEventArgs(null, token.IsCancellationRequested, null);
-				token.ThrowIfCancellationRequested();
-			});
+			var result = await DAL.BetsManager.GetOfflineSportsTaskAsync(token, LangIso3);
 			return result;
 		}
 
 		public static async Task<BetsManager.GetSportsCompletedEventArgs> GetLiveSportsTaskAsync( CancellationToken token, string LangIso3)
 		{
-			BetsManager.GetSportsCompletedEventArgs result = null;
-			await Task.Factory.StartNew(() =>
-			{
-				// Only checked before building, so cancellation after this point still returns a
-				// result.
-				token.ThrowIfCancellationRequested();
-				result = new BetsManager.GetSportsCompletedEventArgs(null, token.IsCancellationRequested, null);
-			});
+			var result = await DAL.BetsManager.GetLiveSportsTaskAsync(token, LangIso3);
 			return result;
 		}
 
 		public static async Task<BetsManager.GetSportsCompletedEventArgs> GetOfflineChampionshipsTaskAsync( CancellationToken token, long[] sportIds, string LangIso3)
 		{
-			BetsManager.GetSportsCompletedEventArgs result = null;
-			await Task.Factory.StartNew(() =>
-			{
-				token.ThrowIfCancellationRequested();
-				result = new BetsManager.GetSportsCompletedEventArgs(null, token.IsCancellationRequested, null);
-				token.ThrowIfCancellationRequested();
-			});
+			var result = await DAL.BetsManager.GetOfflineChampionshipsTaskAsync(token, sportIds, LangIso3);
 			return result;
 		}
 
@@ -157,75 +139,39 @@ namespace Core.BL.Managers
 
 		public static async Task<BetsManager.GetSportsCompletedEventArgs> GetOfflineEventsByChampTaskAsync( CancellationToken token, long[] championshipsIds, bool withExtras, string LangIso3)
 		{
-			BetsManager.GetSportsCompletedEventArgs result = null;
-			await Task.Factory.StartNew(delegate
-			{
-				token.ThrowIfCancellationRequested();
-				result = new BetsManager.GetSportsCompletedEventArgs(null, token.IsCancellationRequested, null);
-				token.ThrowIfCancellationRequested();
-			});
+			var result = await DAL.BetsManager.GetOfflineEventsByChampTaskAsync(token, championshipsIds, withExtras, LangIso3);
 			return result;
 		}
 
 		public static async Task<BetsManager.GetSportsCompletedEventArgs> GetOfflineEventsBySportTaskAsync( CancellationToken token, long[] sportIds, bool withExtras, string LangIso3)
 		{
-			BetsManager.GetSportsCompletedEventArgs result = null;
-			await Task.Factory.StartNew(() =>
-			{
-				token.ThrowIfCancellationRequested();
-				result = new BetsManager.GetSportsCompletedEventArgs(null, token.IsCancellationRequested, null);
-			});
+			var result = await DAL.BetsManager.GetOfflineEventsBySportTaskAsync(token, sportIds, withExtras, LangIso3);
 			return result;
 		}
 
 		public static async Task<BetsManager.GetExtrasCompletedEventArgs> GetOfflineExtrasTaskAsync( CancellationToken token, long[] eventsIds, string LangIso3)
 		{
-			BetsManager.GetExtrasCompletedEventArgs result = null;
-			await Task.Factory.StartNew(delegate
-			{
-				token.ThrowIfCancellationRequested();
-				result = new BetsManager.GetExtrasCompletedEventArgs(null, token.IsCancellationRequested);
-				token.ThrowIfCancellationRequested();
-			});
+			var result = await DAL.BetsManager.GetOfflineExtrasTaskAsync(token, eventsIds, LangIso3);
 			return result;
 		}
 
 		public static async Task<BasePayloadCompletedEventArgs<SportType>> GetOfflineEventsWithExtrasTaskAsync( CancellationToken token, long[] expandedEventsIds, long timeStamp, string LangIso3)
 		{
-			BasePayloadCompletedEventArgs<SportType> result = null;
-			await Task.Factory.StartNew(delegate
-			{
-				token.ThrowIfCancellationRequested();
-				result = new BasePayloadCompletedEventArgs<SportType>(null, token.IsCancellationRequested, null);
-				token.ThrowIfCancellationRequested();
-			});
+			var result = await DAL.BetsManager.GetOfflineEventsWithExtrasTaskAsync(token, expandedEventsIds, timeStamp, LangIso3);
 			return result;
 		}
 
 		public static async Task<BasePayloadCompletedEventArgs<SportType>> GetOfflineEventsWithExtrasByEventTaskAsync( CancellationToken token, long[] eventsIds, long timeStamp, string LangIso3)
 		{
-			// Created before the background step, so the returned payload is always a fresh, empty
-			// SportType unless cancellation throws first.
-			var sportType = new SportType();
-			await Task.Factory.StartNew(delegate
-			{
-				token.ThrowIfCancellationRequested();
-				token.ThrowIfCancellationRequested();
-			});
-			return new BasePayloadCompletedEventArgs<SportType>(sportType, token.IsCancellationRequested, null);
+			var result = await DAL.BetsManager.GetOfflineEventsWithExtrasByEventTaskAsync(token, eventsIds, timeStamp, LangIso3);
+			return result;
 		}
 
 		public static async Task<BetsManager.GetSportsCompletedEventArgs> GetOfflineEventsTaskAsync( CancellationToken token, string LangIso3)
 		{
-			// Never assigned, so a completed call always returns null.
-			BetsManager.GetSportsCompletedEventArgs cte = null;
-			await Task.Factory.StartNew(delegate
-			{
-				token.ThrowIfCancellationRequested();
-				token.ThrowIfCancellationRequested();
-			});
-			return cte;
-			}
+			var result = await DAL.BetsManager.GetOfflineEventsTaskAsync(token, LangIso3);
+			return result;
+		}
 		#endregion
 		}
 }

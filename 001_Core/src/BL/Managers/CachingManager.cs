@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Core.BL.ManagersDataContractObjects;
 using Core.DAL;
 using Core.DL;
 using SQLite;

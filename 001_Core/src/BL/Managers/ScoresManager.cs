@@ -38,7 +38,7 @@ namespace Core.BL.Managers
         }
 
         [Serializable]
-        public class GetScoresCompletedEventArgs : Core.BL.Managers.BasePayloadCompletedEventArgs<SportType>
+        public class GetScoresCompletedEventArgs : BasePayloadCompletedEventArgs<SportType>
         {
             /// <summary>
             /// Excluded from serialization, so a deserialized copy holds zero here while
@@ -66,7 +66,7 @@ namespace Core.BL.Managers
             {
             }
 
-            override public async Task ApplyChanges(Managers.BasePayloadCompletedEventArgs<SportType> modifyInfo, bool GcCollect = false)
+            override public async Task ApplyChanges(BasePayloadCompletedEventArgs<SportType> modifyInfo, bool GcCollect = false)
             {
                 // Replaces the held new or changed items with the update's set outright rather
                 // than merging them, and leaves the deleted events, timestamp and error untouched.
