@@ -350,12 +350,10 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags
     {
-        Activities = 0x1
     }
 
     public enum Permission
     {
-        Denied = -1,
         Granted = 0
     }
 

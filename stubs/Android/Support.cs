@@ -446,7 +446,7 @@ namespace Android.Support.V4.App
                     {
                         Remove(op.Fragment, transaction.addToBackStack);
                     }
-                    else
+                    else if (!(op.Kind == FragmentOpKind.Replace && added.Contains(op.Fragment)))
                     {
                         Add(op.Fragment, op.ContainerId, op.Tag);
                     }

@@ -58,7 +58,6 @@ namespace Android.Views
 
     public enum TextAlignment
     {
-        Inherit = 0,
         Center = 4
     }
 
@@ -439,7 +438,6 @@ namespace Android.Animation
 
     public enum ValueAnimatorRepeatMode
     {
-        Restart = 1,
         Reverse = 2
     }
 
@@ -558,7 +556,6 @@ namespace Android.Text
     [Flags]
     public enum InputTypes
     {
-        ClassText = 0x1,
         TextVariationEmailAddress = 0x20
     }
 

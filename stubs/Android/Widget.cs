@@ -477,6 +477,12 @@ namespace Android.Widget
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
+        // As on a device, a list's children come from its adapter only.
+        public override void AddView(View child)
+        {
+            throw new NotSupportedException("AddView(View) is not supported in AdapterView.");
+        }
+
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
         internal void RaiseItemClick(View view, int position, long id)
@@ -639,7 +645,13 @@ namespace Android.Widget
                 SelectedPosition = value != null && value.Count > 0 ? 0 : -1;
                 if (SelectedPosition >= 0)
                 {
-                    UiQueue.Post(() => Select(SelectedPosition, true));
+                    UiQueue.Post(() =>
+                    {
+                        if (adapter == value && SelectedPosition >= 0 && SelectedPosition < value.Count)
+                        {
+                            Select(SelectedPosition, true);
+                        }
+                    });
                 }
             }
         }
