@@ -171,11 +171,6 @@ namespace Android.App
             Device.Navigator.Start(intent, this, requestCode);
         }
 
-        public void SetResult(Result resultCode)
-        {
-            SetResult(resultCode, null);
-        }
-
         public void SetResult(Result resultCode, Intent data)
         {
             this.resultCode = resultCode;
@@ -215,10 +210,6 @@ namespace Android.App
         }
 
         protected virtual void OnStart()
-        {
-        }
-
-        protected virtual void OnRestart()
         {
         }
 
@@ -268,12 +259,8 @@ namespace Android.App
             MoveFragments(ActivityState.Created);
         }
 
-        internal void PerformStart(bool restart)
+        internal void PerformStart()
         {
-            if (restart)
-            {
-                OnRestart();
-            }
             state = ActivityState.Started;
             OnStart();
             MoveFragments(ActivityState.Started);
@@ -456,6 +443,12 @@ namespace Android.App
             public Builder SetMessage(string message)
             {
                 spec.Message = message;
+                return this;
+            }
+
+            public Builder SetMessage(int messageId)
+            {
+                spec.Message = context.GetString(messageId);
                 return this;
             }
 

@@ -98,16 +98,16 @@ namespace Android.Content
 
     public sealed class ComponentName : Java.Lang.Object
     {
+        private readonly string className;
+
         internal ComponentName(Type type)
         {
-            ClassName = type.FullName;
+            className = type.FullName;
         }
-
-        public string ClassName { get; private set; }
 
         public override string ToString()
         {
-            return ClassName;
+            return className;
         }
     }
 
@@ -154,9 +154,9 @@ namespace Android.Content
 
         public string Action { get; set; }
 
-        public Android.Net.Uri Data { get; private set; }
+        internal Android.Net.Uri Data { get; private set; }
 
-        public ActivityFlags Flags { get; set; }
+        internal ActivityFlags Flags { get; private set; }
 
         public Intent AddCategory(string category)
         {
@@ -359,8 +359,6 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
-
         public int VersionCode { get; set; }
 
         public string VersionName { get; set; }
@@ -390,7 +388,6 @@ namespace Android.Content.PM
             }
             return new PackageInfo
             {
-                PackageName = Device.PackageName,
                 VersionCode = Device.VersionCode,
                 VersionName = Device.VersionName
             };

@@ -250,7 +250,7 @@ namespace AndroidStandIn
         public static void Group(int listId, int group)
         {
             UiQueue.Enter();
-            ExpandableList(listId).ClickGroup(group, null);
+            ExpandableList(listId).ClickGroup(group);
             Device.Navigator.Settle();
         }
 
@@ -264,7 +264,7 @@ namespace AndroidStandIn
                 return;
             }
             UiQueue.Enter();
-            ExpandableList(listId).ClickChild(group, child, null);
+            ExpandableList(listId).ClickChild(group, child);
             Device.Navigator.Settle();
         }
 

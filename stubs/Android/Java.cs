@@ -156,7 +156,8 @@ namespace Java.Util
 {
     public sealed class Locale : Java.Lang.Object
     {
-        private static Locale current;
+        // The default locale; Host.Initialize forgets it.
+        internal static Locale current;
 
         public Locale(string language, string country)
         {

@@ -588,6 +588,7 @@ namespace AndroidStandIn
             VersionCode = versionCode;
             VersionName = versionName;
             application = null;
+            Java.Util.Locale.current = null;
             Resources = new Android.Content.Res.Resources();
             Navigator = new Navigator();
             LastToast = null;
@@ -974,7 +975,7 @@ namespace AndroidStandIn
                 activity.PerformCreate();
                 if (!activity.finishing)
                 {
-                    activity.PerformStart(false);
+                    activity.PerformStart();
                     activity.PerformPostCreate();
                 }
                 if (activity.finishing)
@@ -994,7 +995,7 @@ namespace AndroidStandIn
             {
                 if (top.state == ActivityState.Stopped)
                 {
-                    top.PerformStart(true);
+                    top.PerformStart();
                 }
                 List<Tuple<int, Result, Intent>> delivered;
                 if (results.TryGetValue(top, out delivered))

@@ -1024,7 +1024,6 @@ namespace Android.Support.V7.Widget
             for (int i = 0; i < count; i++)
             {
                 ViewHolder holder = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
-                holder.AdapterPosition = i;
                 adapter.OnBindViewHolder(holder, i);
                 View row = holder.ItemView;
                 rows.Add(new ListRow("row " + i, row, () =>
@@ -1068,8 +1067,6 @@ namespace Android.Support.V7.Widget
             }
 
             public View ItemView { get; private set; }
-
-            public int AdapterPosition { get; internal set; }
         }
 
         public abstract class LayoutManager : Java.Lang.Object

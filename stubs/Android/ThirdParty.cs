@@ -52,15 +52,13 @@ namespace Android.Gms.Analytics
 
         public class HitBuilder : Java.Lang.Object
         {
-            internal readonly Dictionary<string, string> fields = new Dictionary<string, string>();
-
             internal HitBuilder()
             {
             }
 
             public IDictionary<string, string> Build()
             {
-                return new Dictionary<string, string>(fields);
+                return new Dictionary<string, string>();
             }
         }
 
@@ -68,24 +66,20 @@ namespace Android.Gms.Analytics
         {
             public EventBuilder()
             {
-                fields["&t"] = "event";
             }
 
             public EventBuilder SetAction(string action)
             {
-                fields["&ea"] = action;
                 return this;
             }
 
             public EventBuilder SetCategory(string category)
             {
-                fields["&ec"] = category;
                 return this;
             }
 
             public EventBuilder SetLabel(string label)
             {
-                fields["&el"] = label;
                 return this;
             }
         }
@@ -94,18 +88,15 @@ namespace Android.Gms.Analytics
         {
             public ExceptionBuilder()
             {
-                fields["&t"] = "exception";
             }
 
             public ExceptionBuilder SetDescription(string description)
             {
-                fields["&exd"] = description;
                 return this;
             }
 
             public ExceptionBuilder SetFatal(bool fatal)
             {
-                fields["&exf"] = fatal ? "1" : "0";
                 return this;
             }
         }
@@ -114,7 +105,6 @@ namespace Android.Gms.Analytics
         {
             public ScreenViewBuilder()
             {
-                fields["&t"] = "screenview";
             }
         }
     }
@@ -228,11 +218,6 @@ namespace MonoDroid.TimesSquare
         internal DateTime? selectedDate;
 
         public CalendarPickerView(Context context)
-            : base(context)
-        {
-        }
-
-        public CalendarPickerView(Context context, global::Android.Util.IAttributeSet attrs)
             : base(context)
         {
         }

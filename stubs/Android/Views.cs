@@ -98,7 +98,7 @@ namespace Android.Views
         {
         }
 
-        public Context Context { get; private set; }
+        internal Context Context { get; private set; }
 
         public int Id { get; set; }
 
@@ -112,7 +112,7 @@ namespace Android.Views
 
         public Java.Lang.Object Tag { get; set; }
 
-        public float Alpha { get; set; }
+        internal float Alpha { get; set; }
 
         public TextAlignment TextAlignment { get; set; }
 
@@ -276,7 +276,7 @@ namespace Android.Views
             Context = context;
         }
 
-        public Context Context { get; private set; }
+        internal Context Context { get; private set; }
 
         public View Inflate(int resource, ViewGroup root)
         {
@@ -598,11 +598,6 @@ namespace Android.Webkit
     {
         public WebView(Context context)
             : base(context)
-        {
-        }
-
-        public WebView(Context context, Android.Util.IAttributeSet attrs)
-            : base(context, attrs)
         {
         }
 

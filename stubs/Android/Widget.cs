@@ -20,11 +20,6 @@ namespace Android.Widget
         {
         }
 
-        public TextView(Context context, Android.Util.IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
         public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
 
         // As on a device, every change of the text, typed or set by code, reaches the watchers.
@@ -252,20 +247,17 @@ namespace Android.Widget
             EventHandler<ValueChangeEventArgs> handler = ValueChanged;
             if (Value != oldValue && handler != null)
             {
-                handler(this, new ValueChangeEventArgs(this, oldValue, Value));
+                handler(this, new ValueChangeEventArgs(oldValue, Value));
             }
         }
 
         public class ValueChangeEventArgs : EventArgs
         {
-            public ValueChangeEventArgs(NumberPicker picker, int oldVal, int newVal)
+            public ValueChangeEventArgs(int oldVal, int newVal)
             {
-                Picker = picker;
                 OldVal = oldVal;
                 NewVal = newVal;
             }
-
-            public NumberPicker Picker { get; private set; }
 
             public int OldVal { get; private set; }
 
@@ -485,27 +477,27 @@ namespace Android.Widget
 
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
-        internal void RaiseItemClick(View view, int position, long id)
+        internal void RaiseItemClick(int position, long id)
         {
             EventHandler<ItemClickEventArgs> handler = ItemClick;
             if (handler == null)
             {
                 throw new InvalidOperationException("Nothing listens to item clicks on this list.");
             }
-            handler(this, new ItemClickEventArgs(this, view, position, id));
+            handler(this, new ItemClickEventArgs(position, id));
         }
 
-        internal void RaiseItemSelected(View view, int position, long id)
+        internal void RaiseItemSelected(int position, long id)
         {
             EventHandler<ItemSelectedEventArgs> handler = ItemSelected;
             if (handler != null)
             {
-                handler(this, new ItemSelectedEventArgs(this, view, position, id));
+                handler(this, new ItemSelectedEventArgs(position, id));
             }
         }
 
         // The rows one adapter gives, built anew.
-        internal static List<ListRow> AdapterRows(AdapterView list, IAdapter adapter, Action<int, View> click)
+        internal static List<ListRow> AdapterRows(AdapterView list, IAdapter adapter, Action<int> click)
         {
             List<ListRow> rows = new List<ListRow>();
             int count = adapter == null ? 0 : adapter.Count;
@@ -513,24 +505,18 @@ namespace Android.Widget
             {
                 int position = i;
                 View row = adapter.GetView(position, null, list);
-                rows.Add(new ListRow("row " + position, row, () => click(position, row)));
+                rows.Add(new ListRow("row " + position, row, () => click(position)));
             }
             return rows;
         }
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemClickEventArgs(int position, long id)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
                 Id = id;
             }
-
-            public AdapterView Parent { get; private set; }
-
-            public View View { get; private set; }
 
             public int Position { get; private set; }
 
@@ -539,17 +525,11 @@ namespace Android.Widget
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemSelectedEventArgs(int position, long id)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
                 Id = id;
             }
-
-            public AdapterView Parent { get; private set; }
-
-            public View View { get; private set; }
 
             public int Position { get; private set; }
 
@@ -617,7 +597,7 @@ namespace Android.Widget
 
         internal override IList<ListRow> Rows()
         {
-            return AdapterRows(this, Adapter, (position, row) => RaiseItemClick(row, position, Adapter.GetItemId(position)));
+            return AdapterRows(this, Adapter, position => RaiseItemClick(position, Adapter.GetItemId(position)));
         }
     }
 
@@ -666,7 +646,7 @@ namespace Android.Widget
             SelectedPosition = position;
             if (changed || always)
             {
-                RaiseItemSelected(adapter.GetView(position, null, this), position, adapter.GetItemId(position));
+                RaiseItemSelected(position, adapter.GetItemId(position));
             }
         }
 
@@ -754,13 +734,13 @@ namespace Android.Widget
 
         // A group click the app does not handle (no listener, or Handled set false) opens or
         // closes the group, as on a device.
-        internal void ClickGroup(int groupPosition, View view)
+        internal void ClickGroup(int groupPosition)
         {
             CheckGroup(groupPosition);
             EventHandler<GroupClickEventArgs> handler = GroupClick;
             if (handler != null)
             {
-                GroupClickEventArgs args = new GroupClickEventArgs(this, view, groupPosition, expandableAdapter.GetGroupId(groupPosition));
+                GroupClickEventArgs args = new GroupClickEventArgs(groupPosition, expandableAdapter.GetGroupId(groupPosition));
                 handler(this, args);
                 if (args.Handled)
                 {
@@ -777,7 +757,7 @@ namespace Android.Widget
             }
         }
 
-        internal void ClickChild(int groupPosition, int childPosition, View view)
+        internal void ClickChild(int groupPosition, int childPosition)
         {
             CheckGroup(groupPosition);
             if (!IsGroupExpanded(groupPosition))
@@ -793,8 +773,7 @@ namespace Android.Widget
             {
                 throw new InvalidOperationException("Nothing listens to child clicks on this list.");
             }
-            view = view ?? expandableAdapter.GetChildView(groupPosition, childPosition, false, null, this);
-            handler(this, new ChildClickEventArgs(this, view, groupPosition, childPosition, expandableAdapter.GetChildId(groupPosition, childPosition)));
+            handler(this, new ChildClickEventArgs(groupPosition, childPosition, expandableAdapter.GetChildId(groupPosition, childPosition)));
         }
 
         private void CheckGroup(int groupPosition)
@@ -814,7 +793,7 @@ namespace Android.Widget
                 int group = g;
                 bool isExpanded = IsGroupExpanded(group);
                 View groupView = expandableAdapter.GetGroupView(group, isExpanded, null, this);
-                rows.Add(new ListRow("group " + group + (isExpanded ? " (expanded)" : ""), groupView, () => ClickGroup(group, groupView)));
+                rows.Add(new ListRow("group " + group + (isExpanded ? " (expanded)" : ""), groupView, () => ClickGroup(group)));
                 if (!isExpanded)
                 {
                     continue;
@@ -824,7 +803,7 @@ namespace Android.Widget
                 {
                     int child = c;
                     View childView = expandableAdapter.GetChildView(group, child, child == children - 1, null, this);
-                    rows.Add(new ListRow("child " + group + "." + child, childView, () => ClickChild(group, child, childView)));
+                    rows.Add(new ListRow("child " + group + "." + child, childView, () => ClickChild(group, child)));
                 }
             }
             return rows;
@@ -832,19 +811,13 @@ namespace Android.Widget
 
         public class ChildClickEventArgs : EventArgs
         {
-            public ChildClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
+            public ChildClickEventArgs(int groupPosition, int childPosition, long id)
             {
-                Parent = parent;
-                ClickedView = clickedView;
                 GroupPosition = groupPosition;
                 ChildPosition = childPosition;
                 Id = id;
                 Handled = true;
             }
-
-            public ExpandableListView Parent { get; private set; }
-
-            public View ClickedView { get; private set; }
 
             public int GroupPosition { get; private set; }
 
@@ -857,18 +830,12 @@ namespace Android.Widget
 
         public class GroupClickEventArgs : EventArgs
         {
-            public GroupClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, long id)
+            public GroupClickEventArgs(int groupPosition, long id)
             {
-                Parent = parent;
-                ClickedView = clickedView;
                 GroupPosition = groupPosition;
                 Id = id;
                 Handled = true;
             }
-
-            public ExpandableListView Parent { get; private set; }
-
-            public View ClickedView { get; private set; }
 
             public int GroupPosition { get; private set; }
 
