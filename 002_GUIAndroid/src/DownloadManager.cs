@@ -25,6 +25,19 @@ namespace GUIAndroid
 		private string _path;
 		private WebClient _client;
 		private string _certificateUser;
+		private string _userAgent;
+
+		/// <summary>
+		/// The package is saved as update.apk in the app's external files folder. With
+		/// installWhenCompleted the install starts as soon as the download has finished.
+		/// </summary>
+		public DownloadManager(Context context, string userAgent, bool installWhenCompleted)
+		{
+			this.context = context;
+			_userAgent = userAgent;
+			_path = Path.Combine(context.GetExternalFilesDir(null).Path, "update.apk");
+			HasError = installWhenCompleted;
+		}
 
 		public void CancelUpdate()
 		{
@@ -76,6 +89,7 @@ namespace GUIAndroid
 			_client = new WebClient();
 			_client.Proxy = null;
 			_client.Headers.Add("Cookie", _certificateUser);
+			_client.Headers.Add("User-Agent", _userAgent);
 			
 			_client.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(DownloadProgressChangedCallback);
 			_client.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCompletedCallback);			

@@ -121,5 +121,14 @@ namespace GUIAndroid
 				}
 			}
 		}
+
+		/// <summary>
+		/// Actions of the events the screens send with Track_App_Event.
+		/// </summary>
+		public struct GAEventActions
+		{
+			public const string FilterStarted = "Filter started";
+			public const string PickDateStarted = "Pick date started";
+		}
 	}
 }

@@ -11,7 +11,7 @@ namespace GUIAndroid
 		/// that reads one copies the number into itself at compile time. Changing a value here
 		/// therefore has no effect on already compiled callers until they are rebuilt.
 		/// </summary>
-		public class String
+		public partial class String
 		{
 			
 			/// <summary>

@@ -559,7 +559,7 @@ namespace Android.App
         }
     }
 
-    // Notifications are recorded: the host can list the ids cancelled.
+    // Notifications are recorded: the host can list the ids posted and cancelled.
     public class NotificationManager : Java.Lang.Object
     {
         internal NotificationManager()
@@ -569,6 +569,52 @@ namespace Android.App
         public void Cancel(int id)
         {
             Device.CancelNotification(id);
+        }
+
+        public void Notify(int id, Notification notification)
+        {
+            Device.PostNotification(id);
+        }
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        private Notification()
+        {
+        }
+
+        public class Builder : Java.Lang.Object
+        {
+            private readonly Notification notification = new Notification();
+
+            public Builder(Context context)
+            {
+            }
+
+            public Builder SetAutoCancel(bool autoCancel)
+            {
+                return this;
+            }
+
+            public Builder SetContentText(string text)
+            {
+                return this;
+            }
+
+            public Builder SetContentTitle(string title)
+            {
+                return this;
+            }
+
+            public Builder SetSmallIcon(int icon)
+            {
+                return this;
+            }
+
+            public Notification Build()
+            {
+                return notification;
+            }
         }
     }
 }

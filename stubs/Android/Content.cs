@@ -39,6 +39,11 @@ namespace Android.Content
             get { return Device.Resources; }
         }
 
+        public virtual Android.Content.Res.Resources.Theme Theme
+        {
+            get { return new Android.Content.Res.Resources.Theme(); }
+        }
+
         public virtual Java.IO.File GetExternalFilesDir(string type)
         {
             string path = Device.ExternalFilesFolder;
@@ -332,7 +337,11 @@ namespace Android.Content
     {
         void Apply();
 
+        ISharedPreferencesEditor PutBoolean(string key, bool value);
+
         ISharedPreferencesEditor PutLong(string key, long value);
+
+        ISharedPreferencesEditor PutString(string key, string value);
     }
 }
 
@@ -486,6 +495,31 @@ namespace Android.Content.Res
             if (config != null && config.Locale != null)
             {
                 configuration.Locale = config.Locale;
+            }
+        }
+
+        // The app's theme: an attribute's value is the <item type="attr" name="..."> of that name
+        // in the values files (a colour, or a reference to one). As on a device, an attribute the
+        // theme does not give resolves to false.
+        public class Theme : Java.Lang.Object
+        {
+            internal Theme()
+            {
+            }
+
+            public bool ResolveAttribute(int resid, Android.Util.TypedValue outValue, bool resolveRefs)
+            {
+                string value;
+                try
+                {
+                    value = Device.Table.GetValue("Attribute", "attr", resid);
+                }
+                catch (NotFoundException)
+                {
+                    return false;
+                }
+                outValue.Data = Android.Graphics.Color.ParseColor(value).ToArgb();
+                return true;
             }
         }
 

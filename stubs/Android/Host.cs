@@ -129,6 +129,11 @@ namespace AndroidStandIn
             get { return Device.Snapshot(Device.CancelledNotifications); }
         }
 
+        public static IReadOnlyList<int> PostedNotifications
+        {
+            get { return Device.Snapshot(Device.PostedNotifications); }
+        }
+
         // The Resource.Id fields by name.
         public static IReadOnlyDictionary<string, int> Ids
         {

@@ -326,7 +326,19 @@ namespace AndroidStandIn
                 }
             }
 
+            public ISharedPreferencesEditor PutBoolean(string key, bool value)
+            {
+                changes[key] = value;
+                return this;
+            }
+
             public ISharedPreferencesEditor PutLong(string key, long value)
+            {
+                changes[key] = value;
+                return this;
+            }
+
+            public ISharedPreferencesEditor PutString(string key, string value)
             {
                 changes[key] = value;
                 return this;
@@ -513,6 +525,7 @@ namespace AndroidStandIn
         internal static readonly List<string> ServiceLog = new List<string>();
         internal static readonly List<Intent> ExternalIntents = new List<Intent>();
         internal static readonly List<int> CancelledNotifications = new List<int>();
+        internal static readonly List<int> PostedNotifications = new List<int>();
 
         internal static readonly Context BaseContext = new BaseContextImpl();
         internal static readonly ContentResolver ContentResolver = new ContentResolver();
@@ -603,6 +616,7 @@ namespace AndroidStandIn
                 ServiceLog.Clear();
                 ExternalIntents.Clear();
                 CancelledNotifications.Clear();
+                PostedNotifications.Clear();
             }
         }
 
@@ -818,6 +832,14 @@ namespace AndroidStandIn
             lock (gate)
             {
                 CancelledNotifications.Add(id);
+            }
+        }
+
+        internal static void PostNotification(int id)
+        {
+            lock (gate)
+            {
+                PostedNotifications.Add(id);
             }
         }
 

@@ -654,6 +654,12 @@ namespace Android.Support.V4.App
             return manager.Enqueue(this);
         }
 
+        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
+        {
+            AddOp(containerViewId, fragment, tag);
+            return this;
+        }
+
         public FragmentTransaction Replace(int containerViewId, Fragment fragment)
         {
             return Replace(containerViewId, fragment, null);

@@ -242,6 +242,11 @@ namespace Android.Views
             }
         }
 
+        public void RemoveAllViews()
+        {
+            RemoveAllChildren();
+        }
+
         internal void RemoveAllChildren()
         {
             foreach (View child in children)
@@ -525,6 +530,15 @@ namespace Android.Util
     public enum DisplayMetricsDensity
     {
         Xxhigh = 480
+    }
+
+    public class TypedValue : Java.Lang.Object
+    {
+        public TypedValue()
+        {
+        }
+
+        public int Data { get; set; }
     }
 
     // One fixed screen: 1080 x 1920 pixels at 480 dpi.

@@ -106,7 +106,7 @@ namespace StandIn
         JsonNode StatsGrid(Req r)
         {
             var now = DateTime.UtcNow;
-            var results = Enumerable.Range(1, 30).SelectMany(d => w.ResultsOn(World.Api(now).Date.AddDays(-d), now))
+            var results = Enumerable.Range(1, w.ResultDays).SelectMany(d => w.ResultsOn(World.Api(now).Date.AddDays(-d), now))
                 .Concat(w.Events.Values.Where(x => x.Status == 3 && x.Outright == null)).Distinct().ToList();
             var columns = World.Localize(w.Service["statistics"]["columns"], r.Iso).AsArray().Select(c => (string)c).ToList();
             var html = new StringBuilder();

@@ -223,9 +223,10 @@ namespace StandIn
                     body = route.Handler(req);
                 reply = new JsonObject { ["success"] = true, ["body"] = body };
             }
-            catch (ApiError error)
+            catch (Exception error) when (error is ApiError || error is FormatException)
             {
-                reply = new JsonObject { ["success"] = false, ["body"] = new JsonObject { ["code"] = error.Code, ["message"] = error.Message } };
+                long code = error is ApiError api ? api.Code : (long)Core.BL.APIErrorCodes.NotCorrectMessage;
+                reply = new JsonObject { ["success"] = false, ["body"] = new JsonObject { ["code"] = code, ["message"] = error.Message } };
             }
             http.Response.ContentType = "application/json; charset=utf-8";
             await http.Response.WriteAsync(reply.ToJsonString());
@@ -233,10 +234,7 @@ namespace StandIn
 
         static JsonObject Obj(IEnumerable<KeyValuePair<string, JsonNode>> items)
         {
-            var o = new JsonObject();
-            foreach (var kv in items)
-                o[kv.Key] = kv.Value;
-            return o;
+            return new JsonObject(items);
         }
     }
 }

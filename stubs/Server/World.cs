@@ -81,7 +81,8 @@ namespace StandIn
         public readonly double TickSeconds, Margin;
         public readonly long TemplatesVersion;
         public long Version, Floor;
-        readonly int keepMinutes, recentMinutes, resultDays, seed;
+        public readonly int ResultDays;
+        readonly int keepMinutes, recentMinutes, seed;
         readonly List<(DateTime At, long V, long Id, string Left)> log = new List<(DateTime, long, long, string)>();
         readonly Dictionary<DateTime, List<Ev>> pastResults = new Dictionary<DateTime, List<Ev>>();
         readonly Random rnd;
@@ -98,7 +99,7 @@ namespace StandIn
             Margin = (double)world["margin"];
             keepMinutes = (int)world["changeLogMinutes"];
             recentMinutes = (int)world["recentMinutes"];
-            resultDays = (int)world["resultDays"];
+            ResultDays = (int)world["resultDays"];
             foreach (var s in world["sports"].AsArray())
             {
                 var sport = new Sport
@@ -197,7 +198,7 @@ namespace StandIn
             if (n is JsonObject o)
             {
                 if (o.Count > 0 && o.All(kv => Languages.Contains(kv.Key)))
-                    return JsonValue.Create(Text(o, iso));
+                    return Localize(o[iso] ?? o["eng"], iso);
                 var copy = new JsonObject();
                 foreach (var kv in o)
                     copy[kv.Key] = Localize(kv.Value, iso);
@@ -319,8 +320,14 @@ namespace StandIn
             if (md == 0)
                 return Events.Values.Where(e => e.In.Contains(list)).ToList();
             Check(md);
-            deleted = log.Where(x => x.V > md && x.Left == list).Select(x => x.Id).Distinct().Where(id => !Events[id].In.Contains(list)).ToList();
+            deleted = Left(list, md).Where(id => !Events[id].In.Contains(list)).ToList();
             return Events.Values.Where(e => e.Version > md && e.In.Contains(list)).ToList();
+        }
+
+        /// <summary>The ids of the events that left a list after md, as far as the log goes.</summary>
+        public IEnumerable<long> Left(string list, long md)
+        {
+            return log.Where(x => x.V > md && x.Left == list).Select(x => x.Id).Distinct();
         }
 
         /// <summary>Throws API error 17 for an md older than the kept log or newer than the counter.</summary>
@@ -404,7 +411,7 @@ namespace StandIn
         {
             var list = Events.Values.Where(e => e.Status >= 1 && e.Outright == null && Api(e.Start).Date == day).ToList();
             var today = Api(now).Date;
-            if (day >= today || day < today.AddDays(-resultDays))
+            if (day >= today || day < today.AddDays(-ResultDays))
                 return list;
             if (!pastResults.TryGetValue(day, out var past))
             {

@@ -33,6 +33,19 @@ namespace Core.BL
         public List<string> OrderingRules { get; private set; }
 
         /// <summary>
+        /// A copy with dictionaries of its own, holding the same events and the same Parent, so
+        /// the copy's events or parent can be replaced without touching this championship. The
+        /// copy is not added to the parent's championships.
+        /// </summary>
+        public object Clone()
+        {
+            Championship copy = (Championship)this.MemberwiseClone();
+            copy.Events = new Dictionary<long, SportEvent>(this.Events);
+            copy.EventsCountByPeriod = new Dictionary<string, long>(this.EventsCountByPeriod);
+            return copy;
+        }
+
+        /// <summary>
         /// The rules name the event fields to order by ("order", "number", "begin_time" or
         /// "name"), first rule first.
         /// </summary>

@@ -28,6 +28,18 @@ namespace Core.BL
         public Dictionary<long, Championship> Championships { get; set; }
 
         /// <summary>
+        /// A copy with dictionaries of its own, holding the same championships, so the copy's
+        /// championships can be replaced without touching this sport.
+        /// </summary>
+        public object Clone()
+        {
+            SportType copy = (SportType)this.MemberwiseClone();
+            copy.EventsCountByPeriod = new Dictionary<string, long>(this.EventsCountByPeriod);
+            copy.Championships = new Dictionary<long, Championship>(this.Championships);
+            return copy;
+        }
+
+        /// <summary>
         /// Orders the championships by their Order, then by name.
         /// </summary>
         public void SortChampionships()

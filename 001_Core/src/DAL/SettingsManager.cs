@@ -254,7 +254,7 @@ namespace Core.DAL
 				{
 					// CheckAttribute is required rather than optional, so a reply without the
 					// status field goes to the catch block.
-					BaseParser.CheckAttribute(args.Reply, CObjSInTeEd.G<string>("@+xjUC+1=E\0"), typeof(string), CObjSInTeEd.G<string>("VNquq[OZF~rT"));
+					BaseParser.CheckAttribute(args.Reply, CObjSInTeEd.G<string>("@+xjUC+1=E\0"), typeof(long), CObjSInTeEd.G<string>("VNquq[OZF~rT"));
 					// The numeric status from the reply is cast straight to the UpdateStatus enum,
 					// so the server's codes must match the enum values.
 					updateUserSettingEventArgs.Status = (Core.BL.Managers.SettingsManager.UpdateUserSettingEventArgs.UpdateStatus)((long)args.Reply[CObjSInTeEd.G<string>("@+xjUC+1=E\0")]);

@@ -5,8 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Core.BL.Managers;
 using Core.DL;
-using Core.Objects.Enums;
-using GUIAndroid.Managers;
 using System.Timers;
 
 namespace GUIAndroid.Screens {

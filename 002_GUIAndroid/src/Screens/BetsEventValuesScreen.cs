@@ -9,10 +9,8 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Core.BL;
 using Core.DL;
-using Core.MD;
-using Core.Utils;
+using Core;
 using GUIAndroid.Adapters;
-using GUIAndroid.Views;
 using XamDroid.ExpandableRecyclerView;
 
 namespace GUIAndroid.Screens

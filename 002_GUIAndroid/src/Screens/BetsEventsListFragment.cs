@@ -27,7 +27,7 @@ namespace GUIAndroid.Screens
 		/// </summary>
 		const long CACHE_AGE = 600L; // 10 minutes
 		const string CACHE_KEY = "BA_CHAMP_DICT";
-		const string CURRENT_FILTER_KEY = "BA_Current_Filter";
+		public const string CURRENT_FILTER_KEY = "BA_Current_Filter";
 		const string ANALYTICS_SCREEN = "ANALYTICS_SCREEN_NAME";
 
 		#endregion

@@ -7,9 +7,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using Core.BL;
 using Core.BL.Managers;
-using Core.MD.DataProviders.Json.Dynamic.ConcreteProviders._ActualConcrete;
-using Core.MD.Model.Items;
-using Core.MD.Model.Items.Base;
 using MonoDroid.TimesSquare;
 using System;
 

@@ -12,7 +12,6 @@ using Android.Graphics;
 using Android.Content;
 using Android.Support.V4.App;
 using Android.Content.Res;
-using Android.Database;
 
 using Core.BL;
 using Core.BL.Managers;

@@ -1,6 +1,6 @@
 using Android.App;
 using Android.Content;
-using Core.Utils;
+using Core;
 using MonoDroid.TimesSquare;
 using Android.OS;
 using Android.Runtime;

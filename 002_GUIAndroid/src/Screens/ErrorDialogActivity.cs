@@ -227,7 +227,7 @@ namespace GUIAndroid.Screens
             // Error types other than those listed fall through without showing anything.
             switch (errorType)
             {
-                case CallError.ErrorTypes.ForbiddenCode:
+                case CallError.ErrorTypes.BL:
                     // Codes 507 and 600 get fixed texts instead of the generic format. 600 also
                     // drops the error report, so no Report button is shown.
                     if (callError.Code == 507)
@@ -243,10 +243,10 @@ namespace GUIAndroid.Screens
                         ShowErrorDetails(generalErrorDescription, string.Format(errDetails, GetString(Resource.String.error_invalidLogin), GetString(Resource.String.errorCode), callError.Code), callError.ErrorReport, retryAction);
                     }
                     break;
-                case CallError.ErrorTypes.HttpCode:
+                case CallError.ErrorTypes.API:
                     ShowErrorDetails(generalErrorDescription, string.Format(errDetails, GetString(Resource.String.error_communicationErrorHttp), GetString(Resource.String.errorCode), callError.Code), callError.ErrorReport, retryAction);
                     break;
-                case CallError.ErrorTypes.NetworkError:
+                case CallError.ErrorTypes.Network:
                     // A network error while the active network reports connected is shown by code.
                     // Otherwise it is treated as no connection at all, with no report and no
                     // analytics event.
@@ -277,8 +277,8 @@ namespace GUIAndroid.Screens
                 case CallError.ErrorTypes.Unknown:
                     ShowErrorDetails(generalErrorDescription, string.Format(errDetails, GetString(Resource.String.error_communicationErrorUnknown), GetString(Resource.String.errorCode), callError.Code), callError.ErrorReport, retryAction);
                     break;
-                // Internal errors never offer retry, whatever retryAction was passed.
-                case CallError.ErrorTypes.Internal:
+                // Internal (reply parsing) errors never offer retry, whatever retryAction was passed.
+                case CallError.ErrorTypes.Parse:
                     ShowErrorDetails(generalErrorDescription, string.Format(errDetails, GetString(Resource.String.error_operationFailed), GetString(Resource.String.errorCode), callError.Code), callError.ErrorReport, null);
                     break;
             }

@@ -7,9 +7,7 @@ using Android.Views;
 using Android.Webkit;
 
 using Android.Support.V7.Widget;
-using Android.Support.V7.Widget.Helper;
 
-using GUIAndroid.Dialogs;
 using GUIAndroid.Helpers;
 
 using Core.BL;

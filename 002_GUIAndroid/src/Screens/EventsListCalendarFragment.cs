@@ -9,16 +9,13 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Support.V4.App;
 using Android.Support.V4.Content;
-using Android.Support.V4.View;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
-using Core.Utils;
+using Core;
 using GUIAndroid.Adapters;
-using GUIAndroid.InternetLibraryClasses;
-using GUIAndroid.Utils;
 using MonoDroid.TimesSquare;
 
 namespace GUIAndroid.Screens
@@ -144,9 +141,9 @@ namespace GUIAndroid.Screens
 						}
 					}
 					// Days are keys in ascending order; within a day events sort by start time,
-					// then the sport type's LocalOrder, then the parent's Name. Events at 09:00
+					// then the sport type's Order, then the parent's Name. Events at 09:00
 					// and 18:30 on one date share one group.
-					eventsByDate = events.GroupBy (a => a.BeginTime.Date).OrderBy (a => a.Key).ToDictionary (a => a.Key, a => a.OrderBy (e => e.BeginTime).ThenBy (e => (e.Parent.Parent as SportType).LocalOrder).ThenBy (e => e.Parent.Name).ToList ());
+					eventsByDate = events.GroupBy (a => a.BeginTime.Date).OrderBy (a => a.Key).ToDictionary (a => a.Key, a => a.OrderBy (e => e.BeginTime).ThenBy (e => (e.Parent.Parent as SportType).Order).ThenBy (e => e.Parent.Name).ToList ());
 					availableSportTypeIds = sportTypes.Keys.ToArray ();
 				} else {
 					eventsByDate = new Dictionary<DateTime, List<SportEvent>> ();
@@ -369,7 +366,7 @@ namespace GUIAndroid.Screens
 				availableSportTypeIds = res.Keys.ToArray();
 				// Same grouping and ordering as LoadCache, so cached and fresh data list
 				// identically.
-				eventsByDate = eeve.GroupBy (a => a.BeginTime.Date).OrderBy (a => a.Key).ToDictionary (a => a.Key, a => a.OrderBy (e => e.BeginTime).ThenBy (e => (e.Parent.Parent as SportType).LocalOrder).ThenBy (e => e.Parent.Name).ToList ());
+				eventsByDate = eeve.GroupBy (a => a.BeginTime.Date).OrderBy (a => a.Key).ToDictionary (a => a.Key, a => a.OrderBy (e => e.BeginTime).ThenBy (e => (e.Parent.Parent as SportType).Order).ThenBy (e => e.Parent.Name).ToList ());
 
 				ApplyEventsFilter ();
 			}

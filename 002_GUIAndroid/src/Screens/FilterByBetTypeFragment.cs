@@ -8,7 +8,7 @@ using Android.Support.V4.App;
 using System.Collections.Generic;
 using Core.BL;
 using System.Diagnostics;
-using Core.Utils;
+using Core;
 
 namespace GUIAndroid.Screens
 {
@@ -40,7 +40,7 @@ namespace GUIAndroid.Screens
             var frag = new FilterByBetTypeFragment { Arguments = new Bundle() };
             // The dictionary is binary-serialized because a Bundle cannot hold it directly.
             // VisualGroup must therefore be serializable by Serializer.
-            frag.Arguments.PutByteArray(EXTRA_ITEMS, Core.Utils.Serializer.BinarySerializeObject(vGroups));
+            frag.Arguments.PutByteArray(EXTRA_ITEMS, Serializer.BinarySerializeObject(vGroups));
             frag.Arguments.PutLongArray(EXTRA_SELECTED, selectedItems);
             return frag;
         }
@@ -64,12 +64,12 @@ namespace GUIAndroid.Screens
             // restart.
             if (savedInstanceState != null)
             {
-                _items = Core.Utils.Serializer.BinaryDeserializeObject<Dictionary<VisualGroup, long>>(savedInstanceState.GetByteArray(EXTRA_ITEMS));
+                _items = Serializer.BinaryDeserializeObject<Dictionary<VisualGroup, long>>(savedInstanceState.GetByteArray(EXTRA_ITEMS));
                 _selectedItems = savedInstanceState.GetLongArray(EXTRA_SELECTED);
             }
             else
             {
-                _items = Core.Utils.Serializer.BinaryDeserializeObject<Dictionary<VisualGroup, long>>(base.Arguments.GetByteArray(EXTRA_ITEMS));
+                _items = Serializer.BinaryDeserializeObject<Dictionary<VisualGroup, long>>(base.Arguments.GetByteArray(EXTRA_ITEMS));
                 _selectedItems = base.Arguments.GetLongArray(EXTRA_SELECTED);
             }
 

@@ -4,7 +4,7 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
-using Core.Utils;
+using Core;
 using System;
 using System.Collections.Generic;
 

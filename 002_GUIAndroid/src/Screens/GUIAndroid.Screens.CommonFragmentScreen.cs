@@ -6,17 +6,11 @@ using Android.Support.V4.App;
 using Android.Support.V7.App;
 using Android.Text;
 using Android.Views;
-using Android.Views.InputMethods;
 using Android.Widget;
 using Core.BL;
-using GUIAndroid.BL;
-using UnderLinqUtilities;
-using Android.Gestures;
 using GUIAndroid.Adapters;
-using Android.Support.V4.View;
 using Math = System.Math;
 using MRulePermissions = Android.Support.V4.App.ActivityCompat.IOnRequestPermissionsResultCallback;
-using GUIAndroid.Common.GUI;
 using Fragment = Android.Support.V4.App.Fragment;
 using FragmentTransaction = Android.Support.V4.App.FragmentTransaction;
 using FragmentManager = Android.Support.V4.App.FragmentManager;
@@ -35,14 +29,21 @@ namespace GUIAndroid.Screens
         public Action DrawerOpened = () => { };
         public Action DrawerClosed = () => { };
 
+        /// <summary>
+        /// The tag of the scores list that the scores screens show at their root.
+        /// </summary>
+        protected const string SCOREFRAGMENT_TAG = "SCOREFRAGMENT_TAG";
+
 		#endregion
         
 		#region Non-Public Methods
 
         /// <summary>
         /// Returns the commit identifier; a root screen empties the back stack, any other screen
-        /// can be popped with Back.
+        /// can be popped with Back. Calls whose arguments fit this form and one of the named
+        /// forms below come here.
         /// </summary>
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
         protected int SwitchScreens(Fragment fragment, bool animated = true, bool isRoot = false, string tag = null)
         {
             // setting up transactions
@@ -72,6 +73,66 @@ namespace GUIAndroid.Screens
                 ClearFragmentsBackStack();
             }
             else
+            {
+                transaction.AddToBackStack(null);
+            }
+
+            return transaction.Commit();
+        }
+
+        /// <summary>
+        /// Shows the fragment in the frame, replacing the one there or added on top of it, under
+        /// the tag it can be found by later; with addToBackStack, Back undoes it.
+        /// </summary>
+        protected int SwitchScreens(Fragment fragment, bool replace, string tagToFind = null, bool addToBackStack = true)
+        {
+            FragmentTransaction transaction = this.SupportFragmentManager.BeginTransaction();
+
+            int enter, exit, popEnter, popExit;
+            GetAnimationResources(fragment, out enter, out exit, out popEnter, out popExit);
+            transaction.SetCustomAnimations(enter, exit, popEnter, popExit);
+
+            if (replace)
+            {
+                transaction.Replace(Resource.Id.frame_container, fragment, tagToFind);
+            }
+            else
+            {
+                transaction.Add(Resource.Id.frame_container, fragment, tagToFind);
+            }
+
+            if (addToBackStack)
+            {
+                transaction.AddToBackStack(null);
+            }
+
+            return transaction.Commit();
+        }
+
+        /// <summary>
+        /// Shows the fragment in the frame under the given tag. With removePrevious the back stack
+        /// is emptied first, so the fragment becomes the root; with addCurrentScreenToBackStack
+        /// Back returns to the screen it replaces.
+        /// </summary>
+        protected int SwitchScreens(Fragment fragment, bool addCurrentScreenToBackStack, bool removePrevious, string tag = null, bool animated = true)
+        {
+            FragmentTransaction transaction = this.SupportFragmentManager.BeginTransaction();
+            if (animated)
+            {
+                int enter, exit, popEnter, popExit;
+                GetAnimationResources(fragment, out enter, out exit, out popEnter, out popExit);
+
+                transaction.SetCustomAnimations(enter, exit, popEnter, popExit);
+            }
+
+            transaction.Replace(Resource.Id.frame_container, fragment, tag);
+
+            if (removePrevious)
+            {
+                ClearFragmentsBackStack();
+            }
+
+            if (addCurrentScreenToBackStack)
             {
                 transaction.AddToBackStack(null);
             }

@@ -18,7 +18,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Graphics;
 
-using Core.Utils;
+using Core;
 using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
@@ -231,7 +231,7 @@ namespace GUIAndroid.Screens
             if (eventData != null && !String.IsNullOrEmpty(eventData.StatLink))
             {
                 Intent statsIntent = new Intent(Activity, typeof(StatisticsScreen));
-                statsIntent.PutExtra("link_stat", eventData.StatLink);
+                statsIntent.PutExtra(StatisticsScreen.EXTRA_ADDRESS, eventData.StatLink);
                 StartActivity(statsIntent);
                 Activity.OverridePendingTransition(Resource.Animation.fadein, Resource.Animation.fadeout);
             }
@@ -383,7 +383,7 @@ namespace GUIAndroid.Screens
         protected override void OnWsClosed(object sender, WebSocketType args)
         {
             // When the detailed-events socket closes, odds fall back to timed polling.
-            if (args == WebSocketType.GetLiveEventsDetailed)
+            if (args == WebSocketType.LiveBets)
                 Activity.RunOnUiThread(() => StartAutorefreshCountdown());
         }
 
@@ -391,7 +391,7 @@ namespace GUIAndroid.Screens
         {
             // After the socket connects, one full refresh runs and polling stops; the
             // indeterminate progress bar shows that live updates are active.
-            if (args == WebSocketType.GetLiveEventsDetailed)
+            if (args == WebSocketType.LiveBets)
             {
                 Activity.RunOnUiThread(async () =>
                 {
@@ -411,7 +411,7 @@ namespace GUIAndroid.Screens
                 if (args.Error != null)
                     return;
 
-                if (args.WebSocketMessageArgs.SocketType != WebSocketType.GetLiveEventsDetailed)
+                if (args.WebSocketMessageArgs.SocketType != WebSocketType.LiveBets)
                     return;
 
                 if (eventDataSource == null)

@@ -8,9 +8,6 @@ using Core;
 using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
-using GUI;
-using GUI.MD.Lite;
-using GUIAndroid.Extended;
 
 using Android.App;
 using Android.Content;
@@ -24,7 +21,6 @@ using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
 using Android.Preferences;
-using GUIAndroid.Screens.LineRow;
 
 namespace GUIAndroid.Screens
 {
@@ -42,6 +38,7 @@ namespace GUIAndroid.Screens
 		/// used.
 		/// </summary>
 		private const long TIME_TO_EXPIRATION = 5 * 60;
+		private const string BUNDLE_ID_ARRAY = "BUNDLE_ID_ARRAY";
 		private Dictionary<long, SportType> sportTypes;
 		private DateTime? dataReceivingTime;
 

@@ -15,10 +15,7 @@ namespace GUIAndroid.Screens
     using Core.BL;
     using Core.BL.Managers;
     using Core.DL;
-    using Core.Analytics;
-    using Core.Analytics.Enum;
 
-    using GUI.Views.ExpandableListView;
 
     using Exception = System.Exception;
     public class LiveEventSelectFragment : LiveFragment
@@ -277,7 +274,7 @@ namespace GUIAndroid.Screens
 
         void LvMainOnChildClick(object sender, ExpandableListView.ChildClickEventArgs args)
         {
-            Core.Logging.Log("eventID = ", args.Id);
+            Core.Logging.Log("eventID = " + args.Id);
 
             // args.Id is the row id the adapter reports for the tapped child and is passed on
             // unchanged.

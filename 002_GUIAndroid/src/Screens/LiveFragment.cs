@@ -13,7 +13,6 @@ namespace GUIAndroid.Screens
     using Core.BL;
     using Core.BL.Managers;
     using Core.DL;
-    using Core.DTL;
     using fastJSON;
 
     /// <summary>

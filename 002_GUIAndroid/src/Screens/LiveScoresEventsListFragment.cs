@@ -3,21 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Android.App;
-using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
 using Android.OS;
 using Core.BL;
 using Core.BL.Managers;
 using GUIAndroid.Screens;
-using HockeyApp.Android;
 
 using Android.Support.V7.Widget;
 using Android.Support.V4.Widget;
 using Android.Support.Design.Widget;
 using Android.Support.V4.App;
 using Android.Support.V7.App;
-using Android.Support.V4.View;
 using System.Threading.Tasks;
 
 

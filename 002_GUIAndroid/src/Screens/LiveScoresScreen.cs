@@ -70,7 +70,7 @@ namespace GUIAndroid.Screens
 		protected override void OnResume ()
 		{
 			base.OnResume ();
-			HighlightItem (Core.ConfigurationManager.MenuItemId.LiveScores);
+			HighlightItem (MenuItemId.LiveScores);
 		}
 		#endregion
 	}

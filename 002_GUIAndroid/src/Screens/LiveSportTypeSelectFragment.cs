@@ -310,7 +310,7 @@ namespace GUIAndroid.Screens
 
 		private void OnItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			Core.Logging.Log("100017", e.Id);
+			Core.Logging.Log("100017 " + e.Id);
 			var selectedSportType = new long[1];
 			selectedSportType[0] = e.Id;
 

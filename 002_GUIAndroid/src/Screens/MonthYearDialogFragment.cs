@@ -9,16 +9,11 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using GUIAndroid.Controls;
-using Core.MD.Lite;
 using fastJSON;
-using GUIAndroid.Screens.ADS;
 using System.Net.Http;
 using Android.Support.V7.Widget;
 using Android.Support.V4.Widget;
 using Android.Support.V4.App;
-using Android.Appwidget;
-using Android.Transitions;
 
 namespace GUIAndroid.Screens
 {

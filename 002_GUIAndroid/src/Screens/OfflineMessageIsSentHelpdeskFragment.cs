@@ -8,20 +8,16 @@ using Android.Widget;
 using Android.Graphics;
 using Android.Content;
 using Android.Runtime;
-using Android.Text.Method;
 using Android.Support.V4.App;
 using Android.Support.V4.Widget;
 
 using Core;
 using Core.BL;
 using Core.DL;
-using Core.BL.Data;
 using Core.BL.Managers;
 using Core.CoreUtils;
 
 using GUIAndroid.Helpers;
-using GUIAndroid.Widgets;
-using GUIAndroid.Services;
 
 
 

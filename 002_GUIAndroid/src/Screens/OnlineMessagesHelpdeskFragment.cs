@@ -21,7 +21,6 @@ using gfHelpdeskManager = Core.BL.Managers.HelpdeskManager;
 using gfHistoryRequestCompletedEventArgs = Core.BL.Managers.HelpdeskManager.HistoryRequestCompletedEventArgs;
 using Android.Runtime;
 using Android.Text;
-using Android.Text.Method;
 using gfAddMessageCompletedEventArgs = Core.BL.Managers.HelpdeskManager.AddMessageCompletedEventArgs;
 using gfListMessagesCompletedEventArgs = Core.BL.Managers.HelpdeskManager.ListMessagesCompletedEventArgs;
 
@@ -328,7 +327,7 @@ namespace GUIAndroid.Screens
             this.txtHeaderName = view.FindViewById<TextView>(Resource.Id.header_name);
             this.recyclerMessages = view.FindViewById<RecyclerView>(Resource.Id.container_colors);
 
-            this.txtHeaderName.Text = HelpdeskManager.UserInfo.Username;
+            this.txtHeaderName.Text = HelpdeskManager.UserInfo.Login;
 
             this.layoutManager = new LinearLayoutManager(this.Context);
             this.recyclerMessages.SetLayoutManager(this.layoutManager);

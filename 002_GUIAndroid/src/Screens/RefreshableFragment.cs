@@ -287,6 +287,17 @@ namespace GUIAndroid.Screens
 			}
 		}
 
+		/// <summary>
+		/// The colour the activity's theme gives the attribute (such as colorAccent), as an ARGB
+		/// value.
+		/// </summary>
+		protected int GetColorFromAttribute(int attr)
+		{
+			var typedValue = new Android.Util.TypedValue();
+			Activity.Theme.ResolveAttribute(attr, typedValue, true);
+			return typedValue.Data;
+		}
+
 		protected void SetAnalyticsScreen(String sScreenName)
 		{
 			try

@@ -11,19 +11,14 @@ using PopupMenu = Android.Support.V7.Widget.PopupMenu;
 using Android.Views;
 using Android.Util;
 using System.Linq;
-using Xamarin.Analytics;
 using Core.DL;
 using Android.Graphics;
 using Android.Support.V4.App;
-using Core.BL.Extensions;
 using System.Threading.Tasks;
-using Core.BL.Managers.Interfaces;
 using System.Threading;
 using Core.BL.Managers;
-using Core.BL.Interfaces;
 using System.Globalization;
-using Android.Support.V4.View;
-using Core.Utils;
+using Core;
 using Android.Preferences;
 
 namespace GUIAndroid.Screens
@@ -34,6 +29,10 @@ namespace GUIAndroid.Screens
 	public class ScoresEventsListFragment : RefreshableFragment
 	{
 		const string CACHE_DATE_KEY = "score_date";
+		/// <summary>
+		/// The persistent cache key of the day's scores, kept per date.
+		/// </summary>
+		const string KEY_OFFLINE_SCORES = "OFFLINE_SCORES";
 		public bool DoNotRefetchData = false;
 		const long NEXT_PREV_DAY_DELAY = 300L;
 
@@ -385,7 +384,7 @@ namespace GUIAndroid.Screens
 				(Activity as SlidingMenuActivity).ShowHint (Resource.String.no_filtered_championship_available);
 				// A server error with code 1 shows only the "no championships" hint. Any other
 				// error replaces it with a connection error plus a retry action.
-				if (error.Code == 1L && error.ErrorType == CallError.ErrorTypes.Server)
+				if (error.Code == 1L && error.ErrorType == CallError.ErrorTypes.API)
 					return;
 
 				(Activity as SlidingMenuActivity).ShowHint (Resource.String.connection_error);

@@ -9,7 +9,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Support.V4;
 using Android.Support.V4.App;
 
 using Core.BL;
@@ -21,6 +20,9 @@ namespace GUIAndroid.Screens
 	public class ScoresScreen : CommonFragmentScreen, IFilterableBySportTypes, IFilterableByDate
 	{
 		#region LifeCycle
+		const string SAVED_SELECTION_IDS = "SAVED_SELECTION_IDS";
+		const string SAVED_SELECTION_NAMES = "SAVED_SELECTION_NAMES";
+
 		SportType[] selectedSports;
 		DateTime selected_date;
 
@@ -161,7 +163,7 @@ namespace GUIAndroid.Screens
 		protected override void OnResume ()
 		{
 			base.OnResume ();
-			HighlightItem (Core.ConfigurationManager.MenuItemId.LiveScores);
+			HighlightItem (MenuItemId.Scores);
 		}
 
 		protected override void OnSaveInstanceState (Bundle outState)

@@ -15,7 +15,6 @@ using Android.Views.Animations;
 using Android.Widget;
 using Core.BL.Managers;
 using Core.DL;
-using Core.MD.Lite;
 using HockeyApp;
 using Java.Util;
 using GUIAndroid.Screens.Helpdesk;
@@ -529,7 +528,7 @@ namespace GUIAndroid.Screens
 		{
 			if (toolbar_title != null)
 			{
-				this.toolbar_title.SetText(Resource.String.BelteTra);
+				this.toolbar_title.SetText(Resource.String.app_name);
 
 				((View)toolbar_title).Click -= new EventHandler(OnClickableTitleClicked);
 			}

@@ -13,10 +13,8 @@ using Android.Support.V4.App;
 using Core.BL;
 using Core.DL;
 using Core.BL.Managers;
-using Android.Support.V7.Util;
 
 using ActionBar = Android.Support.V7.App.ActionBar;
-using GoogleAnalytics;
 using System.Threading;
 
 namespace GUIAndroid.Screens

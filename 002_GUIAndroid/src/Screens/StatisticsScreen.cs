@@ -11,6 +11,11 @@ namespace GUIAndroid.Screens
 	[Activity(Label = "", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenSize)]
 	public class StatisticsScreen : SlidingMenuActivity 
 	{
+		/// <summary>
+		/// string: the address of the statistics page to show.
+		/// </summary>
+		public const string EXTRA_ADDRESS = "DASH_TAG";
+
 		private string _tag;
 		protected override void OnCreate(Bundle bundle)
 		{

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using Core.BL;
+
+namespace GUIAndroid.Adapters
+{
+    /// <summary>
+    /// Sports as groups and their championships as children, both in the dictionaries'
+    /// enumeration order. Group ids are sport ids and child ids championship ids; each
+    /// championship row has a check box. The checked championship ids are kept apart from the
+    /// data, so they survive SetData.
+    /// </summary>
+    public class SportTypesExpandableListAdapter : BaseExpandableListAdapter
+    {
+        private readonly Activity context;
+        private Dictionary<long, SportType> sportTypes;
+        private readonly List<long> checkedIds = new List<long>();
+
+        /// <summary>
+        /// Raised when the user checks or unchecks a championship; the argument is the adapter.
+        /// </summary>
+        public event Action<object> ItemsSelectionChanged;
+
+        /// <summary>
+        /// The key of Championship.EventsCountByPeriod whose count the rows show; null shows the
+        /// championship's whole EventsCount.
+        /// </summary>
+        public string PeriodFilterKey { get; set; }
+
+        public SportTypesExpandableListAdapter(Activity context, Dictionary<long, SportType> sportTypes)
+        {
+            this.context = context;
+            this.sportTypes = sportTypes ?? new Dictionary<long, SportType>();
+        }
+
+        public void SetData(Dictionary<long, SportType> sportTypes)
+        {
+            this.sportTypes = sportTypes ?? new Dictionary<long, SportType>();
+        }
+
+        public long[] GetCheckedItemIds()
+        {
+            return checkedIds.ToArray();
+        }
+
+        /// <summary>
+        /// Replaces the checked championship ids; null checks nothing.
+        /// </summary>
+        public void SetCheckedItemIds(long[] ids)
+        {
+            checkedIds.Clear();
+            if (ids != null)
+                checkedIds.AddRange(ids.Distinct());
+        }
+
+        public void SelectAllItems()
+        {
+            checkedIds.AddRange(sportTypes.Values.SelectMany(s => s.Championships.Keys).Distinct().Where(id => !checkedIds.Contains(id)).ToList());
+        }
+
+        public void DeselectAllItems()
+        {
+            checkedIds.Clear();
+        }
+
+        public override int GroupCount
+        {
+            get { return sportTypes.Count; }
+        }
+
+        public override bool HasStableIds
+        {
+            get { return true; }
+        }
+
+        public override Java.Lang.Object GetGroup(int groupPosition)
+        {
+            return sportTypes.ElementAt(groupPosition).Value.Name;
+        }
+
+        public override long GetGroupId(int groupPosition)
+        {
+            return sportTypes.ElementAt(groupPosition).Key;
+        }
+
+        public override int GetChildrenCount(int groupPosition)
+        {
+            return sportTypes.ElementAt(groupPosition).Value.Championships.Count;
+        }
+
+        public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
+        {
+            return sportTypes.ElementAt(groupPosition).Value.Championships.ElementAt(childPosition).Value.Name;
+        }
+
+        public override long GetChildId(int groupPosition, int childPosition)
+        {
+            return sportTypes.ElementAt(groupPosition).Value.Championships.ElementAt(childPosition).Key;
+        }
+
+        public override bool IsChildSelectable(int groupPosition, int childPosition)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// The sport's icon, its name and the number of its championships shown.
+        /// </summary>
+        public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
+        {
+            SportType sportType = sportTypes.ElementAt(groupPosition).Value;
+            View view = convertView ?? context.LayoutInflater.Inflate(Resource.Layout.SportItemGroup, null);
+
+            // The icon is found by name, "ic_<sport id>_24"; GetIdentifier gives 0 when there is
+            // none, and the generic icon is used.
+            int icon = context.Resources.GetIdentifier(string.Format("ic_{0}_24", sportType.Id), "drawable", context.PackageName);
+            view.FindViewById<ImageView>(Resource.Id.ivSportIcon).SetImageResource(icon > 0 ? icon : Resource.Drawable.ic_sport_generic);
+
+            view.FindViewById<TextView>(Resource.Id.SportName).Text = sportType.Name;
+            view.FindViewById<TextView>(Resource.Id.tvItemsCount).Text = sportType.Championships.Count.ToString();
+
+            return view;
+        }
+
+        /// <summary>
+        /// The championship's name, its number of events and its check box.
+        /// </summary>
+        public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
+        {
+            Championship championship = sportTypes.ElementAt(groupPosition).Value.Championships.ElementAt(childPosition).Value;
+            View view = convertView;
+            CompoundButton check;
+
+            if (view == null)
+            {
+                view = context.LayoutInflater.Inflate(Resource.Layout.ElementSelectorFilter, null);
+                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
+                // Attached once per inflated row; the handler reads the championship id from Tag,
+                // because a reused row shows another championship.
+                check.Click += OnCheckClick;
+            }
+            else
+            {
+                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
+            }
+
+            check.Tag = championship.Id;
+            check.Checked = checkedIds.Contains(championship.Id);
+
+            view.FindViewById<TextView>(Resource.Id.tvElementName).Text = championship.Name;
+            view.FindViewById<TextView>(Resource.Id.tvItemsCount).Text = EventsCount(championship).ToString();
+
+            return view;
+        }
+
+        private long EventsCount(Championship championship)
+        {
+            long count;
+            if (PeriodFilterKey != null && championship.EventsCountByPeriod.TryGetValue(PeriodFilterKey, out count))
+                return count;
+            return championship.EventsCount;
+        }
+
+        private void OnCheckClick(object sender, EventArgs e)
+        {
+            CompoundButton check = (CompoundButton)sender;
+            long id = (long)check.Tag;
+
+            if (check.Checked)
+            {
+                if (!checkedIds.Contains(id))
+                    checkedIds.Add(id);
+            }
+            else
+            {
+                checkedIds.Remove(id);
+            }
+
+            Action<object> handler = ItemsSelectionChanged;
+            if (handler != null)
+                handler(this);
+        }
+
+        /// <summary>
+        /// Stops any animation still running on a row that leaves the screen, so the row starts
+        /// still when it is reused.
+        /// </summary>
+        public class RecyclerListener : Java.Lang.Object, AbsListView.IRecyclerListener
+        {
+            public RecyclerListener()
+            {
+            }
+
+            public void OnMovedToScrapHeap(View view)
+            {
+                view.Animation = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using Core.BL;
+
+namespace GUIAndroid.Screens
+{
+    /// <summary>
+    /// The sports of the sport filter, each with a check box, in the dictionary's enumeration
+    /// order; the row id is the sport id. Every sport starts checked, as no filter shows them all.
+    /// </summary>
+    public class SportTypesFilterAdapter : BaseAdapter
+    {
+        private readonly Activity context;
+        private readonly Dictionary<long, SportType> sportTypes;
+        private readonly List<long> checkedIds;
+
+        public SportTypesFilterAdapter(Activity context, Dictionary<long, SportType> sportTypes)
+        {
+            this.context = context;
+            this.sportTypes = sportTypes ?? new Dictionary<long, SportType>();
+            checkedIds = this.sportTypes.Keys.ToList();
+        }
+
+        public long[] GetCheckedItemIds()
+        {
+            return checkedIds.ToArray();
+        }
+
+        /// <summary>
+        /// Replaces the checked ids; null checks nothing.
+        /// </summary>
+        public void SetCheckedItemIds(long[] ids)
+        {
+            checkedIds.Clear();
+            if (ids != null)
+                checkedIds.AddRange(ids.Distinct());
+        }
+
+        public void SelectAllItems()
+        {
+            checkedIds.AddRange(sportTypes.Keys.Where(id => !checkedIds.Contains(id)).ToList());
+        }
+
+        public void DeselectAllItems()
+        {
+            checkedIds.Clear();
+        }
+
+        public override int Count
+        {
+            get { return sportTypes.Count; }
+        }
+
+        public override bool HasStableIds
+        {
+            get { return true; }
+        }
+
+        public override Java.Lang.Object GetItem(int position)
+        {
+            return sportTypes.ElementAt(position).Value.Name;
+        }
+
+        public override long GetItemId(int position)
+        {
+            return sportTypes.ElementAt(position).Key;
+        }
+
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            SportType sportType = sportTypes.ElementAt(position).Value;
+            View view = convertView;
+            CompoundButton check;
+
+            if (view == null)
+            {
+                view = context.LayoutInflater.Inflate(Resource.Layout.FilterSportItem, null);
+                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
+                // Attached once per inflated row; the handler reads the sport id from Tag.
+                check.Click += OnCheckClick;
+            }
+            else
+            {
+                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
+            }
+
+            check.Tag = sportType.Id;
+            check.Checked = checkedIds.Contains(sportType.Id);
+            view.FindViewById<TextView>(Resource.Id.SportItemTextView).Text = sportType.Name;
+
+            return view;
+        }
+
+        private void OnCheckClick(object sender, EventArgs e)
+        {
+            CompoundButton check = (CompoundButton)sender;
+            long id = (long)check.Tag;
+
+            if (check.Checked)
+            {
+                if (!checkedIds.Contains(id))
+                    checkedIds.Add(id);
+            }
+            else
+            {
+                checkedIds.Remove(id);
+            }
+        }
+
+        /// <summary>
+        /// Stops any animation still running on a row that leaves the screen, so the row starts
+        /// still when it is reused.
+        /// </summary>
+        public class RecyclerListener : Java.Lang.Object, AbsListView.IRecyclerListener
+        {
+            public RecyclerListener()
+            {
+            }
+
+            public void OnMovedToScrapHeap(View view)
+            {
+                view.Animation = null;
+            }
+        }
+    }
+}
