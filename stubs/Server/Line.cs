@@ -52,7 +52,7 @@ namespace StandIn
             }
             long md = r.Long("modifyDate");
             w.Check(md);
-            var found = ids.Where(id => w.Events.TryGetValue(id, out var x) && x.Status < 3).Select(id => w.Events[id]).ToList();
+            var found = w.Events.Values.Where(x => ids.Contains(x.Id) && x.Status < 3).ToList();
             return Tree(found.Where(x => x.Version > md), r.Iso, Detail.All, ids.Except(found.Select(x => x.Id)).ToList());
         }
 

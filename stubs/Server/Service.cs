@@ -88,7 +88,16 @@ namespace StandIn
                 var update = typeof(Core.DAL.SettingsManager).GetMethod("ParseUpdateReply", BindingFlags.NonPublic | BindingFlags.Instance);
                 var manager = typeof(Core.DAL.SettingsManager).GetField("_me", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 var asked = new Recorder();
-                update.Invoke(manager, new object[] { new Core.DL.ApiCallCompletedEventArgs(asked.Dictionary(), "probe") });
+                var log = Console.Error;
+                Console.SetError(System.IO.TextWriter.Null);   // the parser logs the missing key it asks for
+                try
+                {
+                    update.Invoke(manager, new object[] { new Core.DL.ApiCallCompletedEventArgs(asked.Dictionary(), "probe") });
+                }
+                finally
+                {
+                    Console.SetError(log);
+                }
                 UpdateStatus = asked.Asked.FirstOrDefault();
             }
 

@@ -19,6 +19,7 @@ namespace StandIn
         public int[] PlayValues;
         public List<(JsonNode Name, double Rate)> Stats = new List<(JsonNode, double)>();
         public int TotalMinutes { get { return Periods * PeriodMinutes; } }
+        public int Duration { get { return TotalMinutes + (Periods - 1) * BreakMinutes; } }   // start to end, breaks included
     }
 
     sealed class Champ
@@ -144,7 +145,7 @@ namespace StandIn
                     e.Outright = d["outright"].AsObject().Select(kv => (kv.Key, (double)kv.Value)).ToList();
                 Clock(e, now);
                 if (e.Status == 3)
-                    e.End = e.Start.AddMinutes(e.Sport.TotalMinutes + (e.Sport.Periods - 1) * e.Sport.BreakMinutes);
+                    e.End = e.Start.AddMinutes(e.Sport.Duration);
                 for (int i = 0; i < e.Stats.Length; i++)
                     e.Stats[i] = Poisson(rnd, e.Sport.Stats[i / 2].Rate * e.Minute / e.Sport.TotalMinutes);
                 e.Prices = Price(e, false);
@@ -430,7 +431,7 @@ namespace StandIn
                             Start = FromApi(day + TimeSpan.Parse(c.Kickoffs[k % c.Kickoffs.Count])), Rate = s.Rate, Status = 3,
                             Period = s.Periods - 1, Minute = s.TotalMinutes, HasStats = true, Version = Floor, Stats = new int[2 * s.Stats.Count]
                         };
-                        e.End = e.Start.AddMinutes(s.TotalMinutes + (s.Periods - 1) * s.BreakMinutes);
+                        e.End = e.Start.AddMinutes(s.Duration);
                         for (int p = 0; p < s.Periods; p++)
                         {
                             var score = new int[2];

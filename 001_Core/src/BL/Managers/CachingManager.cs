@@ -35,7 +35,7 @@ namespace Core.BL.Managers
 
 				// WAL journaling lets reads proceed while a write is in progress on this shared
 				// connection.
-				_conn.Execute("PRAGMA journal_mode = WAL;");
+				_conn.ExecuteScalar<string>("PRAGMA journal_mode = WAL;");
 			}
 			catch (Exception ex)
 			{
@@ -199,6 +199,8 @@ namespace Core.BL.Managers
 
 			var task = Task.Factory.StartNew(()=>
 				{
+					_conn.CreateTable<SectionCover<T>>(CreateFlags.ImplicitPK | CreateFlags.ImplicitIndex | CreateFlags.AutoIncPK);
+
 					// Every row of the section is deleted first, so the section holds only the
 					// newest data after the insert.
 					foreach (var item in _conn.Table<SectionCover<T>>().Where(_ => _.Section == Section))
