@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using System.Net;
 using System.Net.Sockets;
 using Core.DL;
@@ -19,8 +22,9 @@ namespace Tests
         public ServerFixture()
         {
             Port = FreePort();
-            App = StandIn.StandInServer.Start("https://127.0.0.1:" + Port);
+            App = StandIn.StandInServer.Start("https://127.0.0.1:" + Port, TestData());
             BaseSource.SetUserAgent("tests", "1");
+            BaseSource.CoreWebsocketIPs = new[] { new CoreWebsocketServer("127.0.0.1", "wss", Port) };
             UseServers();
         }
 
@@ -34,6 +38,25 @@ namespace Tests
         {
             BaseSource.CoreIPs = servers.Length > 0 ? servers : new[] { Server };
         }
+
+        /// <summary>
+        /// The server's own data, with a one-second tick and the live basketball match 3002 in its
+        /// last seconds, so that tests see odds move and an event end.
+        /// </summary>
+        static string TestData()
+        {
+            string source = Path.Combine(AppContext.BaseDirectory, "data"), folder = Path.Combine(Path.GetTempPath(), "stand-in-test-data");
+            Directory.CreateDirectory(folder);
+            foreach (var file in Directory.GetFiles(source))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+            var world = JsonNode.Parse(File.ReadAllText(Path.Combine(source, "world.json")));
+            world["tickSeconds"] = 1;
+            world["events"].AsArray().Single(e => (long)e["id"] == EndingEvent)["start"] = -56.9;
+            File.WriteAllText(Path.Combine(folder, "world.json"), world.ToJsonString());
+            return folder;
+        }
+
+        public const long EndingEvent = 3002;
 
         /// <summary>A port of this machine that nothing listens on.</summary>
         public static int FreePort()
