@@ -13,8 +13,11 @@ namespace Tests
     {
         readonly CancellationToken none = CancellationToken.None;
 
+        readonly ServerFixture server;
+
         public LineTests(ServerFixture server)
         {
+            this.server = server;
             server.UseServers();
         }
 
@@ -83,6 +86,7 @@ namespace Tests
         [Fact]
         public async Task DetailedLiveThenAnIncrementalUpdateChangesOddsAndDeletesTheEndedEvent()
         {
+            using var world = server.WorldWithAnEndingEvent();
             long[] ids = { 1001, ServerFixture.EndingEvent };
             var held = await BetsManager.GetLiveEventsDetailedTaskAsync(none, 0, ids, "eng");
             Assert.Null(held.Error);

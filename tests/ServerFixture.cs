@@ -22,7 +22,7 @@ namespace Tests
         public ServerFixture()
         {
             Port = FreePort();
-            App = StandIn.StandInServer.Start("https://127.0.0.1:" + Port, TestData());
+            App = StandIn.StandInServer.Start("https://127.0.0.1:" + Port, TestData(false));
             BaseSource.SetUserAgent("tests", "1");
             BaseSource.CoreWebsocketIPs = new[] { new CoreWebsocketServer("127.0.0.1", "wss", Port) };
             UseServers();
@@ -40,23 +40,59 @@ namespace Tests
         }
 
         /// <summary>
-        /// The server's own data, with a one-second tick and the live basketball match 3002 in its
-        /// last seconds, so that tests see odds move and an event end.
+        /// The server's own data with a one-second tick, so that tests see odds move; with
+        /// ending, the live basketball match 3002 is in its last seconds and leaves the live
+        /// scores as soon as it ends.
         /// </summary>
-        static string TestData()
+        static string TestData(bool ending)
         {
-            string source = Path.Combine(AppContext.BaseDirectory, "data"), folder = Path.Combine(Path.GetTempPath(), "stand-in-test-data");
+            string source = Path.Combine(AppContext.BaseDirectory, "data"), folder = Path.Combine(Path.GetTempPath(), "stand-in-test-data-" + ending);
             Directory.CreateDirectory(folder);
             foreach (var file in Directory.GetFiles(source))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
             var world = JsonNode.Parse(File.ReadAllText(Path.Combine(source, "world.json")));
             world["tickSeconds"] = 1;
-            world["events"].AsArray().Single(e => (long)e["id"] == EndingEvent)["start"] = -56.9;
+            if (ending)
+            {
+                world["events"].AsArray().Single(e => (long)e["id"] == EndingEvent)["start"] = -56.9;
+                world["recentMinutes"] = 0;
+            }
             File.WriteAllText(Path.Combine(folder, "world.json"), world.ToJsonString());
             return folder;
         }
 
         public const long EndingEvent = 3002;
+
+        /// <summary>
+        /// A second stand-in whose match 3002 ends a few seconds after it starts; the Core uses it
+        /// until this is disposed.
+        /// </summary>
+        public IDisposable WorldWithAnEndingEvent()
+        {
+            int port = FreePort();
+            var app = StandIn.StandInServer.Start("https://127.0.0.1:" + port, TestData(true));
+            UseServers(new CoreServer("127.0.0.1", null, port));
+            return new Stopper(() =>
+            {
+                UseServers();
+                app.StopAsync().GetAwaiter().GetResult();
+            });
+        }
+
+        sealed class Stopper : IDisposable
+        {
+            readonly Action stop;
+
+            public Stopper(Action stop)
+            {
+                this.stop = stop;
+            }
+
+            public void Dispose()
+            {
+                stop();
+            }
+        }
 
         /// <summary>A port of this machine that nothing listens on.</summary>
         public static int FreePort()

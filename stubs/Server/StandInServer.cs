@@ -211,7 +211,7 @@ namespace StandIn
                 return;
             }
             if (http.Request.HasFormContentType)
-                req.Form = await http.Request.ReadFormAsync();
+                req.Form = await ReadForm(http.Request);
             JsonObject reply;
             try
             {
@@ -230,6 +230,33 @@ namespace StandIn
             }
             http.Response.ContentType = "application/json; charset=utf-8";
             await http.Response.WriteAsync(reply.ToJsonString());
+        }
+
+        /// <summary>
+        /// The request's form. ASP.NET refuses a form value holding a NUL character, which the
+        /// client's error reports can carry (placeholder keys), so such a form is decoded here.
+        /// </summary>
+        static async Task<IFormCollection> ReadForm(HttpRequest request)
+        {
+            request.EnableBuffering();
+            try
+            {
+                return await request.ReadFormAsync();
+            }
+            catch (InvalidDataException)
+            {
+                request.Body.Position = 0;
+                string body = await new StreamReader(request.Body).ReadToEndAsync();
+                var fields = new Dictionary<string, Microsoft.Extensions.Primitives.StringValues>();
+                foreach (var pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int eq = pair.IndexOf('=');
+                    string key = Uri.UnescapeDataString((eq < 0 ? pair : pair.Substring(0, eq)).Replace('+', ' '));
+                    string value = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1).Replace('+', ' '));
+                    fields[key] = fields.TryGetValue(key, out var old) ? Microsoft.Extensions.Primitives.StringValues.Concat(old, value) : value;
+                }
+                return new FormCollection(fields);
+            }
         }
 
         static JsonObject Obj(IEnumerable<KeyValuePair<string, JsonNode>> items)
