@@ -28,6 +28,8 @@ namespace Tests
 
             Assert.Null(sports.Error);
             Assert.Equal(new[] { "Football", "Ice hockey", "Basketball" }, sports.Reply.Values.Select(s => s.Name));
+            // The earliest event start is each sport's closest event, which the time filter reads.
+            Assert.All(sports.Reply.Values, s => Assert.Equal(s.Championships.Values.SelectMany(c => c.Events.Values).Min(e => e.BeginTime), s.ClosestEvent));
         }
 
         [Fact]

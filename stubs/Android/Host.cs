@@ -260,7 +260,8 @@ namespace AndroidStandIn
         }
 
         // A click on a child of an expanded group of an ExpandableListView; a negative child clicks
-        // the group.
+        // the group. A child row whose own view has a click listener takes the tap itself, as on a
+        // device.
         public static void Child(int listId, int group, int child)
         {
             if (child < 0)
@@ -269,7 +270,16 @@ namespace AndroidStandIn
                 return;
             }
             UiQueue.Enter();
-            ExpandableList(listId).ClickChild(group, child);
+            ExpandableListView list = ExpandableList(listId);
+            ListRow row = list.Rows().FirstOrDefault(r => r.Label == "child " + group + "." + child);
+            if (row != null && row.View.Clickable)
+            {
+                row.View.PerformClick();
+            }
+            else
+            {
+                list.ClickChild(group, child);
+            }
             Device.Navigator.Settle();
         }
 
@@ -596,7 +606,8 @@ namespace AndroidStandIn
             }
 
             // The nearest clickable view from the target outwards takes the tap; a row's root
-            // passes it to the list as an item click.
+            // passes it to the list as an item click. When none does, the tap lands on the first
+            // visible clickable view inside the target, as a touch on it lands on a child.
             internal void Click(View target)
             {
                 for (View view = target; view != null; view = view.parent)
@@ -617,7 +628,35 @@ namespace AndroidStandIn
                         return;
                     }
                 }
-                throw new InvalidOperationException(IdName(id) + " does not react to a tap: no click listener on it or around it.");
+                View inner = Inside(target);
+                if (inner != null)
+                {
+                    if (!inner.Enabled)
+                    {
+                        throw new InvalidOperationException(IdName(id) + ": the view inside it that takes the tap is disabled.");
+                    }
+                    inner.PerformClick();
+                    return;
+                }
+                throw new InvalidOperationException(IdName(id) + " does not react to a tap: no click listener on it, around it or inside it.");
+            }
+
+            private static View Inside(View view)
+            {
+                ViewGroup group = view as ViewGroup;
+                if (group == null)
+                {
+                    return null;
+                }
+                foreach (View child in group.children.Where(c => c.Visibility == ViewStates.Visible))
+                {
+                    View found = child.Clickable ? child : Inside(child);
+                    if (found != null)
+                    {
+                        return found;
+                    }
+                }
+                return null;
             }
 
             internal static View Named(View root, string name)

@@ -104,6 +104,14 @@ namespace Android.Widget
         }
     }
 
+    public class CheckBox : CompoundButton
+    {
+        public CheckBox(Context context)
+            : base(context)
+        {
+        }
+    }
+
     public class EditText : TextView
     {
         public EditText(Context context)

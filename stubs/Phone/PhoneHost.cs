@@ -44,7 +44,7 @@ namespace Phone
         /// <summary>
         /// Carries out one command and returns the screen after it, or null for quit. Ids are the
         /// names of the app's Resource.Id fields; "tap positive|negative|neutral" taps a button of
-        /// the open dialog.
+        /// the open dialog and "item items <position>" a row of its list.
         /// </summary>
         public string Execute(string line)
         {
@@ -64,7 +64,10 @@ namespace Phone
                         Host.Tap(Host.Id(words[1]));
                     break;
                 case "item":
-                    Host.Item(Host.Id(words[1]), int.Parse(words[2]));
+                    if (Host.CurrentDialog != null && words[1] == "items")
+                        Host.DialogItem(int.Parse(words[2]));
+                    else
+                        Host.Item(Host.Id(words[1]), int.Parse(words[2]));
                     break;
                 case "child":
                     string[] rest = words[2].Split(' ');

@@ -55,10 +55,13 @@ namespace Core.BL
         }
 
         /// <summary>
-        /// Orders the events by the ordering rules; without rules, by begin time, then order.
+        /// Orders the events by the ordering rules; without rules, by begin time, then order. The
+        /// earliest begin time becomes ClosestEvent.
         /// </summary>
         public void SortEvents()
         {
+            if (this.Events.Count > 0)
+                this.ClosestEvent = this.Events.Values.Min(e => e.BeginTime);
             var rules = this.OrderingRules != null && this.OrderingRules.Count > 0
                 ? this.OrderingRules
                 : new List<string> { "begin_time", "order" };

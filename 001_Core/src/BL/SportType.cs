@@ -40,10 +40,13 @@ namespace Core.BL
         }
 
         /// <summary>
-        /// Orders the championships by their Order, then by name.
+        /// Orders the championships by their Order, then by name. The closest of their
+        /// ClosestEvent becomes the sport's.
         /// </summary>
         public void SortChampionships()
         {
+            if (this.Championships.Values.Any(c => c.ClosestEvent.HasValue))
+                this.ClosestEvent = this.Championships.Values.Where(c => c.ClosestEvent.HasValue).Min(c => c.ClosestEvent);
             this.Championships = this.Championships.Values.OrderBy(c => c.Order).ThenBy(c => c.Name).ToDictionary(c => c.Id);
         }
 

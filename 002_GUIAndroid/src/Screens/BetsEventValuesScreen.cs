@@ -47,7 +47,8 @@ namespace GUIAndroid.Screens
                 }
                 else
                 {
-                    sportEvent = Serializer.BinaryDeserializeObject<SportEvent>(Intent.GetByteArrayExtra(EXTRA_EVENT));
+                    // EventsListCalendarFragment passes the event under its hidden name.
+                    sportEvent = Serializer.BinaryDeserializeObject<SportEvent>(Intent.GetByteArrayExtra(EXTRA_EVENT) ?? Intent.GetByteArrayExtra(global::b.a(15789)));
                 }
             }
             catch (Exception e)

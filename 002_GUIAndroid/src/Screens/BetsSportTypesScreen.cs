@@ -26,26 +26,24 @@ namespace GUIAndroid.Screens
             SetContentView(Resource.Layout.bets_sports_types_screen);
 
             SetSlidingMenuView(Resource.Layout.menu_lite);
-            CreateSlidingMenu(Resource.Integer.bets_config_screen_sliding_menu_margin);
+            CreateSlidingMenu(Resource.String.BetsSportTypesTitle);
 
             // The initial fragment is added only when the back stack is empty, so a recreated
             // activity keeps its restored fragments instead of stacking a second list.
             if (!(this.SupportFragmentManager.BackStackEntryCount > 0))
             {
                 var narrowScreen = FindViewById(Resource.Id.GalleryContainer);
-                // Narrow mode is decided by the layout: the gallery container must exist and be
-                // visible. isNarrow is set only inside this branch, so with a non-empty back stack
-                // it keeps its default of false.
-                isNarrow = (narrowScreen != null && narrowScreen.Visibility == ViewStates.Visible);
-                if (!isNarrow)
+                // Narrow mode is decided by the layout: wide mode needs the gallery container to
+                // exist and be visible. isNarrow is set only inside this branch, so with a non-empty
+                // back stack it keeps its default of false.
+                isNarrow = !(narrowScreen != null && narrowScreen.Visibility == ViewStates.Visible);
+                // The sports list is the root in both modes, so Back leaves the screen.
+                SportTypesFragment sportsFragment = SupportFragmentManager.FindFragmentByTag(FragmentIDs.SPORT_TYPES_LIST) as SportTypesFragment;
+                if (sportsFragment == null)
                 {
-                    SportTypesFragment sportsFragment = SupportFragmentManager.FindFragmentByTag(FragmentIDs.SPORT_TYPES_LIST) as SportTypesFragment;
-                    if (sportsFragment == null)
-                    {
-                        sportsFragment = new SportTypesFragment();
-                    }
-                    SwitchScreens(sportsFragment, replace: false, addToBackStack: true, tagToFind: FragmentIDs.SPORT_TYPES_LIST);
+                    sportsFragment = new SportTypesFragment();
                 }
+                SwitchScreens(sportsFragment, replace: true, addToBackStack: false, tagToFind: FragmentIDs.SPORT_TYPES_LIST);
 
             }
         }

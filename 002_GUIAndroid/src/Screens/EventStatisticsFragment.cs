@@ -81,9 +81,9 @@ namespace GUIAndroid.Screens
 
 		private async Task GetStatisticAsync()
 		{
-			// A new load starts only when ClearAsyncOperations returns true; otherwise the call
-			// does nothing.
-			if (ClearAsyncOperations())
+			// A new load starts only when ClearAsyncOperations returns false; when it returns true
+			// it has just cancelled a pending load, and the call does nothing more.
+			if (!ClearAsyncOperations())
 			{
 				// Prepare a cancellation source and save it
 				var cts = new CancellationTokenSource();

@@ -34,7 +34,7 @@ namespace GUIAndroid.Screens
             SetContentView(Resource.Layout.specific_sport_section);
 
             SetSlidingMenuView(Resource.Layout.side_nav_on_other_screens);
-            CreateSlidingMenu(Resource.Menu.drawer_menu);
+            CreateSlidingMenu(Resource.String.liveCalendar);
 
             // Only an empty back stack gets a fresh root list, so a restored stack showing the
             // filter is left as it is.

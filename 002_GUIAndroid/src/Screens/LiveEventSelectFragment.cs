@@ -31,13 +31,14 @@ namespace GUIAndroid.Screens
         public static LiveEventSelectFragment NewInstance(long[] selectedSports)
         {
             var fragment = new LiveEventSelectFragment { Arguments = new Bundle() };
-            fragment.Arguments.PutLongArray("ignoreEvents", new long[] { });
+            fragment.Arguments.PutLongArray("ignoreEvents", selectedSports);
 
             return fragment;
         }
 
-        public LiveEventSelectFragment()
+        public override void OnCreate(Bundle savedInstanceState)
         {
+            base.OnCreate(savedInstanceState);
             autorefreshTimer.Elapsed += autorefreshTimer_Elapsed;
         }
 

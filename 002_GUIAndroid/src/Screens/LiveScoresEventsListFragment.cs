@@ -236,9 +236,10 @@ namespace GUIAndroid.Screens
 			CancellationToken ct;
 			try
 			{
-				// Nothing runs unless ClearAsyncOperations returns true. The new token source is
-				// tracked in ctsList so later calls can cancel it.
-				if (ClearAsyncOperations ())
+				// Nothing runs when ClearAsyncOperations returns true, that is when it has just
+				// cancelled a pending request. The new token source is tracked in ctsList so later
+				// calls can cancel it.
+				if (!ClearAsyncOperations ())
 				{
 					cts = new CancellationTokenSource ();
 					ctsList.Add(cts);

@@ -24,8 +24,9 @@ namespace GUIAndroid.Screens
 		private SportTypesAdapter adapter;
 		private long[] savedSportTypeIds;
 
-		public LiveSportTypeSelectFragment() : base()
+		public override void OnCreate(Bundle savedInstanceState)
 		{
+			base.OnCreate(savedInstanceState);
 			autorefreshTimer.Elapsed += OnAutorefreshTimerElapsed;
 		}
 

@@ -104,11 +104,11 @@ namespace GUIAndroid.Screens
 			SetSupportProgressBarVisibility(false);
 
 			// The sliding menu view is set before the content and CreateSlidingMenu, which wires
-			// the side menu from Resource.Menu.SideMenu.
+			// the side menu with the app's name as its title.
 			SetSlidingMenuView(Resource.Layout.SlidingMenu);
 			// Set our view from the "main" layout resource
 			SetContentView(Resource.Layout.AppMain);
-			CreateSlidingMenu(Resource.Menu.SideMenu);
+			CreateSlidingMenu(Resource.String.app_name);
 			View btn_bet_container = FindViewById(Resource.Id.home_button_bet);
 			if (btn_bet_container != null)
 			{

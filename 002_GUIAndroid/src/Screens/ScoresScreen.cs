@@ -30,7 +30,7 @@ namespace GUIAndroid.Screens
 		{
 			base.OnCreate (bundle);
 			SetContentView(Resource.Layout.frame_screen);
-			CreateSlidingMenu (Resource.Drawable.shadow);
+			CreateSlidingMenu (Resource.String.ScoresTitle);
 			SetSlidingMenuView (Resource.Layout.menu);
 
 			long[] selected_ids;

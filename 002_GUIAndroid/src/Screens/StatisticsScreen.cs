@@ -22,7 +22,7 @@ namespace GUIAndroid.Screens
 			base.OnCreate(bundle);
 			SetContentView(Resource.Layout.statistics);
 			SetSlidingMenuView(Resource.Layout.sliding_non_listable_profile_menu);
-			CreateSlidingMenu(Resource.Layout.home_page_activity_content);
+			CreateSlidingMenu(Resource.String.statistics);
 
 			// On first creation the section tag comes from the launching intent; after a restart
 			// it comes from the saved state, so the same section is shown again.
