@@ -337,6 +337,24 @@ namespace AndroidStandIn
             Device.Navigator.Settle();
         }
 
+        // Replaces the text of the open dialog's own view without an id (shown as [view]), an
+        // EditText given with SetView.
+        public static void TypeInDialog(string text)
+        {
+            UiQueue.Enter();
+            EditText edit = Finder.Named(OpenDialog().Content, "view") as EditText;
+            if (edit == null)
+            {
+                throw new InvalidOperationException("The open dialog has no text field without an id.");
+            }
+            if (!edit.Enabled)
+            {
+                throw new InvalidOperationException("The dialog's text field is disabled.");
+            }
+            edit.Text = text;
+            Device.Navigator.Settle();
+        }
+
         // Turns a NumberPicker to a value; its listener hears of the change.
         public static void Pick(int viewId, int value)
         {

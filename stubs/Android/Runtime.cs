@@ -460,6 +460,11 @@ namespace AndroidStandIn
             }
             if (custom != null)
             {
+                // A view without an id is named "view", so the host can type into it.
+                if (custom.Id == View.NoId && custom.standInName == null)
+                {
+                    custom.standInName = "view";
+                }
                 root.AddView(custom);
             }
             if (Adapter != null)

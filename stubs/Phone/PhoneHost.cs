@@ -12,7 +12,7 @@ namespace Phone
 {
     public sealed class PhoneHost
     {
-        public const string Commands = "tap <id> | item <list-id> <position> | child <list-id> <group> <child> | menu <item-id> | type <id> <text> | back | wait <seconds> | screen | quit";
+        public const string Commands = "tap <id> | item <list-id> <position> | child <list-id> <group> <child> | menu <item-id> | type <id>|view <text> | date <calendar-id> <yyyy-MM-dd> | month <calendar-id> next|prev | pick <picker-id> <value> | drawer open|close | back | wait <seconds> | screen | quit";
 
         /// <summary>
         /// Starts the app against the server ("ip:port"), with the device's files in dataFolder;
@@ -44,7 +44,10 @@ namespace Phone
         /// <summary>
         /// Carries out one command and returns the screen after it, or null for quit. Ids are the
         /// names of the app's Resource.Id fields; "tap positive|negative|neutral" taps a button of
-        /// the open dialog and "item items <position>" a row of its list.
+        /// the open dialog, "item items <position>" a row of its list and "type view <text>" types
+        /// into its text field without an id; "date", "month" and "pick" tap a day of a calendar,
+        /// swipe it a month on or back, and turn a number picker; "drawer" opens or closes the
+        /// screen's drawer as a swipe from the edge does.
         /// </summary>
         public string Execute(string line)
         {
@@ -77,7 +80,22 @@ namespace Phone
                     Host.Menu(Host.Id(words[1]));
                     break;
                 case "type":
-                    Host.Type(Host.Id(words[1]), words.Length > 2 ? words[2] : "");
+                    if (Host.CurrentDialog != null && words[1] == "view")
+                        Host.TypeInDialog(words.Length > 2 ? words[2] : "");
+                    else
+                        Host.Type(Host.Id(words[1]), words.Length > 2 ? words[2] : "");
+                    break;
+                case "date":
+                    Host.SelectDate(Host.Id(words[1]), DateTime.ParseExact(words[2], "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
+                    break;
+                case "month":
+                    Host.TurnMonth(Host.Id(words[1]), words[2] == "next");
+                    break;
+                case "pick":
+                    Host.Pick(Host.Id(words[1]), int.Parse(words[2]));
+                    break;
+                case "drawer":
+                    Host.Drawer(words[1] == "open");
                     break;
                 case "back":
                     Host.Back();

@@ -39,8 +39,8 @@ namespace StandIn
 
         /// <summary>
         /// By championships, sports or all: the pre-match events (withresults 1 or -1 adds the extra
-        /// markets). By event ids: those events with every market, wherever they are now, changed
-        /// since modifyDate, and the ids that are gone in "collections".
+        /// markets). By event ids: those of them still in the pre-match line with every market,
+        /// changed since modifyDate, and the ids that are gone from it in "collections".
         /// </summary>
         JsonNode LineEvents(Req r)
         {
@@ -52,7 +52,7 @@ namespace StandIn
             }
             long md = r.Long("modifyDate");
             w.Check(md);
-            var found = w.Events.Values.Where(x => ids.Contains(x.Id) && x.Status < 3).ToList();
+            var found = w.Events.Values.Where(x => ids.Contains(x.Id) && x.In.Contains(World.Line)).ToList();
             return Tree(found.Where(x => x.Version > md), r.Iso, Detail.All, ids.Except(found.Select(x => x.Id)).ToList());
         }
 

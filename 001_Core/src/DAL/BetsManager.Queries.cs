@@ -23,6 +23,8 @@ namespace Core.DAL
             string organizationERPCode)
         {
             ApiCallCompletedEventArgs args = await _me.src.GetFutureLiveEventsTask(token, isCurrentState, dt, organizationERPCode);
+            // The templates are brought up to date before the events' odds are parsed.
+            await ProcessTokenResponse(organizationERPCode, args);
             BLBetsManager.GetFutureLiveEventsCompletedEventArgs res = await _me.FutureLiveEventsNotificationHandler(args);
 
             return res;

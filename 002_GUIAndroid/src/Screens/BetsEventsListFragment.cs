@@ -477,7 +477,7 @@ namespace GUIAndroid.Screens
 		void EventSelectedHandler (object sender, ExpandableListView.ChildClickEventArgs e)
 		{
 			try {
-				var group = this.ChampionshipsWithEvents.ElementAt (e.GroupPosition);
+				var group = this.ChampionshipsFromEvents.ElementAt (e.GroupPosition);
 				var champ = group.Value;
 				var @event = champ.Events.ElementAt (e.ChildPosition);
 				SportEvent sel = @event.Value;

@@ -23,10 +23,11 @@ namespace GUIAndroid.Screens
             View view = base.GetChildView(groupPosition, childPosition, isLastChild, convertView, parent);
             SportEvent sportEvent = championships.ElementAt(groupPosition).Value.Events.ElementAt(childPosition).Value;
 
-            // The period name is shown when the service gives one, else the minute, else the date.
+            // The period and minute the service gives (its comment) are shown when there are some,
+            // else the minute, else the date.
             TextView period = view.FindViewById<TextView>(Resource.Id.event_begin_date);
-            if (!string.IsNullOrWhiteSpace(sportEvent.TimeName))
-                period.Text = sportEvent.TimeName;
+            if (!string.IsNullOrWhiteSpace(sportEvent.Comment))
+                period.Text = sportEvent.Comment;
             else if (sportEvent.CurrentMinute > 0)
                 period.Text = sportEvent.CurrentMinute + context.GetString(Resource.String.live_bets_minutes_postfix);
 

@@ -90,11 +90,11 @@ namespace GUIAndroid.Screens
 
             TextView eventTimeView = convertView.FindViewById<TextView>(Resource.Id.eventTime);
 
-            eventTimeView.Text = string.Format("textTimeString", item.BeginTime.Hour.ToString("D2"), item.BeginTime.Minute.ToString("D2"));
+            eventTimeView.Text = string.Format("{0}:{1}", item.BeginTime.Hour.ToString("D2"), item.BeginTime.Minute.ToString("D2"));
 
             TextView eventDateView = convertView.FindViewById<TextView>(Resource.Id.eventDate);
 
-            eventDateView.Text = string.Format("textDateTimeString", item.BeginTime.Day.ToString("D2"), item.BeginTime.Month.ToString("D2"), item.BeginTime.ToString("HH:mm"));
+            eventDateView.Text = string.Format("{0}.{1}", item.BeginTime.Day.ToString("D2"), item.BeginTime.Month.ToString("D2"), item.BeginTime.ToString("HH:mm"));
 
             TextView firstTeamView = convertView.FindViewById<TextView>(Resource.Id.firstTeam);
             // Events without a home team show their name in the first team slot.
@@ -149,7 +149,7 @@ namespace GUIAndroid.Screens
             // The extras label is hidden for zero or negative counts.
             if (item.ExtrasCount > 0)
             {
-                extrasCountView.Text = "prefixExtras" + item.ExtrasCount;
+                extrasCountView.Text = "Б. " + item.ExtrasCount;
                 extrasCountView.Visibility = Android.Views.ViewStates.Visible;
             }
             else

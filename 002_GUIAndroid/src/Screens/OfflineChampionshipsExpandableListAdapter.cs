@@ -129,7 +129,7 @@ namespace GUIAndroid.Screens
 							}
 
 							if (addComma) {
-								builder.Remove (builder.Length - 2, 2); //убрать лишний разделитель
+								builder.Remove (builder.Length - 4, 4); //убрать лишний разделитель
 								addComma = false;
 							}
 
@@ -146,13 +146,13 @@ namespace GUIAndroid.Screens
 							}
 
 							if (addComma) {
-								builder.Remove (builder.Length - 2, 2); //убрать лишний разделитель
+								builder.Remove (builder.Length - 4, 4); //убрать лишний разделитель
 								addComma = false;
 							}
 						}
 
 						if (addComma) {
-							builder.Remove (builder.Length - 2, 2); //убрать лишний разделитель
+							builder.Remove (builder.Length - 4, 4); //убрать лишний разделитель
 							addComma = false;
 						}
 
