@@ -18,7 +18,7 @@ namespace GUIAndroid.Adapters
     {
         private readonly Activity context;
         private Dictionary<long, SportType> sportTypes;
-        private readonly List<long> checkedIds = new List<long>();
+        private readonly CheckedItemIds checkedIds = new CheckedItemIds();
 
         /// <summary>
         /// Raised when the user checks or unchecks a championship; the argument is the adapter.
@@ -52,14 +52,12 @@ namespace GUIAndroid.Adapters
         /// </summary>
         public void SetCheckedItemIds(long[] ids)
         {
-            checkedIds.Clear();
-            if (ids != null)
-                checkedIds.AddRange(ids.Distinct());
+            checkedIds.Set(ids);
         }
 
         public void SelectAllItems()
         {
-            checkedIds.AddRange(sportTypes.Values.SelectMany(s => s.Championships.Keys).Distinct().Where(id => !checkedIds.Contains(id)).ToList());
+            checkedIds.Add(sportTypes.Values.SelectMany(s => s.Championships.Keys));
         }
 
         public void DeselectAllItems()
@@ -167,38 +165,17 @@ namespace GUIAndroid.Adapters
 
         private void OnCheckClick(object sender, EventArgs e)
         {
-            CompoundButton check = (CompoundButton)sender;
-            long id = (long)check.Tag;
-
-            if (check.Checked)
-            {
-                if (!checkedIds.Contains(id))
-                    checkedIds.Add(id);
-            }
-            else
-            {
-                checkedIds.Remove(id);
-            }
-
+            checkedIds.Follow((CompoundButton)sender);
             Action<object> handler = ItemsSelectionChanged;
             if (handler != null)
                 handler(this);
         }
 
         /// <summary>
-        /// Stops any animation still running on a row that leaves the screen, so the row starts
-        /// still when it is reused.
+        /// Stops any animation still running on a row that leaves the screen.
         /// </summary>
-        public class RecyclerListener : Java.Lang.Object, AbsListView.IRecyclerListener
+        public class RecyclerListener : GUIAndroid.Screens.ChampionshipsExpandableListAdapter.RecyclerListener
         {
-            public RecyclerListener()
-            {
-            }
-
-            public void OnMovedToScrapHeap(View view)
-            {
-                view.Animation = null;
-            }
         }
     }
 }

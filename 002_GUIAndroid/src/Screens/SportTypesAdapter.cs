@@ -5,6 +5,7 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
+using GUIAndroid.Adapters;
 
 namespace GUIAndroid.Screens
 {
@@ -17,7 +18,7 @@ namespace GUIAndroid.Screens
     {
         private readonly Activity context;
         private Dictionary<long, SportType> sportTypes;
-        private readonly List<long> checkedIds = new List<long>();
+        private readonly CheckedItemIds checkedIds = new CheckedItemIds();
 
         /// <summary>
         /// Raised when the user checks or unchecks a row; the argument is the adapter.
@@ -51,14 +52,12 @@ namespace GUIAndroid.Screens
         /// </summary>
         public void SetCheckedItemIds(long[] ids)
         {
-            checkedIds.Clear();
-            if (ids != null)
-                checkedIds.AddRange(ids.Distinct());
+            checkedIds.Set(ids);
         }
 
         public void SelectAllItems()
         {
-            checkedIds.AddRange(sportTypes.Keys.Where(id => !checkedIds.Contains(id)).ToList());
+            checkedIds.Add(sportTypes.Keys);
         }
 
         public void DeselectAllItems()
@@ -129,38 +128,17 @@ namespace GUIAndroid.Screens
 
         private void OnCheckClick(object sender, EventArgs e)
         {
-            CompoundButton check = (CompoundButton)sender;
-            long id = (long)check.Tag;
-
-            if (check.Checked)
-            {
-                if (!checkedIds.Contains(id))
-                    checkedIds.Add(id);
-            }
-            else
-            {
-                checkedIds.Remove(id);
-            }
-
+            checkedIds.Follow((CompoundButton)sender);
             Action<object> handler = ItemsSelectionChanged;
             if (handler != null)
                 handler(this);
         }
 
         /// <summary>
-        /// Stops any animation still running on a row that leaves the screen, so the row starts
-        /// still when it is reused.
+        /// Stops any animation still running on a row that leaves the screen.
         /// </summary>
-        public class RecyclerListener : Java.Lang.Object, AbsListView.IRecyclerListener
+        public class RecyclerListener : ChampionshipsExpandableListAdapter.RecyclerListener
         {
-            public RecyclerListener()
-            {
-            }
-
-            public void OnMovedToScrapHeap(View view)
-            {
-                view.Animation = null;
-            }
         }
     }
 }

@@ -5,6 +5,7 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
+using GUIAndroid.Adapters;
 
 namespace GUIAndroid.Screens
 {
@@ -16,13 +17,13 @@ namespace GUIAndroid.Screens
     {
         private readonly Activity context;
         private readonly Dictionary<long, SportType> sportTypes;
-        private readonly List<long> checkedIds;
+        private readonly CheckedItemIds checkedIds;
 
         public SportTypesFilterAdapter(Activity context, Dictionary<long, SportType> sportTypes)
         {
             this.context = context;
             this.sportTypes = sportTypes ?? new Dictionary<long, SportType>();
-            checkedIds = this.sportTypes.Keys.ToList();
+            checkedIds = new CheckedItemIds(this.sportTypes.Keys);
         }
 
         public long[] GetCheckedItemIds()
@@ -35,14 +36,12 @@ namespace GUIAndroid.Screens
         /// </summary>
         public void SetCheckedItemIds(long[] ids)
         {
-            checkedIds.Clear();
-            if (ids != null)
-                checkedIds.AddRange(ids.Distinct());
+            checkedIds.Set(ids);
         }
 
         public void SelectAllItems()
         {
-            checkedIds.AddRange(sportTypes.Keys.Where(id => !checkedIds.Contains(id)).ToList());
+            checkedIds.Add(sportTypes.Keys);
         }
 
         public void DeselectAllItems()
@@ -97,34 +96,14 @@ namespace GUIAndroid.Screens
 
         private void OnCheckClick(object sender, EventArgs e)
         {
-            CompoundButton check = (CompoundButton)sender;
-            long id = (long)check.Tag;
-
-            if (check.Checked)
-            {
-                if (!checkedIds.Contains(id))
-                    checkedIds.Add(id);
-            }
-            else
-            {
-                checkedIds.Remove(id);
-            }
+            checkedIds.Follow((CompoundButton)sender);
         }
 
         /// <summary>
-        /// Stops any animation still running on a row that leaves the screen, so the row starts
-        /// still when it is reused.
+        /// Stops any animation still running on a row that leaves the screen.
         /// </summary>
-        public class RecyclerListener : Java.Lang.Object, AbsListView.IRecyclerListener
+        public class RecyclerListener : ChampionshipsExpandableListAdapter.RecyclerListener
         {
-            public RecyclerListener()
-            {
-            }
-
-            public void OnMovedToScrapHeap(View view)
-            {
-                view.Animation = null;
-            }
         }
     }
 }

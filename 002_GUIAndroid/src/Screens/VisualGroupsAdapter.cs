@@ -5,6 +5,7 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
+using GUIAndroid.Adapters;
 
 namespace GUIAndroid.Screens
 {
@@ -20,13 +21,13 @@ namespace GUIAndroid.Screens
 
         private readonly Activity context;
         private readonly List<KeyValuePair<VisualGroup, long>> visualGroups;
-        private readonly List<long> checkedIds;
+        private readonly CheckedItemIds checkedIds;
 
         public VisualGroupsAdapter(Activity context, Dictionary<VisualGroup, long> visualGroups)
         {
             this.context = context;
             this.visualGroups = (visualGroups ?? new Dictionary<VisualGroup, long>()).OrderBy(g => g.Key.Order).ThenBy(g => g.Key.Name).ToList();
-            checkedIds = this.visualGroups.Select(g => g.Key.Id).ToList();
+            checkedIds = new CheckedItemIds(this.visualGroups.Select(g => g.Key.Id));
         }
 
         public long[] GetCheckedItemIds()
@@ -39,14 +40,12 @@ namespace GUIAndroid.Screens
         /// </summary>
         public void SetCheckedItemIds(long[] ids)
         {
-            checkedIds.Clear();
-            if (ids != null)
-                checkedIds.AddRange(ids.Distinct());
+            checkedIds.Set(ids);
         }
 
         public void SelectAllItems()
         {
-            checkedIds.AddRange(visualGroups.Select(g => g.Key.Id).Where(id => !checkedIds.Contains(id)).ToList());
+            checkedIds.Add(visualGroups.Select(g => g.Key.Id));
         }
 
         public void DeselectAllItems()
@@ -112,18 +111,7 @@ namespace GUIAndroid.Screens
 
         private void OnCheckClick(object sender, EventArgs e)
         {
-            CompoundButton check = (CompoundButton)sender;
-            long id = (long)check.Tag;
-
-            if (check.Checked)
-            {
-                if (!checkedIds.Contains(id))
-                    checkedIds.Add(id);
-            }
-            else
-            {
-                checkedIds.Remove(id);
-            }
+            checkedIds.Follow((CompoundButton)sender);
         }
     }
 }
