@@ -72,6 +72,19 @@ namespace Tests
             string exit = phone.Execute("child expandableListView 6 -1");
             Assert.Contains("Do you want to exit?", exit);
             Assert.StartsWith("Activity GUIAndroid.Screens.MainScreen", phone.Execute("tap negative"));
+            phone.Execute("child expandableListView 6 -1");
+            phone.Execute("tap positive");
+            Assert.True(phone.AppEnded);
+        }
+
+        [Fact]
+        public void ExitThenYesEndsTheAppAndTellsThePeriodicServiceToStop()
+        {
+            var phone = Start(out _);
+            Assert.Contains("Do you want to exit?", phone.Execute("menu action_exit"));
+            Assert.StartsWith("(no activity", phone.Execute("tap positive"));
+            Assert.True(phone.AppEnded);
+            Assert.Contains(AndroidStandIn.Host.ServiceLog, line => line.Contains("act=" + GUIAndroidService.PeriodicTasksService.ACTION_EXIT));
         }
     }
 }

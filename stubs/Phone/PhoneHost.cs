@@ -32,6 +32,12 @@ namespace Phone
             return Host.Screen();
         }
 
+        /// <summary>True once the app has finished its last activity: the session is over.</summary>
+        public bool AppEnded
+        {
+            get { return Host.CurrentActivity == null; }
+        }
+
         /// <summary>The servers file the app reads at start: a JSON array of one server.</summary>
         static void WriteServersFile(string server)
         {

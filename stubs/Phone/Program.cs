@@ -40,6 +40,11 @@ namespace Phone
                     if (screen == null)
                         break;
                     Console.WriteLine(screen);
+                    if (phone.AppEnded)
+                    {
+                        Console.WriteLine("The app has exited: no activity is left. Session ended.");
+                        break;
+                    }
                 }
                 catch (Exception error)
                 {

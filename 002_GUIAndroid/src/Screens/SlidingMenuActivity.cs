@@ -822,7 +822,7 @@ namespace GUIAndroid.Screens
 
 			Intent intent = new Intent(this, typeof(MainScreen)).AddFlags(ActivityFlags.ClearTop);
 
-			intent.SetAction(Intent.ActionMain);
+			intent.SetAction(MainScreen.ACTION_EXIT);
 			this.StartActivity(intent);
 		}
 
