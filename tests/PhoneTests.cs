@@ -86,5 +86,21 @@ namespace Tests
             Assert.True(phone.AppEnded);
             Assert.Contains(AndroidStandIn.Host.ServiceLog, line => line.Contains("act=" + GUIAndroidService.PeriodicTasksService.ACTION_EXIT));
         }
+
+        [Fact]
+        public void SettingsSurviveARestartOfTheAppWithTheSameDataFolder()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "phone-tests-restart");
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+            var phone = new PhoneHost();
+            phone.Start("127.0.0.1:" + server.Port, data);
+            Assert.Contains("#etBetsRefreshPeriod \"30\"", phone.Execute("tap flLanguage"));
+            phone.Execute("type etBetsRefreshPeriod 45");
+
+            var restarted = new PhoneHost();
+            restarted.Start("127.0.0.1:" + server.Port, data);
+            Assert.Contains("#etBetsRefreshPeriod \"45\"", restarted.Execute("tap flLanguage"));
+        }
     }
 }

@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Views;
@@ -264,9 +265,46 @@ namespace AndroidStandIn
     {
     }
 
+    // One preferences file, kept in the device's data folder as on a device: an XML map of typed
+    // entries, read when the preferences are first asked for and written on each Apply.
     internal sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private readonly string file;
+
+        internal SharedPreferences(string file)
+        {
+            this.file = file;
+            if (!File.Exists(file))
+            {
+                return;
+            }
+            foreach (XElement entry in XDocument.Load(file).Root.Elements())
+            {
+                string key = (string)entry.Attribute("name");
+                switch (entry.Name.LocalName)
+                {
+                    case "boolean":
+                        values[key] = (bool)entry.Attribute("value");
+                        break;
+                    case "long":
+                        values[key] = (long)entry.Attribute("value");
+                        break;
+                    default:
+                        values[key] = entry.Value;
+                        break;
+                }
+            }
+        }
+
+        private void Save()
+        {
+            XElement map = new XElement("map", values.Where(v => v.Value != null).Select(v => v.Value is string
+                ? new XElement("string", new XAttribute("name", v.Key), v.Value)
+                : new XElement(v.Value is bool ? "boolean" : "long", new XAttribute("name", v.Key), new XAttribute("value", v.Value))));
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            map.Save(file);
+        }
 
         public ISharedPreferencesEditor Edit()
         {
@@ -323,6 +361,7 @@ namespace AndroidStandIn
                     {
                         owner.values[change.Key] = change.Value;
                     }
+                    owner.Save();
                 }
             }
 
@@ -651,7 +690,7 @@ namespace AndroidStandIn
                 SharedPreferences prefs;
                 if (!preferences.TryGetValue(name, out prefs))
                 {
-                    prefs = new SharedPreferences();
+                    prefs = new SharedPreferences(Path.Combine(DataFolder ?? Path.GetTempPath(), "shared_prefs", name + ".xml"));
                     preferences[name] = prefs;
                 }
                 return prefs;
