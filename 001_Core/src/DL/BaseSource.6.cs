@@ -207,6 +207,11 @@ namespace Core.DL
 			return wsType;
 		}
 
+		private static async void websocket_MessageReceived(object websocket, EventArgs e)
+		{
+			return;
+		}
+
 		public Task<ApiCallCompletedEventArgs> ApiCheckTask(CancellationToken token)
 		{
 			string url = "/api-check.cfm/?a=1&t=";
