@@ -51,6 +51,16 @@ namespace GUIAndroid.Adapters
         }
 
         /// <summary>
+        /// Shows on a row's check box whether the id is checked, and tags the box with it for
+        /// Follow, because a reused row shows another item.
+        /// </summary>
+        public void Show(CompoundButton check, long id)
+        {
+            check.Tag = id;
+            check.Checked = ids.Contains(id);
+        }
+
+        /// <summary>
         /// Follows a check box the user clicked; its Tag holds the row's id.
         /// </summary>
         public void Follow(CompoundButton check)

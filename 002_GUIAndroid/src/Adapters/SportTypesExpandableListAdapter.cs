@@ -113,10 +113,7 @@ namespace GUIAndroid.Adapters
             SportType sportType = sportTypes.ElementAt(groupPosition).Value;
             View view = convertView ?? context.LayoutInflater.Inflate(Resource.Layout.SportItemGroup, null);
 
-            // The icon is found by name, "ic_<sport id>_24"; GetIdentifier gives 0 when there is
-            // none, and the generic icon is used.
-            int icon = context.Resources.GetIdentifier(string.Format("ic_{0}_24", sportType.Id), "drawable", context.PackageName);
-            view.FindViewById<ImageView>(Resource.Id.ivSportIcon).SetImageResource(icon > 0 ? icon : Resource.Drawable.ic_sport_generic);
+            view.FindViewById<ImageView>(Resource.Id.ivSportIcon).SetImageResource(GUIAndroid.Screens.SportTypesAdapter.SportIcon(context, sportType.Id));
 
             view.FindViewById<TextView>(Resource.Id.SportName).Text = sportType.Name;
             view.FindViewById<TextView>(Resource.Id.tvItemsCount).Text = sportType.Championships.Count.ToString();
@@ -130,24 +127,13 @@ namespace GUIAndroid.Adapters
         public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
         {
             Championship championship = sportTypes.ElementAt(groupPosition).Value.Championships.ElementAt(childPosition).Value;
-            View view = convertView;
-            CompoundButton check;
-
-            if (view == null)
-            {
-                view = context.LayoutInflater.Inflate(Resource.Layout.ElementSelectorFilter, null);
-                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
-                // Attached once per inflated row; the handler reads the championship id from Tag,
-                // because a reused row shows another championship.
+            View view = convertView ?? context.LayoutInflater.Inflate(Resource.Layout.ElementSelectorFilter, null);
+            CompoundButton check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
+            // Attached once per inflated row; the handler reads the championship id from Tag.
+            if (convertView == null)
                 check.Click += OnCheckClick;
-            }
-            else
-            {
-                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
-            }
 
-            check.Tag = championship.Id;
-            check.Checked = checkedIds.Contains(championship.Id);
+            checkedIds.Show(check, championship.Id);
 
             view.FindViewById<TextView>(Resource.Id.tvElementName).Text = championship.Name;
             view.FindViewById<TextView>(Resource.Id.tvItemsCount).Text = EventsCount(championship).ToString();

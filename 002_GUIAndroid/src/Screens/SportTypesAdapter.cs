@@ -88,34 +88,30 @@ namespace GUIAndroid.Screens
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             SportType sportType = sportTypes.ElementAt(position).Value;
-            View view = convertView;
-            CompoundButton check;
-
-            if (view == null)
-            {
-                view = context.LayoutInflater.Inflate(Resource.Layout.SportItem, null);
-                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
-                // Attached once per inflated row; the handler reads the sport id from Tag, because
-                // a reused row shows another sport.
+            View view = convertView ?? context.LayoutInflater.Inflate(Resource.Layout.SportItem, null);
+            CompoundButton check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
+            // Attached once per inflated row; the handler reads the sport id from Tag.
+            if (convertView == null)
                 check.Click += OnCheckClick;
-            }
-            else
-            {
-                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
-            }
 
-            check.Tag = sportType.Id;
-            check.Checked = checkedIds.Contains(sportType.Id);
+            checkedIds.Show(check, sportType.Id);
 
-            // The icon is found by name, "ic_<sport id>_24"; GetIdentifier gives 0 when there is
-            // none, and the generic icon is used.
-            int icon = context.Resources.GetIdentifier(string.Format("ic_{0}_24", sportType.Id), "drawable", context.PackageName);
-            view.FindViewById<ImageView>(Resource.Id.ivSportIcon).SetImageResource(icon > 0 ? icon : Resource.Drawable.ic_sport_generic);
+            view.FindViewById<ImageView>(Resource.Id.ivSportIcon).SetImageResource(SportIcon(context, sportType.Id));
 
             view.FindViewById<TextView>(Resource.Id.SportName).Text = sportType.Name;
             view.FindViewById<TextView>(Resource.Id.tvItemsCount).Text = EventsCount(sportType).ToString();
 
             return view;
+        }
+
+        /// <summary>
+        /// The sport's icon, found by name, "ic_<sport id>_24"; GetIdentifier gives 0 when there is
+        /// none, and the generic icon is used.
+        /// </summary>
+        internal static int SportIcon(Activity context, long sportId)
+        {
+            int icon = context.Resources.GetIdentifier(string.Format("ic_{0}_24", sportId), "drawable", context.PackageName);
+            return icon > 0 ? icon : Resource.Drawable.ic_sport_generic;
         }
 
         private long EventsCount(SportType sportType)

@@ -72,23 +72,13 @@ namespace GUIAndroid.Screens
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             SportType sportType = sportTypes.ElementAt(position).Value;
-            View view = convertView;
-            CompoundButton check;
-
-            if (view == null)
-            {
-                view = context.LayoutInflater.Inflate(Resource.Layout.FilterSportItem, null);
-                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
-                // Attached once per inflated row; the handler reads the sport id from Tag.
+            View view = convertView ?? context.LayoutInflater.Inflate(Resource.Layout.FilterSportItem, null);
+            CompoundButton check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
+            // Attached once per inflated row; the handler reads the sport id from Tag.
+            if (convertView == null)
                 check.Click += OnCheckClick;
-            }
-            else
-            {
-                check = view.FindViewById<CompoundButton>(Resource.Id.checkbox);
-            }
 
-            check.Tag = sportType.Id;
-            check.Checked = checkedIds.Contains(sportType.Id);
+            checkedIds.Show(check, sportType.Id);
             view.FindViewById<TextView>(Resource.Id.SportItemTextView).Text = sportType.Name;
 
             return view;

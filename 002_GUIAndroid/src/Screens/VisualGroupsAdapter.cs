@@ -75,20 +75,11 @@ namespace GUIAndroid.Screens
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            View view = convertView;
-            CompoundButton check;
-
-            if (view == null)
-            {
-                view = context.LayoutInflater.Inflate(Resource.Layout.listitem_filter_by_betType, null);
-                check = view.FindViewById<CompoundButton>(Resource.Id.listitem_filter_radiobtn_status);
-                // Attached once per inflated row; the handler reads the visual group id from Tag.
+            View view = convertView ?? context.LayoutInflater.Inflate(Resource.Layout.listitem_filter_by_betType, null);
+            CompoundButton check = view.FindViewById<CompoundButton>(Resource.Id.listitem_filter_radiobtn_status);
+            // Attached once per inflated row; the handler reads the visual group id from Tag.
+            if (convertView == null)
                 check.Click += OnCheckClick;
-            }
-            else
-            {
-                check = view.FindViewById<CompoundButton>(Resource.Id.listitem_filter_radiobtn_status);
-            }
 
             TextView content = view.FindViewById<TextView>(Resource.Id.listitem_filter_content);
 
@@ -101,8 +92,7 @@ namespace GUIAndroid.Screens
             {
                 KeyValuePair<VisualGroup, long> visualGroup = visualGroups[position - 1];
                 content.Text = string.Format("{0} ({1})", visualGroup.Key.Name, visualGroup.Value);
-                check.Tag = visualGroup.Key.Id;
-                check.Checked = checkedIds.Contains(visualGroup.Key.Id);
+                checkedIds.Show(check, visualGroup.Key.Id);
                 check.Visibility = ViewStates.Visible;
             }
 
