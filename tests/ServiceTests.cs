@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.BL;
@@ -154,13 +156,19 @@ namespace Tests
             Assert.False(SettingsManager.IsSettingEnabled("no such setting"));
         }
 
-        [Fact]
-        public async Task TotoIsRefusedUntilTheActiveSegmentAllowsIt()
+        /// <summary>
+        /// Toto is refused until the segments are synchronised, then the active segment allows it;
+        /// checked once, by whichever toto test runs first.
+        /// </summary>
+        static readonly Lazy<Task> totoAllowed = new Lazy<Task>(async () =>
         {
+            var none = CancellationToken.None;
             Assert.False(SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto));
             var refused = await BetsManager.GetTotoListTaskAsync(none, false, 1, 10, "eng");
             Assert.Equal(CallError.ErrorTypes.BL, refused.Error.ErrorType);
             Assert.Equal((long)BLErrorCodes.ForbiddenSection, refused.Error.Code);
+            var refusedWins = await BetsManager.GetTotoWinBetsAsync(none, 0, 401, 1, 10, "eng");
+            Assert.Equal((long)BLErrorCodes.ForbiddenSection, refusedWins.Error.Code);
 
             Segment previous = null;
             SegmentsManager.ActiveSegmentChangedEvent += old => previous = old;
@@ -169,6 +177,12 @@ namespace Tests
             Assert.Equal(1, SegmentsManager.ActiveSegment.Id);
             Assert.Equal(0, previous.Id);
             Assert.True(SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto));
+        });
+
+        [Fact]
+        public async Task TotoIsRefusedUntilTheActiveSegmentAllowsIt()
+        {
+            await totoAllowed.Value;
 
             var list = await BetsManager.GetTotoListTaskAsync(none, false, 1, 10, "eng");
             Assert.Null(list.Error);
@@ -182,6 +196,47 @@ namespace Tests
             var checkout = await BetsManager.CheckoutTotoTaskAsync(none, toto.Id, 100, new long[0], picks, new long[0], new long[0], "test-device", toto.Hash, "eng");
             Assert.Null(checkout.Error);
             Assert.Equal(BetsManager.TotoCheckoutCompletedEventArgs.Status.OK, checkout.TotoStatus);
+
+            var open = await BetsManager.GetTotoWinBetsAsync(none, 0, draw.Id, 1, 10, "eng");
+            Assert.Null(open.Error);
+            Assert.Equal(0, open.ItemsCount);
+            Assert.Empty(open.WinBetsList);
+        }
+
+        [Fact]
+        public async Task WinningTablesOfCalculatedDrawsFollowTheirTicketsAndResults()
+        {
+            await totoAllowed.Value;
+            var toto = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "service.json")))["toto"];
+            var tickets = toto["archive"].AsArray().SelectMany(a => a["tickets"].AsArray().Select(t => (Draw: (long)a["id"], Picks: t.AsArray().Select(o => (string)o).ToList())))
+                .Select((t, i) => (Mark: "#" + (i + 1), t.Draw, t.Picks)).ToList();
+            var draws = await BetsManager.GetTotoListTaskAsync(none, true, 1, 10, "eng");
+            Assert.Equal(3, draws.Reply.Count);
+            foreach (var draw in draws.Reply.Values)
+            {
+                var coupon = (await BetsManager.GetTotoBetsListTaskAsync(none, draw.Id, "test-device", "eng")).Reply[draw.Id];
+                var results = coupon.BetChampsList.Values.SelectMany(c => c.BetsList.Values).ToDictionary(b => (int)(b.Id - draw.Id * 100 - 1), b => "1X2"[(int)b.Win - 1]);
+                var winners = tickets.Where(t => t.Draw == draw.Id).Select(t => (t.Mark, t.Picks, Hits: results.Count(r => t.Picks[r.Key].Contains(r.Value))))
+                    .Where(t => t.Hits >= results.Count - 2).ToList();    // the three tiers: all matches, one or two missed
+
+                var table = await BetsManager.GetTotoWinBetsAsync(none, 0, draw.Id, 1, 10, "eng");
+                Assert.Null(table.Error);
+                Assert.Equal(winners.Count, table.ItemsCount);
+                Assert.Equal(winners.Select(t => t.Mark), table.WinBetsList.Select(row => row.Mark));
+                foreach (var (row, ticket) in table.WinBetsList.Zip(winners))
+                {
+                    long combinations = ticket.Picks.Take(results.Count).Aggregate(1L, (p, o) => p * o.Length);
+                    Assert.Equal(combinations, row.BetsCount);
+                    Assert.Equal(combinations * (double)toto["price"], row.Sum);
+                    Assert.Equal(new long[] { ticket.Hits == results.Count ? 1 : 0, ticket.Hits >= results.Count - 1 ? 1 : 0, 1, 0, 0, 0 },
+                        new[] { row.Win14, row.Win13, row.Win12, row.Win11, row.Win10, row.Win9 });
+                    Assert.Equal(draw.JackpotType != TotoItem.JackpotTypeEnum.None ? row.Win14 : 0, row.WinJ);
+                    Assert.Equal(coupon.TotoWinList.Where(t => ticket.Hits >= t.EventsCount).Sum(t => t.PayPerRub), row.ToPay, 2);
+                }
+
+                var sameRows = await BetsManager.GetTotoWinBetsTaskAsync(none, draw.Id, 1, 10, "eng");
+                Assert.Equal(table.WinBetsList.Select(row => (row.Mark, row.ToPay)), sameRows.WinBetsList.Select(row => (row.Mark, row.ToPay)));
+            }
         }
 
         [Fact]

@@ -191,7 +191,8 @@ namespace StandIn
         }
 
         // Toto: the current draws take the next pre-match matches with a draw outcome, the archive
-        // ones the results of a past day; bets are kept as the number of outcomes picked per match.
+        // ones the results of a past day and their tickets; bets are kept as the number of outcomes
+        // picked per match, and a ticket also names them.
 
         sealed class Draw
         {
@@ -207,6 +208,7 @@ namespace StandIn
             public double Stake;
             public DateTime At;
             public Dictionary<long, int> Picks;    // coupon item id: outcomes picked
+            public Dictionary<long, string> Outcomes;    // coupon item id: the outcomes named ("1", "X2"); none for a checkout
         }
 
         List<Draw> draws;
@@ -228,11 +230,22 @@ namespace StandIn
                 draws.Add(new Draw { Id = (long)c["id"], Jackpot = (double)c["jackpot"], JackpotType = (long)c["jackpotType"], Events = events });
             }
             foreach (var c in Toto["archive"].AsArray())
-                draws.Add(new Draw
+            {
+                var d = new Draw
                 {
                     Id = (long)c["id"], Jackpot = (double)c["jackpot"], JackpotType = (long)c["jackpotType"],
                     Events = w.ResultsOn(World.Api(now).Date.AddDays(-(int)c["daysAgo"]), now).Where(x => x.Sport.Draw && x.Status == 3).OrderBy(x => x.Start).Take(size).ToList()
-                });
+                };
+                draws.Add(d);
+                // Its tickets name the outcomes picked per match position and stake what checkout asks of them.
+                foreach (var t in c["tickets"].AsArray())
+                {
+                    var outcomes = t.AsArray().Take(d.Events.Count).Select((o, i) => (Id: ItemId(d, i), Named: (string)o)).ToDictionary(p => p.Id, p => p.Named);
+                    var picks = outcomes.ToDictionary(p => p.Key, p => p.Value.Length);
+                    totoBets.Add(new TotoBet { Id = totoBets.Count + 1, Draw = d.Id, Stake = picks.Values.Aggregate(1L, (p, n) => p * n) * (double)Toto["price"],
+                        At = DrawAt(d).AddHours(-1), Picks = picks, Outcomes = outcomes });
+                }
+            }
             return draws;
         }
 
@@ -363,12 +376,11 @@ namespace StandIn
                     ["events"] = events,
                     ["payout_stat"] = new JsonArray(tiers.Select((share, i) =>
                     {
-                        long winners = State(d) == 2 ? bets.Count(b => Hits(d, b) >= d.Events.Count - i) : 0;
-                        double sum = Math.Round(Pool(d) * (double)share, 2);
+                        long winners = bets.Count(b => Reaches(d, b, i));
                         return (JsonNode)new JsonObject
                         {
-                            ["wager"] = (long)(d.Events.Count - i), ["end"] = sum, ["cnt"] = winners,
-                            ["start"] = (double)Toto["price"], ["price"] = winners > 0 ? Math.Round(sum / winners, 2) : 0.0
+                            ["wager"] = (long)(d.Events.Count - i), ["end"] = Math.Round(Pool(d) * (double)share, 2), ["cnt"] = winners,
+                            ["start"] = (double)Toto["price"], ["price"] = TierPrice(d, i, winners)
                         };
                     }).ToArray())
                 },
@@ -378,12 +390,25 @@ namespace StandIn
         }
 
         /// <summary>
-        /// The matches a bet surely guessed: those where it picked all three outcomes (the checkout form
-        /// names the picked ids only, not which outcome each is).
+        /// The matches a bet surely guessed: those whose result is among the outcomes a ticket names, or
+        /// where a checkout picked all three (its form names the picked ids only, not which outcome each is).
         /// </summary>
         static int Hits(Draw d, TotoBet b)
         {
-            return d.Events.Where((x, i) => x.Status == 3 && b.Picks.GetValueOrDefault(ItemId(d, i)) >= 3).Count();
+            return d.Events.Where((x, i) => x.Status == 3 && (b.Outcomes != null ? b.Outcomes.GetValueOrDefault(ItemId(d, i), "").Contains(Mark(x))
+                : b.Picks.GetValueOrDefault(ItemId(d, i)) >= 3)).Count();
+        }
+
+        /// <summary>Tier i of a calculated draw pays those bets that surely guessed all its matches but i.</summary>
+        static bool Reaches(Draw d, TotoBet b, int i)
+        {
+            return State(d) == 2 && Hits(d, b) >= d.Events.Count - i;
+        }
+
+        /// <summary>What tier i pays each of its winners: its share of the pool split between them.</summary>
+        double TierPrice(Draw d, int i, long winners)
+        {
+            return winners > 0 ? Math.Round(Math.Round(Pool(d) * (double)Toto["tiers"][i], 2) / winners, 2) : 0.0;
         }
 
         /// <summary>
@@ -445,18 +470,40 @@ namespace StandIn
             return reply;
         }
 
-        /// <summary>The winning bets of a calculated draw: those that surely guessed a paying number of matches.</summary>
+        /// <summary>
+        /// The winning table of a calculated draw, a row per bet that reaches a tier, paged. The coupon's
+        /// tiers, all matches guessed then one fewer each, are Win14, Win13 and on down to Win9: 1 when the
+        /// bet reaches the tier (each winner counts once there, as in the coupon's cnt), and Percent its share
+        /// of the tier's sum; the top tier is also WinJ/PercentJ when the draw has a jackpot. ToPay adds the
+        /// tier prices won, and BetsCount is the bet's combinations.
+        /// </summary>
         JsonNode TotoWinBets(Req r)
         {
             CheckTotoSegment(r);
             var d = FindDraw(r.Long("id"));
-            int least = d.Events.Count - Toto["tiers"].AsArray().Count + 1;
-            var bets = State(d) == 2 ? totoBets.Where(b => b.Draw == d.Id && Hits(d, b) >= least).ToList() : new List<TotoBet>();
+            long perPage = Math.Max(1, r.Long("perPage", 10)), page = Math.Max(1, r.Long("page", 1));
+            int tiers = Toto["tiers"].AsArray().Count;
+            var bets = totoBets.Where(b => b.Draw == d.Id).ToList();
+            var winners = Enumerable.Range(0, tiers).Select(i => (long)bets.Count(b => Reaches(d, b, i))).ToList();
+            var rows = bets.Where(b => Reaches(d, b, tiers - 1)).ToList();
             return new JsonObject
             {
-                ["id"] = d.Id,
-                ["items"] = (long)bets.Count,
-                ["values"] = new JsonArray(bets.Select(b => (JsonNode)new JsonObject { ["id"] = b.Id, ["hits"] = (long)Hits(d, b), ["sum"] = b.Stake }).ToArray())
+                ["items"] = (long)rows.Count,
+                ["values"] = new JsonArray(rows.Skip((int)((page - 1) * perPage)).Take((int)perPage).Select(b =>
+                {
+                    var row = new JsonObject { ["mark"] = "#" + b.Id, ["sum"] = b.Stake, ["bets_count"] = b.Picks.Values.Aggregate(1L, (p, n) => p * n) };
+                    for (int i = 0; i < 6; i++)
+                    {
+                        bool won = i < tiers && Reaches(d, b, i);
+                        row["win" + (14 - i)] = won ? 1L : 0L;
+                        row["percent" + (14 - i)] = won ? Math.Round(100.0 / winners[i], 2) : 0.0;
+                    }
+                    bool jackpot = d.JackpotType != 0 && Reaches(d, b, 0);
+                    row["winj"] = jackpot ? 1L : 0L;
+                    row["percentj"] = jackpot ? Math.Round(100.0 / winners[0], 2) : 0.0;
+                    row["to_pay"] = Math.Round(Enumerable.Range(0, tiers).Where(i => Reaches(d, b, i)).Sum(i => TierPrice(d, i, winners[i])), 2);
+                    return (JsonNode)row;
+                }).ToArray())
             };
         }
     }

@@ -118,7 +118,6 @@ namespace Core.DAL
         private async Task<GetTotoWinBetsCompletedEventArgs> ParseTotoWinBet(ApiCallCompletedEventArgs a)
         {
          
-            // No parser of the winning bets exists, so the reply is handed on as it came.
             var json = a.Reply;
             var totowinbets = new GetTotoWinBetsCompletedEventArgs(json, a.Error);
 

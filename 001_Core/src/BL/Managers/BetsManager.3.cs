@@ -5,6 +5,7 @@ namespace Core.BL.Managers
     using System.Collections.Generic;
     using static Core.BL.SportEvent;
     using e = global::e;
+    using constApiMethodParameters = Core.DAL.constApiMethodParameters;
 
     public static partial class BetsManager
     {
@@ -273,7 +274,7 @@ namespace Core.BL.Managers
         }
 
         /// <summary>
-        /// Result of a call for winning tables; ItemsCount is filled from the RowsCount argument.
+        /// Result of a call for winning tables: ItemsCount rows in WinBetsList.
         /// </summary>
         public class GetTotoWinBetsCompletedEventArgs : BaseApiCallCompletedEventArgs
         {
@@ -460,12 +461,75 @@ namespace Core.BL.Managers
                 this.ItemsCount = RowsCount; this.WinBetsList = WinBetsList;
             }
             /// <summary>
-            /// Hands the reply on as it came, in Reply; ItemsCount and WinBetsList stay unset.
+            /// Reads the winning table of the reply, which stays in Reply. A failed call is passed
+            /// on with nothing parsed. A row that fails a check is reported and skipped, and the
+            /// rest are kept; a failure outside any row sets a parse error and leaves no rows.
             /// </summary>
             public GetTotoWinBetsCompletedEventArgs(Dictionary<string, object> json, DL.CallError error)
                 : base(error)
             {
                 this.Reply = json;
+                if (error != null) return;
+
+                try
+                {
+                    if (BaseParser.HasOptionalAttribute(json, constApiMethodParameters.Items, typeof(long), constApiMethodParameters.No_Attribute))
+                        this.ItemsCount = (long)json[constApiMethodParameters.Items];
+
+                    this.WinBetsList = new List<TotoWinBet>();
+                    if (BaseParser.HasOptionalAttribute(json, constApiMethodParameters.Values, typeof(List<object>), constApiMethodParameters.No_Attribute))
+                    {
+                        int bIndex = 0;
+                        foreach (var item in json[constApiMethodParameters.Values] as List<object>)
+                        {
+                            var errorString = string.Format(constApiMethodParameters.Index_For_Template, bIndex++);
+                            try
+                            {
+                                this.WinBetsList.Add(new TotoWinBet
+                                {
+                                    Mark = Convert.ToString(Attribute(item, constApiMethodParameters.Mark, typeof(string), errorString)),
+                                    Sum = Convert.ToDouble(Attribute(item, constApiMethodParameters.Sum, typeof(double), errorString)),
+                                    BetsCount = (long)Attribute(item, constApiMethodParameters.BetsCount, typeof(long), errorString),
+                                    Win9 = (long)Attribute(item, constApiMethodParameters.Win9, typeof(long), errorString),
+                                    Win10 = (long)Attribute(item, constApiMethodParameters.Win10, typeof(long), errorString),
+                                    Win11 = (long)Attribute(item, constApiMethodParameters.Win11, typeof(long), errorString),
+                                    Win12 = (long)Attribute(item, constApiMethodParameters.Win12, typeof(long), errorString),
+                                    Win13 = (long)Attribute(item, constApiMethodParameters.Win13, typeof(long), errorString),
+                                    Win14 = (long)Attribute(item, constApiMethodParameters.Win14, typeof(long), errorString),
+                                    WinJ = (long)Attribute(item, constApiMethodParameters.WinJ, typeof(long), errorString),
+                                    Percent9 = Convert.ToDouble(Attribute(item, constApiMethodParameters.Percent9, typeof(double), errorString)),
+                                    Percent10 = Convert.ToDouble(Attribute(item, constApiMethodParameters.Percent10, typeof(double), errorString)),
+                                    Percent11 = Convert.ToDouble(Attribute(item, constApiMethodParameters.Percent11, typeof(double), errorString)),
+                                    Percent12 = Convert.ToDouble(Attribute(item, constApiMethodParameters.Percent12, typeof(double), errorString)),
+                                    Percent13 = Convert.ToDouble(Attribute(item, constApiMethodParameters.Percent13, typeof(double), errorString)),
+                                    Percent14 = Convert.ToDouble(Attribute(item, constApiMethodParameters.Percent14, typeof(double), errorString)),
+                                    PercentJ = Convert.ToDouble(Attribute(item, constApiMethodParameters.PercentJ, typeof(double), errorString)),
+                                    ToPay = Convert.ToDouble(Attribute(item, constApiMethodParameters.ToPay, typeof(double), errorString))
+                                });
+                            }
+                            catch (Exception exc)
+                            {
+                                DL.CallError.ProcessNotification(null, exc.Message);
+                            }
+                        }
+                    }
+                }
+                catch (Exception exc)
+                {
+                    Logging.Error(exc.Message);
+                    this.Error = new DL.CallError(DL.CallError.ErrorTypes.Parse, 2L, null, exc.Message, null, null);
+                    this.ItemsCount = 0L;
+                    this.WinBetsList = null;
+                }
+            }
+
+            /// <summary>
+            /// The value of a row's attribute, once it is checked to be there with the type asked.
+            /// </summary>
+            static object Attribute(object row, string name, Type type, string path)
+            {
+                BaseParser.CheckAttribute(row, name, type, path);
+                return ((Dictionary<string, object>)row)[name];
             }
         }
 
