@@ -374,12 +374,12 @@ namespace StandIn
                     ["cnt_events"] = (long)d.Events.Count,
                     ["jport_type"] = d.JackpotType,
                     ["events"] = events,
-                    ["payout_stat"] = new JsonArray(tiers.Select((share, i) =>
+                    ["payout_stat"] = new JsonArray(tiers.Select((_, i) =>
                     {
                         long winners = bets.Count(b => Reaches(d, b, i));
                         return (JsonNode)new JsonObject
                         {
-                            ["wager"] = (long)(d.Events.Count - i), ["end"] = Math.Round(Pool(d) * (double)share, 2), ["cnt"] = winners,
+                            ["wager"] = (long)(d.Events.Count - i), ["end"] = TierSum(d, i), ["cnt"] = winners,
                             ["start"] = (double)Toto["price"], ["price"] = TierPrice(d, i, winners)
                         };
                     }).ToArray())
@@ -405,10 +405,16 @@ namespace StandIn
             return State(d) == 2 && Hits(d, b) >= d.Events.Count - i;
         }
 
-        /// <summary>What tier i pays each of its winners: its share of the pool split between them.</summary>
+        /// <summary>Tier i's share of the pool.</summary>
+        double TierSum(Draw d, int i)
+        {
+            return Math.Round(Pool(d) * (double)Toto["tiers"][i], 2);
+        }
+
+        /// <summary>What tier i pays each of its winners: its sum split between them.</summary>
         double TierPrice(Draw d, int i, long winners)
         {
-            return winners > 0 ? Math.Round(Math.Round(Pool(d) * (double)Toto["tiers"][i], 2) / winners, 2) : 0.0;
+            return winners > 0 ? Math.Round(TierSum(d, i) / winners, 2) : 0.0;
         }
 
         /// <summary>
@@ -492,16 +498,16 @@ namespace StandIn
                 ["values"] = new JsonArray(rows.Skip((int)((page - 1) * perPage)).Take((int)perPage).Select(b =>
                 {
                     var row = new JsonObject { ["mark"] = "#" + b.Id, ["sum"] = b.Stake, ["bets_count"] = b.Picks.Values.Aggregate(1L, (p, n) => p * n) };
+                    var won = Enumerable.Range(0, tiers).Where(i => Reaches(d, b, i)).ToList();
                     for (int i = 0; i < 6; i++)
                     {
-                        bool won = i < tiers && Reaches(d, b, i);
-                        row["win" + (14 - i)] = won ? 1L : 0L;
-                        row["percent" + (14 - i)] = won ? Math.Round(100.0 / winners[i], 2) : 0.0;
+                        row["win" + (14 - i)] = won.Contains(i) ? 1L : 0L;
+                        row["percent" + (14 - i)] = won.Contains(i) ? Math.Round(100.0 / winners[i], 2) : 0.0;
                     }
-                    bool jackpot = d.JackpotType != 0 && Reaches(d, b, 0);
+                    bool jackpot = d.JackpotType != 0 && won.Contains(0);
                     row["winj"] = jackpot ? 1L : 0L;
                     row["percentj"] = jackpot ? Math.Round(100.0 / winners[0], 2) : 0.0;
-                    row["to_pay"] = Math.Round(Enumerable.Range(0, tiers).Where(i => Reaches(d, b, i)).Sum(i => TierPrice(d, i, winners[i])), 2);
+                    row["to_pay"] = Math.Round(won.Sum(i => TierPrice(d, i, winners[i])), 2);
                     return (JsonNode)row;
                 }).ToArray())
             };
