@@ -159,12 +159,13 @@ namespace Core.BL
             {
                 // Sends every unsent report in one call, each as its string form. The result
                 // decides whether anything is marked as sent.
-                isSent = await ErrorReportingManager.SendErrorReport(CancellationToken.None, UnsentNotifications.Select(x => x.ToString()).ToArray());
+                var reports = UnsentNotifications.ToArray();
+                isSent = await ErrorReportingManager.SendErrorReport(CancellationToken.None, reports.Select(x => x.ToString()).ToArray());
                 if (isSent)
                 {
-                    // UnsentNotifications is read again here, so a report added during the await
-                    // is marked as sent even though it was not part of the payload.
-                    ProcessSendedNotifications(UnsentNotifications.ToArray());
+                    // Only the reports that were part of the payload are marked as sent; a report
+                    // added during the await stays unsent.
+                    ProcessSendedNotifications(reports);
                 }
             }
             return isSent;
