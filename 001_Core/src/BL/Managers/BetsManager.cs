@@ -36,7 +36,8 @@ namespace Core.BL.Managers
 
 		/// <summary>
 		/// Builds a label outermost-first: great-grandparent name, grandparent name, nearest
-		/// preceding Total label, then the coefficient's own name. Blank names are skipped.
+		/// preceding Total or Fora (handicap) label, then the coefficient's own name (dropped for a
+		/// Fora label). Blank names are skipped.
 		/// </summary>
 		public static List<string> GetSymbolicRepresentation(BetCoefficient coefficient)
 		{
@@ -59,7 +60,7 @@ namespace Core.BL.Managers
 				// Reversed so FirstOrDefault finds the closest preceding entry, not the first in
 				// the group.
 				rangedCoefficients.Reverse();
-				var valuedParent = rangedCoefficients.Where(c => c.CoefficientType == BetCoefficient.ValueType.Total).FirstOrDefault();
+				var valuedParent = rangedCoefficients.Where(c => c.CoefficientType == BetCoefficient.ValueType.Total || c.CoefficientType == BetCoefficient.ValueType.Fora).FirstOrDefault();
 				if (valuedParent != null)
 				{
 					switch (valuedParent.CoefficientType)
