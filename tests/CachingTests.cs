@@ -23,5 +23,17 @@ namespace Tests
             Assert.Equal(new List<string> { "a", "b" }, await CachingManager.GetData<List<string>>("caching-test.names", stored.AddMinutes(-10)));
             Assert.Null(await CachingManager.GetData<Dictionary<long, SportType>>("caching-test.sports", stored.AddMinutes(10)));
         }
+
+        [Fact]
+        public async Task PersistentDataOfTheSameDayIsReplacedNotKeptStale()
+        {
+            var day = new DateTime(2026, 3, 5);
+            var section = "caching-test.persistent." + Guid.NewGuid();
+
+            await CachingManager.PutPersistentData(new List<string> { "first" }, section, day);
+            await CachingManager.PutPersistentData(new List<string> { "second" }, section, day);
+
+            Assert.Equal(new List<string> { "second" }, await CachingManager.GetPersistentData<List<string>>(section, day));
+        }
     }
 }

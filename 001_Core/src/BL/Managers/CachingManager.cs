@@ -49,7 +49,7 @@ namespace Core.BL.Managers
 
 		public static void ReInitializeDb()
 		{
-			var dbPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"dicts.db";
+			var dbPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), DbFileName);
 
 			try
 			{
@@ -261,11 +261,13 @@ namespace Core.BL.Managers
 				{
 					var newItem = new SectionCover<T>(Data, Section, Timestamp);
 
-					// Update is chosen when a row with this section and timestamp already exists,
+					// A row with this section and timestamp is replaced when one already exists,
 					// otherwise a new row is inserted.
 					if (await GetPersistentData<T>(Section, Timestamp) != null)
 					{
-						_conn.Update(newItem);
+						foreach (var item in _conn.Table<SectionCover<T>>().Where(_ => _.Section == Section && _.Timestamp == Timestamp).ToList())
+							_conn.Delete(item);
+						_conn.Insert(newItem);
 					}
 					else
 					{
