@@ -44,5 +44,21 @@ namespace Tests
             Assert.Contains(BaseApiCallCompletedEventArgs.UnsentNotifications, n => n.ToString().Contains("e_101"));
             Assert.Contains(BaseApiCallCompletedEventArgs.UnsentNotifications, n => n.ToString().Contains("champ_11"));
         }
+
+        static object TemplateItem(string id, string text, long head)
+        {
+            return new Dictionary<string, object> { { "ID", id }, { "IsH", head }, { "Text", new List<object> { new Dictionary<string, object> { { "RT", text } } } } };
+        }
+
+        [Fact]
+        public void AHeadRowOfPlainTextOpensItsOwnGroupBeforeTheMarketsOfABlock()
+        {
+            var template = new Template(1, new List<object> { TemplateItem("", "Match", 1L), TemplateItem("B.W1", "Home", 0L) }, null, null);
+
+            var groups = template.FillByData(7, new Dictionary<string, object> { { "B", new Dictionary<string, object> { { "W1", 1.5 } } } });
+
+            Assert.Equal(new[] { "Match", "" }, groups.Select(g => g.Name).ToArray());
+            Assert.Equal(1.5, Assert.Single(groups[1].Coefficients.Values).Value);
+        }
     }
 }

@@ -251,7 +251,7 @@ namespace Core.BL
                         // title.
                         blocksContainer = new BetsGroup(
                             groupsId,
-                            GroupNames.ContainsKey(templateItem.GroupKey)
+                            templateItem.GroupKey != null && GroupNames.ContainsKey(templateItem.GroupKey)
                                 ? GroupNames[templateItem.GroupKey]
                                 : (templateItem.IsHead ? coef.Name : ""), templateItem.GroupKey, null);
                         blocksContainer.VisualGroupId = templateItem.VisualGroupId;
