@@ -204,12 +204,11 @@ namespace Core.CoreUtils
 		public static bool TryGetCurrencySymbolByCode(string sLangIso3,long code, out string symbol)
 		{
 			symbol = "?";
-			// The keys are passed through ToUpper(), while the table keys are lower-case, so a
-			// lookup matches only a key spelled that way after upper-casing; when it fails, symbol
-			// stays "?" and the result is false.
-			if (CurrencesMaping.ContainsKey(sLangIso3.ToUpper()) && CurrencesMaping[sLangIso3.ToUpper()].ContainsKey(code))
+			// The keys are passed through ToLower() to match the lower-case table keys; when the
+			// lookup fails, symbol stays "?" and the result is false.
+			if (CurrencesMaping.ContainsKey(sLangIso3.ToLower()) && CurrencesMaping[sLangIso3.ToLower()].ContainsKey(code))
 			{
-				symbol = CurrencesMaping[sLangIso3.ToUpper()][code];
+				symbol = CurrencesMaping[sLangIso3.ToLower()][code];
 				return true;
 			}
 			return false;
@@ -283,7 +282,7 @@ namespace Core.CoreUtils
 							// With no '=' in the first part, firstEqual is -1 and Substring
 							// throws. For "a=b=c" the name is "a" and the value is "b=c".
 							int firstEqual = cookNameValue.IndexOf("=");
-							string firstName = cookNameValue.Substring(0, firstEqual);
+							string firstName = cookNameValue.Substring(0, firstEqual).Trim();
 							string allValue = cookNameValue.Substring(firstEqual + 1, cookNameValue.Length - (firstEqual + 1));
 							cookie.Name = firstName;
 							cookie.Value = allValue;
