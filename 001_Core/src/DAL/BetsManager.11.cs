@@ -83,7 +83,8 @@ namespace Core.DAL
                                                 e.StartDate = (eventPair.Value as Dictionary<string, object>)[global::e.a(36619)] as long? ?? 0L;
 
                                                 e.Name = (eventPair.Value as Dictionary<string, object>)[global::e.a(36598)] as string;
-                                                e.HomeTeamId = (eventPair.Value as Dictionary<string, object>)[global::e.a(36506)] as long? ?? 0L;
+                                                long homeTeamId;
+                                                e.HomeTeamId = long.TryParse((eventPair.Value as Dictionary<string, object>)[global::e.a(36506)] as string, out homeTeamId) ? homeTeamId : 0L;
                                                 e.AwayTeamId = (eventPair.Value as Dictionary<string, object>)[global::e.a(36618)] as long? ?? 0L;
 
                                                 if (BaseParser.HasOptionalAttribute(eventPair.Value, global::e.a(36520), typeof(Dictionary<string, object>), eventPath))
