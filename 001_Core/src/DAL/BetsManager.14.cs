@@ -40,9 +40,9 @@ namespace Core.DAL
                     BaseParser.CheckAttribute(a.Reply, "hash", typeof(string), "Toto");
                     ti.Hash = Convert.ToString(a.Reply["hash"]);
                     BaseParser.CheckAttribute(a.Reply, "version", typeof(double), "Toto");
-                    // The reply's "version" is stored as BaseMinBet. The local version variable
-                    // stays 0 and is passed back as it is.
-                    ti.BaseMinBet = Convert.ToDouble(a.Reply["version"]);
+                    // The reply's "version" is the minimum bet: it is stored as BaseMinBet and passed
+                    // back as the result's MinBet.
+                    ti.BaseMinBet = version = Convert.ToDouble(a.Reply["version"]);
                     if (BaseParser.HasOptionalAttribute(data, "vj_status", typeof(long), "Toto")) {
                         ti.VjStatus = (long)((Dictionary<string, object>)data)["vj_status"];
                     }
@@ -135,10 +135,11 @@ namespace Core.DAL
                                         tbi.PSecond = Convert.ToDouble(((Dictionary<string, object>)o)["p2"]);
                                     }
 
-                                // Unlike the optional check above, this one demands "win", so an
-                                // event without it is dropped by the catch below.
-                                BaseParser.CheckAttribute(o, "win", typeof(long), msg);
-                                tbi.Win = (Int64)((Dictionary<string, object>)o)["win"];
+                                // Like the check above, "win" is optional, so an event without it
+                                // is kept.
+                                if (BaseParser.HasOptionalAttribute(o, "win", typeof(long), msg)) {
+                                    tbi.Win = (Int64)((Dictionary<string, object>)o)["win"];
+                                }
 
                                     BaseParser.CheckAttribute(o, "sport_id", typeof(Int64), msg);
                                     tbi.IdSport = (Int64)((Dictionary<string, object>)o)["sport_id"];
