@@ -564,16 +564,16 @@ namespace Core.DAL
                                 }
                                 else
                                 {
-                                    // The new league's parent is the source sport type item, not
-                                    // the entry held in target.
-                                    target[item.Id].Championships.Add(c.Id,new Championship(c.Id,c.Name,item));
+                                    // The new league's parent is the sport type entry held in
+                                    // target, not the source sport type item.
+                                    target[item.Id].Championships[c.Id] = new Championship(c.Id,c.Name,target[item.Id]);
                                     target[item.Id].Championships[c.Id].Events.Add(e.Id,e);
                                 }
                             }
                             else
                             {
                                 target.Add(item.Id,new SportType(item.Id,item.Name));
-                                target[item.Id].Championships.Add(c.Id, new Championship(c.Id, c.Name, item));
+                                target[item.Id].Championships[c.Id] = new Championship(c.Id, c.Name, target[item.Id]);
                                 target[item.Id].Championships[c.Id].Events.Add(e.Id, e);
                             }
                         }
