@@ -80,9 +80,10 @@ namespace Core.DAL {
 				}
 			} catch (Exception e) {
 				Logging.Error(e.Message);
-				// Marks the failure as a parse error on the incoming args, which are a different
-				// object from resArgs.
+				// Marks the failure as a parse error on the incoming args and on the result, which
+				// then holds no segments.
 				args.Error = new CallError(CallError.ErrorTypes.Parse, 2L, args.Url, e.Message, null, null);
+				resArgs = new SyncronizeSegmentsCompletedEventArgs(null, null, args.Error);
 			}
 
 			return resArgs;
