@@ -292,10 +292,10 @@ namespace Core.DL
                         }
                         catch (OperationCanceledException opCanceledEx)
                         {
-                            // A cancelled token means the caller cancelled; otherwise the
+                            // A cancelled call token means the caller cancelled; otherwise the
                             // cancellation is treated as an HTTP timeout and retried on the next
                             // server.
-                            if (opCanceledEx.CancellationToken.IsCancellationRequested)
+                            if (callCt.IsCancellationRequested)
                             {
                                 return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.BL, 5, effectiveHostAndRequest, "Canceled", source, ServerTypeMethodType), APIActionCodes.NoAction);
                             }
