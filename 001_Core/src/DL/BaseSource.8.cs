@@ -77,7 +77,7 @@ namespace Core.DL
 							// Each pass awaits one finished task and removes it, so the loop runs
 							// exactly once per source. Every source's reply is applied, not just
 							// the first.
-							while (attempts < tasks.Count)
+							while (tasks.Count > 0)
 							{
 								attempts++;
 								Task<Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>>> finished = null;
