@@ -429,11 +429,11 @@ namespace Core.DL
                 // Addresses are shuffled the same way as CoreIPs. Unlike CoreIPs, this setter does
                 // not take a lock on the list itself.
                 _webSocketIps = ShuffleIps(value).Cast<CoreWebsocketServer>().ToList();
-                lock (_coreIPsLock)
+                lock (_coreWebsocketIPsLock)
                 {
-                    // This resets the count of responding websocket servers, because the new
+                    // This resets the websocket checked counter, because the new
                     // addresses have not been probed yet.
-                    _serverIpsRespondingCount = 0;
+                    _serverWebsocketIpChecked = 0;
                 }
             }
             get
