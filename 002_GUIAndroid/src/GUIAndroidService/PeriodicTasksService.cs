@@ -118,17 +118,23 @@ namespace GUIAndroidService
 		// Each action is matched separately, so one intent runs at most one branch. The static
 		// token source doubles as a "run in progress" flag: a second start request that arrives
 		// while one is pending is ignored until the field is cleared.
-		protected async override void OnHandleIntent(Intent intent)
+		protected override void OnHandleIntent(Intent intent)
 		{
 			try
 			{
 				if (intent.Action == ACTION_UPDATE_GENERAL_SETTINGS && PeriodicTasksService.updateGeneralSettingsCts == null)
 				{
 					PeriodicTasksService.updateGeneralSettingsCts = new System.Threading.CancellationTokenSource();
-					// The field is cleared only after the await finishes. If a cancel request
+					// The field is cleared only after the call finishes. If a cancel request
 					// nulls it first, this line sets it to null again.
-					await UpdateGeneralSettings(PeriodicTasksService.updateGeneralSettingsCts.Token);
-					PeriodicTasksService.updateGeneralSettingsCts = null;
+					try
+					{
+						UpdateGeneralSettings(PeriodicTasksService.updateGeneralSettingsCts.Token).GetAwaiter().GetResult();
+					}
+					finally
+					{
+						PeriodicTasksService.updateGeneralSettingsCts = null;
+					}
 				}
 				
 				if (intent.Action == ACTION_CANCEL_UPDATE_GENERAL_SETTINGS)
@@ -144,8 +150,14 @@ namespace GUIAndroidService
 				if (intent.Action == ACTION_CHECK_SOURCES && PeriodicTasksService.checkSourcesCts == null)
 				{
 					PeriodicTasksService.checkSourcesCts = new System.Threading.CancellationTokenSource();
-					await CheckSources(PeriodicTasksService.checkSourcesCts.Token);
-					PeriodicTasksService.checkSourcesCts = null;
+					try
+					{
+						CheckSources(PeriodicTasksService.checkSourcesCts.Token).GetAwaiter().GetResult();
+					}
+					finally
+					{
+						PeriodicTasksService.checkSourcesCts = null;
+					}
 				}
 
 				if (intent.Action == ACTION_CANCEL_CHECK_SOURCES)
