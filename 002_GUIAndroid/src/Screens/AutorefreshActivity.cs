@@ -72,6 +72,11 @@ namespace GUIAndroid.Screens {
                 return;
             }
 
+            if (BaseSource.IsLiveBetsWsActive) {
+                CloseWebsocket();
+                SetSupportProgressBarIndeterminateVisibility(false);
+            }
+
             StartAutorefreshCountdown();
         }
 
