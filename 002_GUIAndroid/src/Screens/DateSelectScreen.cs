@@ -93,7 +93,7 @@ namespace GUIAndroid.Screens
 			if ( this.maxDate.HasValue && ( this.maxDate.Value < maxDate ) )
 				maxDate = this.maxDate.Value;
 			this.activeMonth = date;
-			this.cpvCalendar.Init( date, maxDate, this.mDaysWithEvents );
+			this.cpvCalendar.Init( minDate, maxDate, this.mDaysWithEvents );
 		}
 
 		private void _DateSelected( object sender, DateSelectedEventArgs eventArgs )
