@@ -177,11 +177,12 @@ namespace GUIAndroid.Screens
 
                     // The handler is attached after Show(), and any dismissal, including
                     // HideErrorDetails and OnStop, clears the field and sends a "Dismiss" event.
-                    // Because the field is already null when this fires from those paths, the
-                    // handler only resets it again.
+                    // The handler clears the field only while it still refers to this dialog.
+                    var shownDialog = alertDialog;
                     alertDialog.DismissEvent += (a, b) =>
                     {
-                        alertDialog = null;
+                        if (alertDialog == shownDialog)
+                            alertDialog = null;
                         TriggerAnalyticsEvent(GAService.GAEventCategory.ErrorMessage, "Dismiss");
                     };
 
@@ -218,9 +219,9 @@ namespace GUIAndroid.Screens
                                      CallError callError,
             System.Action retryAction = null)
         {
-            // Placeholder {0} takes the short description and {1} the second argument, the
-            // "errorCode" string. The numeric code passed third is not used by this format.
-            string errDetails = "Error #: {1} \nError short description: {0} ";
+            // Placeholder {0} takes the short description and {2} the numeric code passed third.
+            // The "errorCode" string passed second is not used by this format.
+            string errDetails = "Error #: {2} \nError short description: {0} ";
 
             var errorType = callError.ErrorType;
 
