@@ -49,7 +49,7 @@ namespace GUIAndroid.Screens
         {
             base.OnSaveInstanceState(outState);
             outState.PutByteArray(EXTRA_ITEMS, Serializer.BinarySerializeObject(_items));
-            outState.PutLongArray(EXTRA_SELECTED, _selectedItems);
+            outState.PutLongArray(EXTRA_SELECTED, _adapter != null ? _adapter.GetCheckedItemIds() : _selectedItems);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
