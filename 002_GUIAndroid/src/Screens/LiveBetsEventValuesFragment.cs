@@ -768,7 +768,7 @@ namespace GUIAndroid.Screens
             }
             catch (Exception ex)
             {
-                throw new Exception(String.Format("{0} {1}", ex.Message, ex.StackTrace));
+                Console.WriteLine(String.Format("{0} {1}", ex.Message, ex.StackTrace));
             }
         }
 
