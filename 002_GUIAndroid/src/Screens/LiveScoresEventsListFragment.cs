@@ -339,7 +339,7 @@ namespace GUIAndroid.Screens
 			{
 				// Clearing sportTypes makes LockFilterItem keep the filter item disabled until
 				// data loads again.
-				sportTypes.Clear ();
+				sportTypes = new Dictionary<long, SportType> ();
                 (Activity as SlidingMenuActivity).ShowErrorDetails (Resource.String.LiveScores_loadingDataFromServerError, error, async () =>
                     {
                         await refreshScores ();
