@@ -248,6 +248,8 @@ namespace GUIAndroid.Screens
 			{
 				activity.HideErrorDetails();
 				sportTypes = res.Reply;
+				this.cache = res.Reply;
+				this.dataTimestamp = DateTime.UtcNow;
 
 				if (res.Reply.Count == 0)
 				{
@@ -255,14 +257,14 @@ namespace GUIAndroid.Screens
 				}
 			}
 
-			this.SetAllSportGoBtnVisibility();
-
 			// Checks are read before SetData and applied after it, so a selection carries over to
 			// ids that are still in the new data.
-			var checkedIds = this.adapter.GetCheckedItemIds();
+			var checkedIds = this.savedSportTypeIds ?? this.adapter.GetCheckedItemIds();
 			this.adapter.SetData(sportTypes);
 			this.adapter.SetCheckedItemIds(checkedIds);
 			this.adapter.NotifyDataSetChanged();
+
+			this.SetAllSportGoBtnVisibility();
 		}
 
 
