@@ -60,12 +60,17 @@ namespace GUIAndroid.Screens
 
             protected override void PublishResults(ICharSequence constraint, Filter.FilterResults results)
             {
-                using (var values = results.Values)
-                    _adapter.championships = values.ToArray<Java.Lang.Object>().Select(v => ObjectExtensions.ToNetObject<Championship>(v)).ToDictionary(c => c.Id);
+                if (results.Values != null)
+                {
+                    using (var values = results.Values)
+                        _adapter.championships = values.ToArray<Java.Lang.Object>().Select(v => ObjectExtensions.ToNetObject<Championship>(v)).ToDictionary(c => c.Id);
+                }
+                else
+                    _adapter.championships = _adapter.initialList;
 
                 _adapter.NotifyDataSetChanged();
 
-                constraint.Dispose();
+                constraint?.Dispose();
                 results.Dispose();
             }
         }
