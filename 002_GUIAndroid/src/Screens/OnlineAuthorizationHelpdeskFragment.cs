@@ -164,14 +164,13 @@ namespace GUIAndroid.Screens
             etContactDetails.Enabled = false;
 
             // AuthorizeHelpdeskUser returns null when ClearAsyncOperations reports true. A null
-            // result has no Error, so it takes the else branch and the host is told authorization
-            // completed.
+            // result means no request was made, so the host is not told authorization completed.
             var result = await AuthorizeHelpdeskUser();
             if (result != null && result.Error != null)
             {
                 (this.Activity as SlidingMenuActivity).ShowErrorDetails(Resource.String.standard_errorTitle, result.Error);
             }
-            else
+            else if (result != null)
             {
                 (this.Activity as IHelpdeskAuthorizationListener).AuthorizationCompleted();
             }
