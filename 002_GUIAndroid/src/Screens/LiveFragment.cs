@@ -136,8 +136,9 @@ namespace GUIAndroid.Screens
         protected void ToggleWebsocketIfNecesary()
         {
             // With the setting off, or with it on but no socket active yet, the timed countdown
-            // keeps running. An active socket replaces it with the indeterminate bar and returns
-            // early.
+            // keeps running; with the setting off, an active socket is closed first. With the
+            // setting on, an active socket replaces the countdown with the indeterminate bar and
+            // returns early.
             if (SettingsManager.IsSettingEnabled(AppConsts.LiveBetsWsSettingKey))
             {
                 if (BaseSource.IsLiveBetsWsActive)
@@ -159,6 +160,12 @@ namespace GUIAndroid.Screens
             }
             else
             {
+                if (BaseSource.IsLiveBetsWsActive)
+                {
+                    CloseWebsocket();
+                    if (Activity as SlidingMenuActivity != null)
+                        (Activity as SlidingMenuActivity).SetSupportProgressBarIndeterminateVisibility(false);
+                }
                 StartAutorefreshCountdown();
             }
         }
