@@ -29,7 +29,7 @@ namespace GUIAndroidService
 		{
 		}
 
-		protected async override void OnHandleIntent(Intent intent)
+		protected override void OnHandleIntent(Intent intent)
 		{
 			try
 			{
@@ -38,7 +38,7 @@ namespace GUIAndroidService
 
 				int operatorMessages = HelpdeskManager.Messages.Count(m => m.Status == HelpdeskMessage.StatusEnum.FromOperator);
 
-				var result = await HelpdeskManager.ListMessagesTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage);
+				var result = HelpdeskManager.ListMessagesTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage).GetAwaiter().GetResult();
 
 				if (result.Error == null && HelpdeskManager.Messages.Count(m => m.Status == HelpdeskMessage.StatusEnum.FromOperator) > operatorMessages)
 				{
