@@ -87,8 +87,8 @@ namespace Core.DL
                     _receivedMessage.Invoke(sender, messageRaw);
                     // Restarting the timer after each processed message keeps it from elapsing
                     // while live bets messages keep arriving; line bets have no such timer.
-                    am.Stop();
-                    am.Start();
+                    _liveBetsWatchdog.Stop();
+                    _liveBetsWatchdog.Start();
                 }
                 else if (sender == Core.DL.BaseSource.LiveScoresWebSocketInstance)
                 {
@@ -96,8 +96,8 @@ namespace Core.DL
 
                     WebSocketMessageRawDataReceivedEventArgs messageRaw = await ParseWebsocketRawData((e as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveScores);
                     _receivedMessage.Invoke(sender, messageRaw);
-                    ao.Stop();
-                    ao.Start();
+                    _liveScoresWatchdog.Stop();
+                    _liveScoresWatchdog.Start();
                 }
                 else if (sender == Core.DL.BaseSource.LineBetsWebSocketInstance)
                 {
@@ -279,7 +279,7 @@ namespace Core.DL
                                                 urlIterValue = GetNextValidCoreIp(callsIterator, CoreIPs, ref NextValidCoreIpIndex) as CoreServer;
                                                 break;
                                             case APIActionCodes.ReSelectSegment:
-                                                z.Invoke(this, null);
+                                                _reSelectSegmentNeeded.Invoke(this, null);
                                                 break;
                                         }
                                     }
@@ -367,7 +367,7 @@ namespace Core.DL
         /// </summary>
         private static CommonCoreServer GetNextValidCoreIp(int iteration, IEnumerable<CommonCoreServer> servers, ref int index)
         {
-            lock (yh)
+            lock (_rotationLock)
             {
                 int count = servers.Count();
                 if (count == 0)

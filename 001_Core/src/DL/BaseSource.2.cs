@@ -21,8 +21,8 @@ namespace Core.DL
 
             if (CanUseWebSocket)
             {
-                am.Elapsed += new ElapsedEventHandler(LiveBetsWebSocket_Timer_Elapsed);
-                ao.Elapsed += new ElapsedEventHandler(LiveScoresWebSocket_Timer_Elapsed);
+                _liveBetsWatchdog.Elapsed += new ElapsedEventHandler(LiveBetsWebSocket_Timer_Elapsed);
+                _liveScoresWatchdog.Elapsed += new ElapsedEventHandler(LiveScoresWebSocket_Timer_Elapsed);
             }
 
             // Reachable servers sort ahead of unreachable ones and are shuffled only among

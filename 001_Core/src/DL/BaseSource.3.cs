@@ -6,60 +6,60 @@ namespace Core.DL
 {
     public partial class BaseSource
     {
-        private static readonly object yd = new object();
-        private static EventHandler yu = delegate { };
-        private static EventHandler z = delegate { };
-        private static string af;
+        private static readonly object _stateLock = new object();
+        private static EventHandler _sourcesSyncronized = delegate { };
+        private static EventHandler _reSelectSegmentNeeded = delegate { };
+        private static string _cud;
 
         /// <summary>
-        /// Each event's handler list is changed only under the lock on yd, so subscribers added or
-        /// removed from different threads do not lose each other's changes.
+        /// Each event's handler list is changed only under the lock on _stateLock, so subscribers
+        /// added or removed from different threads do not lose each other's changes.
         /// </summary>
         public static event EventHandler SourcesSyncronized
         {
-            add { lock (yd) { yu += value; } }
-            remove { lock (yd) { yu -= value; } }
+            add { lock (_stateLock) { _sourcesSyncronized += value; } }
+            remove { lock (_stateLock) { _sourcesSyncronized -= value; } }
         }
         public static event EventHandler ReSelectSegmentNeedeEvent
         {
-            add { lock (yd) { z += value; } }
-            remove { lock (yd) { z -= value; } }
+            add { lock (_stateLock) { _reSelectSegmentNeeded += value; } }
+            remove { lock (_stateLock) { _reSelectSegmentNeeded -= value; } }
         }
         public static event WebSocketMessageReceivedEventHandler WebSocketMessageReceivedEvent
         {
-            add { lock (yd) { _receivedMessage += value; } }
-            remove { lock (yd) { _receivedMessage -= value; } }
+            add { lock (_stateLock) { _receivedMessage += value; } }
+            remove { lock (_stateLock) { _receivedMessage -= value; } }
         }
         public static event WebSocketEventHandler WebSocketConnectionLostEvent
         {
-            add { lock (yd) { _webSocketClosed += value; } }
-            remove { lock (yd) { _webSocketClosed -= value; } }
+            add { lock (_stateLock) { _webSocketClosed += value; } }
+            remove { lock (_stateLock) { _webSocketClosed -= value; } }
         }
         public static event WebSocketEventHandler WebSocketConnectionSetEvent
         {
-            add { lock (yd) { _webSocketOpened += value; } }
-            remove { lock (yd) { _webSocketOpened -= value; } }
+            add { lock (_stateLock) { _webSocketOpened += value; } }
+            remove { lock (_stateLock) { _webSocketOpened -= value; } }
         }
         public static event EventHandler<CudEventArgs> CudValueReceived
         {
-            add { lock (yd) { _cudRequest += value; } }
-            remove { lock (yd) { _cudRequest -= value; } }
+            add { lock (_stateLock) { _cudRequest += value; } }
+            remove { lock (_stateLock) { _cudRequest -= value; } }
         }
         public static string CUD
         {
             get
             {
                 // Read without taking the lock; only writes are serialized.
-                return af;
+                return _cud;
             }
             set
             {
                 // Null, empty or whitespace-only values throw and leave the stored identifier
                 // unchanged.
                 if (string.IsNullOrWhiteSpace(value)) throw new System.IO.InvalidDataException("CUD");
-                lock (yd)
+                lock (_stateLock)
                 {
-                    af = value;
+                    _cud = value;
                 }
             }
         }

@@ -13,18 +13,18 @@ namespace Core.DL
     {
         #region Singleton Members
 
-        private static readonly object yh = new object();
+        private static readonly object _rotationLock = new object();
 
         /// <summary>
         /// Advances the shared rotation index and returns the server at the new position, or the
-        /// first server when value is zero or less. Locks the list and then yh, so every caller
-        /// must take them in that order. An empty source makes the modulo divide by zero and
+        /// first server when value is zero or less. Locks the list and then _rotationLock, so every
+        /// caller must take them in that order. An empty source makes the modulo divide by zero and
         /// throws.
         /// </summary>
         private static CommonCoreServer GetNextValue(int value, IEnumerable<CommonCoreServer> source, ref int mySavedIndex) {
             lock (source)
             {
-                lock (yh)
+                lock (_rotationLock)
                 {
                     // Wraps around the list. With three servers the index moves 0, 1, 2, 0, and
                     // the index still advances when value is zero or less.
@@ -236,7 +236,7 @@ namespace Core.DL
         {
             // Handler and client are rebuilt under one lock, so no caller sees a new handler
             // paired with an old client.
-            lock (yd)
+            lock (_stateLock)
             {
                 // UseNativeHttpHandler selects the native handler over the managed
                 // HttpClientHandler. Both get the same proxy and cookie settings.
@@ -273,7 +273,7 @@ namespace Core.DL
         {
             get
             {
-                lock (yd)
+                lock (_stateLock)
                 {
                     if (_httpClient == null)
                         ResetHttpClient();

@@ -15,36 +15,37 @@ namespace Core.DL
 		private const string ApiUser = null;
 		private const string ApiToken = null;
 
-		private static string aj;
+		private static string _isTerm;
 
 		/// <summary>
-		/// The websocket server in use. It is picked under the lock yj from CoreWebsocketIPs by
-		/// GetNextValue, with yk the step asked for and yg the saved rotation position.
+		/// The websocket server in use. It is picked under the lock _websocketServerLock from
+		/// CoreWebsocketIPs by GetNextValue, with _websocketServerStep the step asked for and
+		/// _websocketServerIndex the saved rotation position.
 		/// </summary>
-		private static CoreWebsocketServer yi;
-		private static readonly object yj = new object();
-		private static int yk;
-		private static int yg;
+		private static CoreWebsocketServer _websocketServer;
+		private static readonly object _websocketServerLock = new object();
+		private static int _websocketServerStep;
+		private static int _websocketServerIndex;
 
 		/// <summary>
-		/// Watchdogs of the live bets (am) and live scores (ao) sockets, restarted when the socket
-		/// opens and on every message. One elapses after a minute without messages and moves its
-		/// socket to the next server.
+		/// Watchdogs of the live bets (_liveBetsWatchdog) and live scores (_liveScoresWatchdog)
+		/// sockets, restarted when the socket opens and on every message. One elapses after a
+		/// minute without messages and moves its socket to the next server.
 		/// </summary>
-		private static System.Timers.Timer am = new System.Timers.Timer(60000);
-		private static System.Timers.Timer ao = new System.Timers.Timer(60000);
+		private static System.Timers.Timer _liveBetsWatchdog = new System.Timers.Timer(60000);
+		private static System.Timers.Timer _liveScoresWatchdog = new System.Timers.Timer(60000);
 
 		/// <summary>
 		/// Seconds to wait before reconnecting a socket after an error, per socket type. The wait
 		/// doubles after each retry up to maxCoreWebsocketRetryInterval and is set back to 5 when
 		/// the socket opens.
 		/// </summary>
-		private static Dictionary<WebSocketType, long> ap = new Dictionary<WebSocketType, long>() { { WebSocketType.LiveBets, 5 }, { WebSocketType.LiveScores, 5 } };
+		private static Dictionary<WebSocketType, long> _websocketRetryIntervals = new Dictionary<WebSocketType, long>() { { WebSocketType.LiveBets, 5 }, { WebSocketType.LiveScores, 5 } };
 
 		/// <summary>
 		/// The MessageType each socket type asks for in its URL.
 		/// </summary>
-		private static readonly Dictionary<WebSocketType, string> aq = new Dictionary<WebSocketType, string>() { { WebSocketType.LiveBets, "LiveBets" }, { WebSocketType.LineBets, "LineBets" }, { WebSocketType.LiveScores, "LiveScores" } };
+		private static readonly Dictionary<WebSocketType, string> _websocketMessageTypes = new Dictionary<WebSocketType, string>() { { WebSocketType.LiveBets, "LiveBets" }, { WebSocketType.LineBets, "LineBets" }, { WebSocketType.LiveScores, "LiveScores" } };
 
 		/// <summary>
 		/// Both constants are null, so the condition below is false and no Authorization header is
@@ -52,7 +53,7 @@ namespace Core.DL
 		/// </summary>
 		private static void AddBearTokenToHttpClient(HttpClient httpClient)
 		{
-			lock (yd)
+			lock (_stateLock)
 			{
 				if (!string.IsNullOrEmpty(ApiUser) && !string.IsNullOrEmpty(ApiToken))
 				{
@@ -63,8 +64,8 @@ namespace Core.DL
 		}
 		public static string IsTerm 
 		{ 
-			get{return aj;}
-			set{ aj = value;}
+			get{return _isTerm;}
+			set{ _isTerm = value;}
 		}
 		/// <summary>
 		/// Headers are removed before being added because DefaultRequestHeaders.Add appends, and
@@ -72,7 +73,7 @@ namespace Core.DL
 		/// </summary>
 		private static void AddCommonHttpHeaders(HttpClient httpClient)
 		{
-			lock (yd)
+			lock (_stateLock)
 			{
 				httpClient.Timeout = TimeSpan.FromSeconds(25);
 				httpClient.DefaultRequestHeaders.UserAgent.Clear();
@@ -90,7 +91,7 @@ namespace Core.DL
 		}
 		private static void AddUserTokenToHttpHeaders(HttpClient httpClient)
 		{
-			lock (yd)
+			lock (_stateLock)
 			{
 				httpClient.DefaultRequestHeaders.Remove("tu-uid");
 
@@ -116,13 +117,13 @@ namespace Core.DL
 				httpRequestMessage.Headers.Add("X-Core-User", userid);
 		}
 		/// <summary>
-		/// Once af holds a value the header is ignored, so the change notice is taken from the
+		/// Once _cud holds a value the header is ignored, so the change notice is taken from the
 		/// first response that carries it. CudValueReceived is raised only when something has
 		/// subscribed to it.
 		/// </summary>
 		private void UpdateCudValue(HttpResponseMessage response)
 		{
-			if (!string.IsNullOrWhiteSpace(af))
+			if (!string.IsNullOrWhiteSpace(_cud))
 			{
 				return;
 			}
@@ -142,10 +143,10 @@ namespace Core.DL
 					if (!current.StartsWith("CHANGES"))
 						continue;
 
-					af = current.Split(';').First();
+					_cud = current.Split(';').First();
 					// Every matching value raises CudValueReceived, so two matching values in one
 					// header raise it twice.
-					_cudRequest?.Invoke(this, new CudEventArgs(af));
+					_cudRequest?.Invoke(this, new CudEventArgs(_cud));
 				}
 			}
 		}
@@ -190,30 +191,30 @@ namespace Core.DL
 
 			// Resets the server index so the next address lookup starts from the first element
 			// again.
-			yk = 0;
+			_websocketServerStep = 0;
 
 			if (sender == LiveBetsWebSocketInstance)
 			{
 				socketType = WebSocketType.LiveBets;
 				// Stop then Start restarts the watch timer interval from zero once the socket is
 				// open.
-				am.Stop();
-				am.Start();
+				_liveBetsWatchdog.Stop();
+				_liveBetsWatchdog.Start();
 			}
 			else if (sender == LiveScoresWebSocketInstance)
             {
                 socketType = WebSocketType.LiveScores;
-                ao.Stop();
-                ao.Start();
+                _liveScoresWatchdog.Stop();
+                _liveScoresWatchdog.Start();
             }
             else if (sender == LineBetsWebSocketInstance)
 				socketType = WebSocketType.LineBets;
 
-			if (socketType != WebSocketType.Unknown && ap.ContainsKey(socketType))
+			if (socketType != WebSocketType.Unknown && _websocketRetryIntervals.ContainsKey(socketType))
 			{
 				// Sets the retry interval of this feed back to 5, and only for feeds already
-				// present in ap.
-				ap[socketType] = 5;
+				// present in _websocketRetryIntervals.
+				_websocketRetryIntervals[socketType] = 5;
             }
             // WebSocketConnectionSetEvent is raised for every opened socket, including senders of
             // unknown type.
@@ -223,11 +224,11 @@ namespace Core.DL
 		{
 			get
 			{
-				// The line feed is reported by the am timer, which the open handler restarts only
-				// for live bets.
+				// The line feed is reported by the _liveBetsWatchdog timer, which the open handler
+				// restarts only for live bets.
 				if (BaseSource.LineBetsWebSocketInstance != null &&
 					BaseSource.LineBetsWebSocketInstance.State == WebSocket4Net.WebSocketState.Open &&
-					am.Enabled)
+					_liveBetsWatchdog.Enabled)
 					return true;
 				return false;
 			}
@@ -238,7 +239,7 @@ namespace Core.DL
 			{
 				if (BaseSource.LiveBetsWebSocketInstance != null &&
 					BaseSource.LiveBetsWebSocketInstance.State == WebSocket4Net.WebSocketState.Open &&
-					am.Enabled)
+					_liveBetsWatchdog.Enabled)
 					return true;
 				return false;
 			}
@@ -249,7 +250,7 @@ namespace Core.DL
             {
                 if (BaseSource.LiveScoresWebSocketInstance != null &&
                     BaseSource.LiveScoresWebSocketInstance.State == WebSocket4Net.WebSocketState.Open &&
-                    ao.Enabled)
+                    _liveScoresWatchdog.Enabled)
                     return true;
                 return false;
             }
@@ -276,20 +277,21 @@ namespace Core.DL
         
 		private static string GetWebSocketUrl(WebSocketType a, long[] ids1, long[] ids2)
 		{
-			// Types missing from aq give an empty MessageType.
-			string messageType = aq.ContainsKey(a) ? aq[a] : "";
+			// Types missing from _websocketMessageTypes give an empty MessageType.
+			string messageType = _websocketMessageTypes.ContainsKey(a) ? _websocketMessageTypes[a] : "";
 
-			lock (yj)
+			lock (_websocketServerLock)
 			{
-				// The server is picked once under yj and reused until yi is cleared.
-				if (yi == null)
+				// The server is picked once under _websocketServerLock and reused until
+				// _websocketServer is cleared.
+				if (_websocketServer == null)
 				{
-					yk = 0;
-					yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
+					_websocketServerStep = 0;
+					_websocketServer = (CoreWebsocketServer)GetNextValue(_websocketServerStep, CoreWebsocketIPs, ref _websocketServerIndex);
 				}
 			}
 			// Falls back to the server's default scheme when none is set.
-			string url = string.Format("{0}://{1}/sport/UWSH.aspx?RequestType=BulletinStarted&MessageType={2}&Version=6", string.IsNullOrEmpty(yi.Scheme) ? yi.DefaultScheme : yi.Scheme, yi.ToString(), messageType);
+			string url = string.Format("{0}://{1}/sport/UWSH.aspx?RequestType=BulletinStarted&MessageType={2}&Version=6", string.IsNullOrEmpty(_websocketServer.Scheme) ? _websocketServer.DefaultScheme : _websocketServer.Scheme, _websocketServer.ToString(), messageType);
 
 			int LanguageID = LanguageMapper.GetLanguageId(LanguageMapper.CurrentLanguage);
 			if (LanguageID != 0)

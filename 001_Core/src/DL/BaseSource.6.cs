@@ -10,7 +10,7 @@ namespace Core.DL
 {
 	public partial class BaseSource
 	{
-		private static EventHandler av;
+		private static EventHandler _processLog;
 
 		public static event EventHandler ProcessLogEvent
 		{
@@ -18,13 +18,13 @@ namespace Core.DL
 			{
 				// Lock-free add: retry until no other thread has replaced the handler list between
 				// the read and the swap, so a concurrent subscriber is never lost.
-				EventHandler current = av;
+				EventHandler current = _processLog;
 				EventHandler previous;
 				do
 				{
 					previous = current;
 					EventHandler combined = (EventHandler)Delegate.Combine(previous, value);
-					current = Interlocked.CompareExchange(ref av, combined, previous);
+					current = Interlocked.CompareExchange(ref _processLog, combined, previous);
 				}
 				while (current != previous);
 			}
@@ -32,13 +32,13 @@ namespace Core.DL
 			{
 				// Same compare-and-swap retry as add, so a concurrent add or remove is never
 				// overwritten.
-				EventHandler current = av;
+				EventHandler current = _processLog;
 				EventHandler previous;
 				do
 				{
 					previous = current;
 					EventHandler reduced = (EventHandler)Delegate.Remove(previous, value);
-					current = Interlocked.CompareExchange(ref av, reduced, previous);
+					current = Interlocked.CompareExchange(ref _processLog, reduced, previous);
 				}
 				while (current != previous);
 			}
@@ -52,14 +52,14 @@ namespace Core.DL
 				// field is replaced, so it cannot raise events alongside the new one.
 				CloseWebSocket(SocketType);
 
-				// A server is picked only while yi is null, and at most one thread picks it. Later
-				// calls reuse the same server.
-				lock (yj)
+				// A server is picked only while _websocketServer is null, and at most one thread
+				// picks it. Later calls reuse the same server.
+				lock (_websocketServerLock)
 				{
-					if (yi == null)
+					if (_websocketServer == null)
 					{
-						yk = 0;
-						yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
+						_websocketServerStep = 0;
+						_websocketServer = (CoreWebsocketServer)GetNextValue(_websocketServerStep, CoreWebsocketIPs, ref _websocketServerIndex);
 					}
 				}
 
@@ -103,13 +103,13 @@ namespace Core.DL
 				ws.Open();
 				if (SocketType == WebSocketType.LiveBets)
 				{
-					am.Stop();
-					am.Start();
+					_liveBetsWatchdog.Stop();
+					_liveBetsWatchdog.Start();
 				}
 				else if (SocketType == WebSocketType.LiveScores)
 				{
-					ao.Stop();
-					ao.Start();
+					_liveScoresWatchdog.Stop();
+					_liveScoresWatchdog.Start();
 				}
 			}
 			catch (Exception exc)
@@ -141,10 +141,10 @@ namespace Core.DL
 				{
 					case WebSocketType.LiveBets:
 						// The timer stops even when no socket instance exists for this type.
-						am.Stop();
+						_liveBetsWatchdog.Stop();
 						break;
 					case WebSocketType.LiveScores:
-						ao.Stop();
+						_liveScoresWatchdog.Stop();
 						break;
 				}
 

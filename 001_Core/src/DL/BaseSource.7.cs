@@ -77,10 +77,10 @@ namespace Core.DL
             }
 
             /// <summary>
-            /// Only the setter takes the lock on yd; the constructor and getter read and write cud
-            /// without it.
+            /// Only the setter takes the lock on _stateLock; the constructor and getter read and
+            /// write cud without it.
             /// </summary>
-            public string CUD { get { return cud; } set { lock (yd) cud = value; } }
+            public string CUD { get { return cud; } set { lock (_stateLock) cud = value; } }
         }
 
         public class GetSourcesCompletedEventArgs : BaseApiCallCompletedEventArgs
@@ -110,13 +110,13 @@ namespace Core.DL
 
             (sender as System.Timers.Timer).Stop();
 
-            // The server yi is shared by the live bets and live scores sockets, so each timeout
-            // moves both sockets one step along the server list.
-            yk++;
+            // The server _websocketServer is shared by the live bets and live scores sockets, so
+            // each timeout moves both sockets one step along the server list.
+            _websocketServerStep++;
 
-            // The next server is picked from the advanced index; yg is passed by ref and is moved
-            // by the pick.
-            yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
+            // The next server is picked from the advanced index; _websocketServerIndex is passed by
+            // ref and is moved by the pick.
+            _websocketServer = (CoreWebsocketServer)GetNextValue(_websocketServerStep, CoreWebsocketIPs, ref _websocketServerIndex);
 
             InitializeWebSocket(WebSocketType.LiveBets, null, null);
         }
@@ -127,9 +127,9 @@ namespace Core.DL
 
             (sender as System.Timers.Timer).Stop();
 
-            yk++;
+            _websocketServerStep++;
 
-            yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
+            _websocketServer = (CoreWebsocketServer)GetNextValue(_websocketServerStep, CoreWebsocketIPs, ref _websocketServerIndex);
 
             InitializeWebSocket(WebSocketType.LiveScores, null, null);
         }

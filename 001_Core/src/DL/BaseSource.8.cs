@@ -97,7 +97,7 @@ namespace Core.DL
 					}
 
 					if (changed)
-						yu (null, null);
+						_sourcesSyncronized (null, null);
 				}
 				catch (Exception)
 				{

@@ -10,8 +10,9 @@ namespace Core.DL
 	public partial class BaseSource
 	{
 		/// <summary>
-		/// A socket's reconnect wait in ap doubles up to this many seconds; a socket type without its
-		/// own wait in ap always waits CoreWebsocketDefaultRetryInterval seconds.
+		/// A socket's reconnect wait in _websocketRetryIntervals doubles up to this many seconds; a
+		/// socket type without its own wait in _websocketRetryIntervals always waits
+		/// CoreWebsocketDefaultRetryInterval seconds.
 		/// </summary>
 		private const long maxCoreWebsocketRetryInterval = 60;
 		private const double CoreWebsocketDefaultRetryInterval = 5;
@@ -66,10 +67,10 @@ namespace Core.DL
 		{
 			if (CanUseWebSocket)
 			{
-				// Moves to the next server address; GetNextValue gets the new index and updates yg
-				// through the ref.
-				yk++;
-				yi = (CoreWebsocketServer)GetNextValue(yk, CoreWebsocketIPs, ref yg);
+				// Moves to the next server address; GetNextValue gets the new index and updates
+				// _websocketServerIndex through the ref.
+				_websocketServerStep++;
+				_websocketServer = (CoreWebsocketServer)GetNextValue(_websocketServerStep, CoreWebsocketIPs, ref _websocketServerIndex);
 			}
 		}
 
@@ -84,31 +85,31 @@ namespace Core.DL
 					{
 					case WebSocketType.LiveBets:
 						LiveBetsWsMessageReceived = false;
-						am.Stop();
+						_liveBetsWatchdog.Stop();
 						break;
 					case WebSocketType.LineBets:
 						LineBetsWsMessageReceived = false;
 						break;
 					case WebSocketType.LiveScores:
 						LiveScoresWsMessageReceived = false;
-						ao.Stop();
+						_liveScoresWatchdog.Stop();
 						break;
 					case WebSocketType.Unknown:
 						break;
 					}
 					// Socket types with their own interval back off per type; any other type
 					// always waits the fixed default.
-					if (ap.ContainsKey(wstype))
+					if (_websocketRetryIntervals.ContainsKey(wstype))
 					{
 						await Task.Factory.StartNew(delegate
 						{
-							Thread.Sleep(TimeSpan.FromSeconds((double)ap[wstype]));
+							Thread.Sleep(TimeSpan.FromSeconds((double)_websocketRetryIntervals[wstype]));
 						});
 						// Doubles only while below the cap, so it can overshoot once: 40 with a
 						// cap of 60 becomes 80, then stays there.
-						if (ap[wstype] < maxCoreWebsocketRetryInterval)
+						if (_websocketRetryIntervals[wstype] < maxCoreWebsocketRetryInterval)
 						{
-							ap[wstype] = ap[wstype] * 2L;
+							_websocketRetryIntervals[wstype] = _websocketRetryIntervals[wstype] * 2L;
 						}
 					}
 					else

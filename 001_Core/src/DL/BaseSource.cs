@@ -143,7 +143,7 @@ namespace Core.DL
                 _serverIpChecked = 0;
                 _serverWebsocketIpChecked = 0;
             }
-            lock (yd)
+            lock (_stateLock)
             {
                 _httpClient = null;
             }
