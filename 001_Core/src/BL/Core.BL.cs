@@ -354,18 +354,18 @@ namespace Core.BL
         
         protected class UnknownCoeffsBuffer
         {
-            private System.Collections.Generic.Dictionary<long, SportEvent.GroupsContainer> a;
-            private System.Collections.Generic.Dictionary<long, SportEvent.GroupsContainer> b;
+            private System.Collections.Generic.Dictionary<long, SportEvent.GroupsContainer> mains;
+            private System.Collections.Generic.Dictionary<long, SportEvent.GroupsContainer> extras;
             public System.Collections.Generic.Dictionary<long, SportEvent.GroupsContainer> Mains
             {
                 get
                 {
-                    return a;
+                    return mains;
                 }
             
                 set
                 {
-                    a = value;
+                    mains = value;
                 }
             }
             
@@ -373,12 +373,12 @@ namespace Core.BL
             {
                 get
                 {
-                    return b;
+                    return extras;
                 }
             
                 set
                 {
-                    b = value;
+                    extras = value;
                 }
             }
             

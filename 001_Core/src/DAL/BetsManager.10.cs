@@ -10,22 +10,22 @@ namespace Core.DAL
 {
     public partial class BetsManager
     {
-        private sealed partial class fr
+        private sealed partial class LineParser
         {
             /// <summary>
-            /// wd: sport and championship names are required; b: the call whose reply is parsed;
-            /// c: the parsed sports; d: the manager that parses the odds groups.
+            /// Whether sport and championship names are required, the call whose reply is parsed,
+            /// the parsed sports, and the manager that parses the odds groups.
             /// </summary>
-            private readonly bool wd;
-            private readonly ApiCallCompletedEventArgs b;
-            internal Dictionary<long, SportType> c;
-            private readonly BetsManager d;
+            private readonly bool namesRequired;
+            private readonly ApiCallCompletedEventArgs args;
+            internal Dictionary<long, SportType> sports;
+            private readonly BetsManager manager;
 
-            internal fr(BetsManager d, ApiCallCompletedEventArgs b, bool wd)
+            internal LineParser(BetsManager manager, ApiCallCompletedEventArgs args, bool namesRequired)
             {
-                this.d = d;
-                this.b = b;
-                this.wd = wd;
+                this.manager = manager;
+                this.args = args;
+                this.namesRequired = namesRequired;
             }
 
             internal async Task ParseLineAsync()
@@ -33,10 +33,10 @@ namespace Core.DAL
                 // The flag is read once here and decides, for the whole parse, whether sport and
                 // championship names are required. The sorting step near the end of each sport
                 // reads the field again instead of using this copy.
-                bool strict = wd;
+                bool strict = namesRequired;
                 // An earlier stage has already failed, so the reply is not parsed. The previous
-                // result in c is left as it was.
-                if (b.Error != null)
+                // result in sports is left as it was.
+                if (args.Error != null)
                 {
                     return;
                 }
@@ -47,30 +47,30 @@ namespace Core.DAL
                     string beginTimeFormat = global::e.a(36786);
                     string timestampFormat = global::e.a(34810);
                     // Start from an empty map so that sports from an earlier parse never mix with
-                    // this one. On a failure anywhere outside the per-item catches, c is set back
-                    // to null.
-                    c = new Dictionary<long, SportType>();
+                    // this one. On a failure anywhere outside the per-item catches, sports is set
+                    // back to null.
+                    sports = new Dictionary<long, SportType>();
 
-                    // A reply without the sports dictionary is not an error. Parsing ends with c
-                    // empty and no error set.
-                    if (!BaseParser.HasOptionalAttribute(b.Reply, global::e.a(36651), typeof(Dictionary<string, object>), global::e.a(36693)))
+                    // A reply without the sports dictionary is not an error. Parsing ends with
+                    // sports empty and no error set.
+                    if (!BaseParser.HasOptionalAttribute(args.Reply, global::e.a(36651), typeof(Dictionary<string, object>), global::e.a(36693)))
                     {
                         return;
                     }
 
-                    if (BaseParser.HasOptionalAttribute(b.Reply, global::e.a(36283), typeof(string), global::e.a(36693)))
+                    if (BaseParser.HasOptionalAttribute(args.Reply, global::e.a(36283), typeof(string), global::e.a(36693)))
                     {
                         // The offset is local time minus server time. For example, local 12:00:10
                         // against server 12:00:00 gives 10 seconds, and a local clock running
                         // behind gives a negative value. If the timestamp is malformed, ParseExact
                         // throws into the outer catch, which fails the whole parse.
-                        TimeSpan shift = DateTime.Now - DateTime.ParseExact(Convert.ToString(b.Reply[global::e.a(36283)]), timestampFormat, culture);
+                        TimeSpan shift = DateTime.Now - DateTime.ParseExact(Convert.ToString(args.Reply[global::e.a(36283)]), timestampFormat, culture);
                         BetsManager.TimeShift = shift.TotalSeconds;
                     }
 
                     // Each level (sport, championship, event) has its own try. A damaged entry is
                     // logged and only that entry is dropped, while its siblings are still parsed.
-                    foreach (KeyValuePair<string, object> sportPair in b.Reply[global::e.a(36651)] as Dictionary<string, object>)
+                    foreach (KeyValuePair<string, object> sportPair in args.Reply[global::e.a(36651)] as Dictionary<string, object>)
                     {
                         try
                         {
@@ -101,11 +101,12 @@ namespace Core.DAL
                                 sport.Order = (long)sportData[global::e.a(33978)];
                             }
 
-                            // Dictionary.Add throws on a duplicate id, so only the first sport
-                            // with that id is kept and the later one is logged. The sport is added
+                            // Dictionary.Add throws on a duplicate id, so only the first sport with
+                            // that id is kept and the later one is logged. The sport is added
                             // before its championships are checked. If the championship dictionary
-                            // is missing, the sport therefore stays in c with no championships.
-                            c.Add(sport.Id, sport);
+                            // is missing, the sport therefore stays in sports with no
+                            // championships.
+                            sports.Add(sport.Id, sport);
                             BaseParser.CheckAttribute(sportPair.Value, global::e.a(36851), typeof(Dictionary<string, object>), sportPath);
 
                             foreach (KeyValuePair<string, object> championshipPair in sportData[global::e.a(36851)] as Dictionary<string, object>)
@@ -358,7 +359,7 @@ namespace Core.DAL
 
                                             if (BaseParser.HasOptionalAttribute(eventPair.Value, global::e.a(36608), typeof(Dictionary<string, object>), eventPath))
                                             {
-                                                await d.ParseCommonExtrasLine(sportEvent.MainCoefficients, eventData[global::e.a(36608)] as Dictionary<string, object>, eventPath, sportEvent, b);
+                                                await manager.ParseCommonExtrasLine(sportEvent.MainCoefficients, eventData[global::e.a(36608)] as Dictionary<string, object>, eventPath, sportEvent, args);
                                             }
 
                                             // The groups are rebuilt in priority order so that
@@ -370,7 +371,7 @@ namespace Core.DAL
 
                                             if (BaseParser.HasOptionalAttribute(eventPair.Value, global::e.a(36640), typeof(Dictionary<string, object>), eventPath))
                                             {
-                                                await d.ParseCommonExtrasLine(sportEvent.ExtraCoefficients, eventData[global::e.a(36640)] as Dictionary<string, object>, eventPath, sportEvent, b);
+                                                await manager.ParseCommonExtrasLine(sportEvent.ExtraCoefficients, eventData[global::e.a(36640)] as Dictionary<string, object>, eventPath, sportEvent, args);
                                             }
 
                                             // This applies the same reordering to the extra
@@ -387,7 +388,7 @@ namespace Core.DAL
                                         }
                                         catch (Exception ex)
                                         {
-                                            CallError.ProcessNotification(b.Url, ex.Message);
+                                            CallError.ProcessNotification(args.Url, ex.Message);
                                         }
                                     }
 
@@ -397,32 +398,32 @@ namespace Core.DAL
                                 }
                                 catch (Exception ex)
                                 {
-                                    CallError.ProcessNotification(b.Url, ex.Message);
+                                    CallError.ProcessNotification(args.Url, ex.Message);
                                 }
                             }
 
                             // Championship sorting for the sport is conditional on the flag, while
                             // events and sports are always sorted.
-                            if (wd)
+                            if (namesRequired)
                             {
                                 sport.SortChampionships();
                             }
                         }
                         catch (Exception ex)
                         {
-                            CallError.ProcessNotification(b.Url, ex.Message);
+                            CallError.ProcessNotification(args.Url, ex.Message);
                         }
                     }
 
-                    // The sorted result replaces c, so callers only ever see the ordered map.
-                    c = SportType.SortSports(c);
+                    // The sorted result replaces sports, so callers only ever see the ordered map.
+                    sports = SportType.SortSports(sports);
                 }
                 catch (Exception ex)
                 {
-                    c = null;
+                    sports = null;
                     // This is reached only for failures outside the per-item catches, such as a
-                    // bad server timestamp. The error stops later stages that check b.Error.
-                    b.Error = new CallError(CallError.ErrorTypes.Parse, 2L, b.Url, ex.Message, null, null);
+                    // bad server timestamp. The error stops later stages that check args.Error.
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null, null);
                 }
             }
         }

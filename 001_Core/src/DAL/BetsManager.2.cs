@@ -26,7 +26,7 @@ namespace Core.DAL
         {
             var parser = new SportsParser(callResult, this);
             await parser.Parse();
-            var result = new GetSportsCompletedEventArgs(parser.b, callResult.Error);
+            var result = new GetSportsCompletedEventArgs(parser.sports, callResult.Error);
 
             return result;
         }

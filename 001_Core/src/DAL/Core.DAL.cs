@@ -18,26 +18,26 @@ namespace Core.DAL
             /// The call whose reply is parsed, the parsed sports, and the manager that parses the
             /// odds groups.
             /// </summary>
-            private readonly BaseApiCallCompletedEventArgs wb;
-            internal Dictionary<long, SportType> b;
-            private readonly BetsManager c;
+            private readonly BaseApiCallCompletedEventArgs args;
+            internal Dictionary<long, SportType> sports;
+            private readonly BetsManager manager;
 
-            public SportsParser(BaseApiCallCompletedEventArgs wb, BetsManager c)
+            public SportsParser(BaseApiCallCompletedEventArgs args, BetsManager manager)
             {
-                this.wb = wb;
-                this.c = c;
+                this.args = args;
+                this.manager = manager;
             }
 
             /// <summary>
-            /// Fills b with sports keyed by id from wb.Reply. A bad sport, championship or event is
-            /// reported through CallError.ProcessNotification and skipped, so one broken entry
-            /// never drops its siblings. Only an exception escaping the inner handlers sets
-            /// wb.Error and leaves b null.
+            /// Fills sports with the sport types keyed by id from args.Reply. A bad sport,
+            /// championship or event is reported through CallError.ProcessNotification and skipped,
+            /// so one broken entry never drops its siblings. Only an exception escaping the inner
+            /// handlers sets args.Error and leaves sports null.
             /// </summary>
             public async Task Parse()
             {
-                // A call that already failed is left as it is, and b is not touched.
-                if (wb.Error != null) return;
+                // A call that already failed is left as it is, and sports is not touched.
+                if (args.Error != null) return;
                 string dBasePath = null;
                 string chPath = null;
                 string dPath = null;
@@ -48,17 +48,17 @@ namespace Core.DAL
                 string dateTimeFormat = null;
                 try
                 {
-                    // b is replaced before any parsing, so a reply without "sports" leaves an
+                    // sports is replaced before any parsing, so a reply without "sports" leaves an
                     // empty dictionary rather than the previous result.
-                    b = new Dictionary<long, SportType>();
+                    sports = new Dictionary<long, SportType>();
                     dFormatProvider = CultureInfo.InvariantCulture;
                     // Start times must match this exact pattern in invariant culture, for example
                     // "2020/03/07 18:30"; seconds or a different separator make ParseExact throw.
                     dateTimeFormat = "yyyy/MM/dd HH:mm";
                     // A missing "sports" node is not an error and gives an empty result.
-                    if (BaseParser.HasOptionalAttribute(wb.Reply, "sports", typeof(Dictionary<string, object>), "/"))
+                    if (BaseParser.HasOptionalAttribute(args.Reply, "sports", typeof(Dictionary<string, object>), "/"))
                     {
-                        foreach (var sportRow in (wb.Reply["sports"] as Dictionary<string, object>))
+                        foreach (var sportRow in (args.Reply["sports"] as Dictionary<string, object>))
                         {
                             try
                             {
@@ -72,10 +72,10 @@ namespace Core.DAL
                                 spType = new SportType(sportId, Convert.ToString((sportRow.Value as Dictionary<string, object>)["name"]));
                                 if (BaseParser.HasOptionalAttribute(sportRow.Value, "order", typeof(long), dBasePath)) spType.Order = (long)(sportRow.Value as Dictionary<string, object>)["order"];
                                 // The sport is added before its championships are read, so a sport
-                                // whose "championships" node is bad stays in b without sorting or
-                                // EventsCount. A repeated sport id makes Add throw, and that entry
-                                // is reported and skipped.
-                                b.Add(spType.Id, spType);
+                                // whose "championships" node is bad stays in sports without sorting
+                                // or EventsCount. A repeated sport id makes Add throw, and that
+                                // entry is reported and skipped.
+                                sports.Add(spType.Id, spType);
 
                                 BaseParser.CheckAttribute(sportRow.Value, "championships", typeof(Dictionary<string, object>), dBasePath);
                                 foreach (var chRow in (sportRow.Value as Dictionary<string, object>)["championships"] as Dictionary<string, object>)
@@ -176,7 +176,7 @@ namespace Core.DAL
                                                             // Groups are parsed into the event's existing
                                                             // MainCoefficients dictionary, which is then rebuilt
                                                             // in priority order just after.
-                                                            await c.ParseCommonExtrasLine(ev.MainCoefficients, (evRow.Value as Dictionary<string, object>)["groups"] as Dictionary<string, object>, dPath, ev, wb);
+                                                            await manager.ParseCommonExtrasLine(ev.MainCoefficients, (evRow.Value as Dictionary<string, object>)["groups"] as Dictionary<string, object>, dPath, ev, args);
                                                         }
                                                     }
                                                 }
@@ -191,7 +191,7 @@ namespace Core.DAL
                                                     {
                                                         if (BaseParser.HasOptionalAttribute(evRow.Value, "extra_groups", typeof(Dictionary<string, object>), dPath))
                                                         {
-                                                            await c.ParseCommonExtrasLine(ev.ExtraCoefficients, (evRow.Value as Dictionary<string, object>)["extra_groups"] as Dictionary<string, object>, dPath, ev, wb);
+                                                            await manager.ParseCommonExtrasLine(ev.ExtraCoefficients, (evRow.Value as Dictionary<string, object>)["extra_groups"] as Dictionary<string, object>, dPath, ev, args);
                                                         }
                                                     }
                                                 }
@@ -204,7 +204,7 @@ namespace Core.DAL
                                             }
                                             catch (Exception ex)
                                             {
-                                                CallError.ProcessNotification(wb.Url, ex.Message);
+                                                CallError.ProcessNotification(args.Url, ex.Message);
                                             }
                                         }
                                         // Runs even when every event failed, so a championship
@@ -219,7 +219,7 @@ namespace Core.DAL
                                         // A championship that fails is reported and the rest of
                                         // its sport continues; events already attached to it
                                         // remain.
-                                        CallError.ProcessNotification(wb.Url, ex.Message);
+                                        CallError.ProcessNotification(args.Url, ex.Message);
                                     }                                            
                                 }
                                 spType.SortChampionships();
@@ -232,12 +232,12 @@ namespace Core.DAL
                             }
                             catch (Exception ex)
                             {
-                                CallError.ProcessNotification(wb.Url, ex.Message);
+                                CallError.ProcessNotification(args.Url, ex.Message);
                             }
                         } 
-                        // Sorting happens once, after all sports are read, and replaces b with the
-                        // dictionary SortSports returns.
-                        b = SportType.SortSports(b);
+                        // Sorting happens once, after all sports are read, and replaces sports with
+                        // the dictionary SortSports returns.
+                        sports = SportType.SortSports(sports);
                     }
                     dFormatProvider = null;
                     dateTimeFormat = null;
@@ -247,8 +247,8 @@ namespace Core.DAL
                     Logging.Error(ex.Message);
                     // Only failures outside the per-entry handlers reach here, for example a
                     // non-dictionary "sports" node or an error in SortSports.
-                    wb.Error = new CallError(CallError.ErrorTypes.Parse, 2, wb.Url, ex.Message);
-                    b = null; 
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url, ex.Message);
+                    sports = null; 
                 }
             }
         }
