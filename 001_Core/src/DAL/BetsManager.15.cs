@@ -143,11 +143,11 @@ namespace Core.DAL
             });
         }
 
-        public async Task<Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs> TotoCheckout(ApiCallCompletedEventArgs wl)
+        public async Task<Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs> TotoCheckout(ApiCallCompletedEventArgs args)
         {
             // The sale result is read by TotoSaleCheckoutHandlerAsync, which passes the error of
             // the call on next to the status and message.
-            return await TotoSaleCheckoutHandlerAsync(wl);
+            return await TotoSaleCheckoutHandlerAsync(args);
         }
     }
 }

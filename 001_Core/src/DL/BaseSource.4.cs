@@ -143,20 +143,20 @@ namespace Core.DL
         /// <summary>
         /// Loads the specified sources async.
         /// </summary>
-        /// <param name="a">A.</param>
+        /// <param name="json">The sources reply, as JSON.</param>
         /// <param name="client">The client.</param>
         /// <param name="token">The token.</param>
         /// <returns>Task&lt;Tuple&lt;List&lt;CoreServer&gt;, List&lt;CoreWebsocketServer&gt;, List&lt;String&gt;&gt;&gt;.</returns>
-        private static async Task<Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>>> LoadAsync(String a, HttpClient client, CancellationToken token)
+        private static async Task<Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>>> LoadAsync(String json, HttpClient client, CancellationToken token)
         {
-            return await Task.Run(() => Load(a));
+            return await Task.Run(() => Load(json));
         }
         /// <summary>
         /// Loads the specified sources.
         /// </summary>
-        /// <param name="a">A.</param>
+        /// <param name="json">The sources reply, as JSON.</param>
         /// <returns>Tuple&lt;List&lt;CoreServer&gt;, List&lt;CoreWebsocketServer&gt;, List&lt;String&gt;&gt;.</returns>
-        private static Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>> Load(String a)
+        private static Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>> Load(String json)
         {
             var sourcesServers = new List<CoreServer>();
             var sourcesWSServers = new List<CoreWebsocketServer>();
@@ -169,7 +169,7 @@ namespace Core.DL
 
                 // The root, WebsocketServers and Repositories arrays are all read from the top
                 // level of the parsed reply. The last argument passed to the check is results.
-                Dictionary<string, object> dictionary = (fastJSON.JSON.Parse(a) as Dictionary<string, object>);
+                Dictionary<string, object> dictionary = (fastJSON.JSON.Parse(json) as Dictionary<string, object>);
                 // root and Repositories are mandatory. A missing or mistyped one, or any other
                 // exception outside the per-item catch, makes the whole load return null instead
                 // of partial lists.

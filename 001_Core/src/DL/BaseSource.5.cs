@@ -275,10 +275,10 @@ namespace Core.DL
             }
         }
         
-		private static string GetWebSocketUrl(WebSocketType a, long[] ids1, long[] ids2)
+		private static string GetWebSocketUrl(WebSocketType socketType, long[] ids1, long[] ids2)
 		{
 			// Types missing from _websocketMessageTypes give an empty MessageType.
-			string messageType = _websocketMessageTypes.ContainsKey(a) ? _websocketMessageTypes[a] : "";
+			string messageType = _websocketMessageTypes.ContainsKey(socketType) ? _websocketMessageTypes[socketType] : "";
 
 			lock (_websocketServerLock)
 			{
