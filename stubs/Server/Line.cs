@@ -1,7 +1,8 @@
-// The line and live replies of the stand-in server: sports, championships, events with their markets
-// (odds from the World's prices), extras, live events with modifyDate changes, future live events and
-// the market templates, in the shapes the Core's plain SportsParser, AfterConfirmBet and
-// Template.FillByData read (DAL/Core.DAL.cs, DAL/BetsManager.15.cs, .16.cs, .9.cs, .11.cs).
+// The line and live replies of the stand-in server: sports, championships, events with their
+// markets (odds from the World's prices), extras, live events with modifyDate changes, future live
+// events and the market templates, in the shapes the Core's plain SportsParser, AfterConfirmBet and
+// Template.FillByData read (DAL/BetsManager.SportsParser.cs, .MarketRows.cs, .MarketGroups.cs,
+// .Templates.cs, .SportsExtrasParsing.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

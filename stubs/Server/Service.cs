@@ -461,7 +461,7 @@ namespace StandIn
             long perPage = Math.Max(1, r.Long("perPage", 10)), page = Math.Max(1, r.Long("page", 1)), wins = r.Long("win_count");
             var bets = totoBets.Where(b => b.Draw == d.Id && Hits(d, b) >= wins).OrderByDescending(b => b.At).ToList();
             var reply = new JsonObject { ["item"] = (long)bets.Count, ["items"] = (bets.Count + perPage - 1) / perPage };
-            // Always there: the Core reads its points even when it is absent (DAL/BetsManager.13.cs).
+            // Always there: the Core reads its points even when it is absent (DAL/BetsManager.TotoParsing.cs).
             reply["coloring"] = new JsonObject { ["point"] = new JsonArray(d.Events.Select((x, i) => (x, i)).Where(p => p.x.Status == 3)
                 .Select(p => (JsonNode)new JsonObject { ["index"] = (long)p.i, ["value"] = Mark(p.x) }).ToArray()) };
             reply["values"] = new JsonArray(bets.Skip((int)((page - 1) * perPage)).Take((int)perPage).Select(b => (JsonNode)new JsonObject
