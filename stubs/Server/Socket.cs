@@ -1,8 +1,9 @@
 // The live WebSocket of the stand-in server (/sport/UWSH.aspx on the same port): every tick it
-// pushes the frames the Core reads (DL/BaseSource.9.cs, DAL/BetsManager.SocketCoeffsMessage.cs and
-// .WebSocketDispatch.cs): {"@name": modifyDate, "@transactionId": counter of the connection,
-// "@type": 1 events | 2 odds, "sData": ...} for the events of the subscription (gid: events, sid:
-// sports, none: all) that changed since the last frame.
+// pushes the frames the Core reads (DL/BaseSource.WebSocketMonitor.cs,
+// DAL/BetsManager.SocketCoeffsMessage.cs and .WebSocketDispatch.cs): {"@name": modifyDate,
+// "@transactionId": counter of the connection, "@type": 1 events | 2 odds, "sData": ...} for the
+// events of the subscription (gid: events, sid: sports, none: all) that changed since the last
+// frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
