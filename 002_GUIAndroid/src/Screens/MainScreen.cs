@@ -256,7 +256,7 @@ namespace GUIAndroid.Screens
 				btnLiveContainer.Visibility = ViewStates.Invisible;
 			}
 			if (btnLiveContainer != null)
-				((View)btnLiveContainer).Visibility = ViewStates.Invisible;
+				btnLiveContainer.Visibility = ViewStates.Invisible;
 
 			// These side menu entries are looked up without null checks, so the layout must
 			// contain both ids.

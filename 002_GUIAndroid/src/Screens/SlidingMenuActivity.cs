@@ -298,14 +298,14 @@ namespace GUIAndroid.Screens
 			if (_viewMenu != null)
 			{
 				this.languageLayout = _viewMenu.FindViewById<LinearLayout>(Resource.Id.flLanguage);
-				((View)languageLayout).Click += new EventHandler(HandleLanguageClick);
+				languageLayout.Click += new EventHandler(HandleLanguageClick);
 
-				ivLanguage = ((View)languageLayout).FindViewById<ImageView>(Resource.Id.ivLanguage);
+				ivLanguage = languageLayout.FindViewById<ImageView>(Resource.Id.ivLanguage);
 
 				refreshLayout = _viewMenu.FindViewById<LinearLayout>(Resource.Id.flRefresh);
 
 				AdjustLanguageState();
-				((View)refreshLayout).Visibility = ViewStates.Gone;
+				refreshLayout.Visibility = ViewStates.Gone;
 				ivLanguage.Click += new EventHandler(delegate(object a, EventArgs l)
 				{
 					Android.Support.V7.App.AlertDialog.Builder builder = new Android.Support.V7.App.AlertDialog.Builder(this);
@@ -411,7 +411,7 @@ namespace GUIAndroid.Screens
 			if (toolbar_title != null)
 			{
 				this.toolbar_title.Text = clickableTitle;
-				((View)toolbar_title).Click += new EventHandler(OnClickableTitleClicked);
+				toolbar_title.Click += new EventHandler(OnClickableTitleClicked);
 			}
 			toolbar_logo = FindViewById<ImageView>(Resource.Id.sliding_menu_header_logo);
 
@@ -530,7 +530,7 @@ namespace GUIAndroid.Screens
 			{
 				this.toolbar_title.SetText(Resource.String.app_name);
 
-				((View)toolbar_title).Click -= new EventHandler(OnClickableTitleClicked);
+				toolbar_title.Click -= new EventHandler(OnClickableTitleClicked);
 			}
 
 			if (settingsMenuItem != null)
@@ -565,7 +565,7 @@ namespace GUIAndroid.Screens
 			{
 				this.toolbar_title.Text = clickableTitle;
 
-				((View)toolbar_title).Click += new EventHandler (OnClickableTitleClicked);
+				toolbar_title.Click += new EventHandler (OnClickableTitleClicked);
 			}
 
 			if (settingsMenuItem != null)
@@ -907,23 +907,23 @@ namespace GUIAndroid.Screens
 
 		public void ShowHint(string message)
 		{
-			TextView tvTips = ((View)_viewContent).FindViewById<TextView>(Resource.Id.tvTips);
+			TextView tvTips = _viewContent.FindViewById<TextView>(Resource.Id.tvTips);
 
 			if (tvTips != null)
 			{
 				tvTips.Text = message;
-				((View)tvTips).Visibility = ViewStates.Visible;
+				tvTips.Visibility = ViewStates.Visible;
 			}
 		}
 
 		public void HideHint()
 		{
-			TextView tvTips = ((View)_viewContent).FindViewById<TextView>(Resource.Id.tvTips);
+			TextView tvTips = _viewContent.FindViewById<TextView>(Resource.Id.tvTips);
 
 			if (tvTips != null)
 			{
 				tvTips.Text = "";
-				((View)tvTips).Visibility = ViewStates.Gone;
+				tvTips.Visibility = ViewStates.Gone;
 			}
 		}
 
