@@ -452,8 +452,7 @@ namespace Core.BL
                                     {
                                         timeTicks = (Int64)d3["TS"];
                                         // The server timestamp is shifted back by a fixed 10800
-                                        // before storing; for example TS 1000000 becomes 999200...
-                                        // rather, 1000000 - 10800 = 989200.
+                                        // before storing; for example TS 1000000 becomes 989200.
                                         timeTicks -= 10800;
                                     }
                                 }
