@@ -423,7 +423,7 @@ namespace Core.DAL
                     sports = null;
                     // This is reached only for failures outside the per-item catches, such as a
                     // bad server timestamp. The error stops later stages that check args.Error.
-                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null, null);
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, ex.Message, null, null);
                 }
             }
         }

@@ -61,7 +61,7 @@ namespace Core.DAL
 					// A failure reading collections or version discards the sport list too, so the
 					// result never mixes a parse error with data.
 					payload = null;
-					handle.Error = new CallError(CallError.ErrorTypes.Parse, 2, handle.Url, e.Message, null, null);
+					handle.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, handle.Url, e.Message, null, null);
 				}
 			});
 			
@@ -110,7 +110,7 @@ namespace Core.DAL
 				{
 					Logging.Error(e.Message);
 					payload = null;
-					handle.Error = new CallError(CallError.ErrorTypes.Parse, 2, handle.Url, e.Message, null, null);
+					handle.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, handle.Url, e.Message, null, null);
 				}
 			});
 			

@@ -159,7 +159,7 @@ namespace Core.DAL
                         // Any failure outside the per-item handlers discards the partial result,
                         // so callers get either the whole list or null with e.Error set.
                         sportsDict = null;
-                        e.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2, e.Url, ex.Message, null, null);
+                        e.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, e.Url, ex.Message, null, null);
                     }
                     #endregion
                 });

@@ -102,7 +102,7 @@ namespace Core.DAL
                                                 // Error code 0 marks a failure inside a single
                                                 // event, and 2 marks a failure outside the per-item
                                                 // handlers.
-                                                ea.Error = new CallError(CallError.ErrorTypes.Parse, 0L, ea.Url, ex.Message, null, null);
+                                                ea.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.GeneralError, ea.Url, ex.Message, null, null);
 
                                                 sports = null;
 
@@ -124,7 +124,7 @@ namespace Core.DAL
                 }
                 catch (System.Exception ex)
                 {
-                    ea.Error = new CallError(CallError.ErrorTypes.Parse, 2L, ea.Url, ex.Message, null, null);
+                    ea.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, ea.Url, ex.Message, null, null);
                     sports = null;
                 }
             });
@@ -232,7 +232,7 @@ namespace Core.DAL
                     Logging.Error(ex.Message);
                     // Only failures outside the per-item handlers reach this block; they null the
                     // whole result and set ea.Error.
-                    ea.Error = new CallError(CallError.ErrorTypes.Parse, 2L, ea.Url, ex.Message, null, null);
+                    ea.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, ea.Url, ex.Message, null, null);
 
                     extras = null;
                 }

@@ -344,7 +344,7 @@ namespace Core.DAL
                     // Any failure outside the per-sport handlers, such as a bad CurrentDate or
                     // SportsList of a wrong shape, becomes a Parse error with code 2 and discards
                     // everything parsed so far.
-                    e.Error = new CallError(CallError.ErrorTypes.Parse, 2, e.Url, ex.Message, null, null);
+                    e.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, e.Url, ex.Message, null, null);
 
                     sports = null;
                 }

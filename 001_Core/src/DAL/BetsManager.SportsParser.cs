@@ -247,7 +247,7 @@ namespace Core.DAL
                     Logging.Error(ex.Message);
                     // Only failures outside the per-entry handlers reach here, for example a
                     // non-dictionary "sports" node or an error in SortSports.
-                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url, ex.Message);
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, ex.Message);
                     sports = null; 
                 }
             }

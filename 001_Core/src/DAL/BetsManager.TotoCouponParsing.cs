@@ -236,7 +236,7 @@ namespace Core.DAL
                     // On a parse error the caller gets a null list together with the new
                     // CallError, never a partial coupon.
                     list = null;
-                    a.Error = new CallError(CallError.ErrorTypes.Parse, 2, a.Url, ex.Message, null, null);
+                    a.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, a.Url, ex.Message, null, null);
                 }
             }
             });
@@ -268,7 +268,7 @@ namespace Core.DAL
                         Logging.Error(ex.Message);
                         // On a parse failure the status stays at its default and the error text
                         // may be null; the parse error goes into the returned args.
-                        a.Error = new CallError(CallError.ErrorTypes.Parse, 2, a.Url, ex.Message, null, null);
+                        a.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, a.Url, ex.Message, null, null);
                     }
                 }
                 });

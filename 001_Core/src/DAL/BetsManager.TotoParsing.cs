@@ -146,7 +146,7 @@ namespace Core.DAL
                 catch (Exception exc)
                 {
                     Logging.Error(exc.Message);
-                    e.Error = new CallError(CallError.ErrorTypes.Parse, 2L, e.Url, exc.Message, null, null);
+                    e.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, e.Url, exc.Message, null, null);
                     // Null values together with e.Error let callers tell a broken reply from an
                     // empty list.
                     values = null;
@@ -251,7 +251,7 @@ namespace Core.DAL
                 catch (Exception exc)
                 {
                     Logging.Error(exc.Message);
-                    e.Error = new CallError(CallError.ErrorTypes.Parse, 2L, e.Url, exc.Message, null, null);
+                    e.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, e.Url, exc.Message, null, null);
                     values = null;
                 }
             });

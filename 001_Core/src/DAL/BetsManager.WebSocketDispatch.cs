@@ -142,7 +142,7 @@ namespace Core.DAL
             // Only a failure outside the per-sport loop, such as in sorting, discards all sports
             // and sets a Parse error.
             oSports = null;
-            e.Error = new CallError(CallError.ErrorTypes.Parse, 2, e.Url, ex.Message, null, null);
+            e.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, e.Url, ex.Message, null, null);
           }
         });
       }

@@ -81,7 +81,7 @@ namespace Core.DAL
                     // On any parse failure the transport error slot is overwritten with a Parse
                     // error (code 2), so callers only need to check Error. The flags read so far
                     // are still returned.
-                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url, ex.Message);
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, ex.Message);
                     messages = null;
                 }
             }
@@ -170,7 +170,7 @@ namespace Core.DAL
                 catch (Exception ex)
                 {
                     Logging.Error(ex.Message);
-                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url, ex.Message);
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, ex.Message);
                     messages = null;
                     user = null;
                 }
@@ -238,7 +238,7 @@ namespace Core.DAL
                 catch (Exception ex)
                 {
                     Logging.Error(ex.Message);
-                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url, ex.Message);
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, ex.Message);
                     // Only ok and uid are reset here. parentId, group and any messages already
                     // parsed are still passed on, so callers should check Error before using them.
                     ok = false;
@@ -296,7 +296,7 @@ namespace Core.DAL
                     Logging.Error(ex.Message);
                     ok = false;
                     errorInfo = "";
-                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url, ex.Message);
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, ex.Message);
                 }
             }
 
@@ -369,7 +369,7 @@ namespace Core.DAL
                     errorInfo = "";
                     exists = false;
                     ok = false;
-                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url, ex.Message);
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, ex.Message);
                 }
             }
 
@@ -400,7 +400,7 @@ namespace Core.DAL
                 catch (Exception ex)
                 {
                     Logging.Error(ex.Message);
-                    args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url, ex.Message);
+                    args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, ex.Message);
                 }
             }
 

@@ -216,7 +216,7 @@ namespace Core.DAL
                     // Reached only for faults outside the per-entry blocks, for example SportTypes
                     // not being a dictionary. The whole reply is then dropped.
                     Logging.Error(ex.Message);
-                    e.Error = new CallError(CallError.ErrorTypes.Parse, 2, e.Url, ex.Message, null, null);
+                    e.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, e.Url, ex.Message, null, null);
                     newItems = null;
                 }
             }
@@ -385,7 +385,7 @@ namespace Core.DAL
                 catch (Exception ex)
                 {
                     Logging.Error(ex.Message);
-                    e.Error = new CallError(CallError.ErrorTypes.Parse, 2, e.Url, ex.Message, null, null);
+                    e.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, e.Url, ex.Message, null, null);
                     newItems = null;
                     liveEventIds = null;
                 }

@@ -82,7 +82,7 @@ namespace Core.DAL {
 				Logging.Error(e.Message);
 				// Marks the failure as a parse error on the incoming args and on the result, which
 				// then holds no segments.
-				args.Error = new CallError(CallError.ErrorTypes.Parse, 2L, args.Url, e.Message, null, null);
+				args.Error = new CallError(CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, args.Url, e.Message, null, null);
 				resArgs = new SyncronizeSegmentsCompletedEventArgs(null, null, args.Error);
 			}
 

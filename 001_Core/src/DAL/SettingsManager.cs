@@ -269,7 +269,7 @@ namespace Core.DAL
 				Logging.Error(ex.Message);
 				// A parse failure is recorded on args as a Parse error with code 2. The returned
 				// object still holds the error it was built with, which was null on this path.
-				args.Error = new DL.CallError(DL.CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null, null);
+				args.Error = new DL.CallError(DL.CallError.ErrorTypes.Parse, (long)BL.ParseErrorCodes.MessageStructureError, args.Url, ex.Message, null, null);
 			}
 			return updateUserSettingEventArgs;
 		}
@@ -293,7 +293,7 @@ namespace Core.DAL
 			catch (Exception ex)
 			{
 				Logging.Error(ex.Message);
-				args.Error = new DL.CallError(DL.CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null, null);
+				args.Error = new DL.CallError(DL.CallError.ErrorTypes.Parse, (long)BL.ParseErrorCodes.MessageStructureError, args.Url, ex.Message, null, null);
 			}
 			return result;
 		}

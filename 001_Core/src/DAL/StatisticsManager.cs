@@ -113,7 +113,7 @@ namespace Core.DAL
 					// The parse failure is recorded on the incoming args, not on ret, because ret
 					// is discarded; callers only see null.
 					args.Error = new CallError(
-						CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null, null);
+						CallError.ErrorTypes.Parse, (long)BL.ParseErrorCodes.MessageStructureError, args.Url, ex.Message, null, null);
 					ret = null;
 				}
 			}

@@ -147,7 +147,7 @@ namespace Core.DL
 
             // check if another first api action is executed, if yes cancel, if not set busy
             if (firstApiCall > 0 && !CheckIsAvailable(firstApiCall, ct, out callCt))
-                return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.BL, 4, apiHostAndRequest, null, source, ServerTypeMethodType), APIActionCodes.NoAction);
+                return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.ManagerIsNotAvailable, apiHostAndRequest, null, source, ServerTypeMethodType), APIActionCodes.NoAction);
             LockAvailable(firstApiCall);
 
             CallError internalCallError = null;
@@ -242,7 +242,7 @@ namespace Core.DL
                                 ApiCallCompletedEventArgs apiCallCompletedEventArgs = await ParseApiResponse(responseContent, ServerTypeMethodType, effectiveHostAndRequest, source);
 
                                 // Show the API message to the user
-                                if (apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.API && apiCallCompletedEventArgs.Error.Code == 566)
+                                if (apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.API && apiCallCompletedEventArgs.Error.Code == (long)APIErrorCodes.CustomUserMessage)
                                 {
                                     if (ModalUserMessageEvent != null)
                                     {
@@ -297,7 +297,7 @@ namespace Core.DL
                             // server.
                             if (callCt.IsCancellationRequested)
                             {
-                                return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.BL, 5, effectiveHostAndRequest, "Canceled", source, ServerTypeMethodType), APIActionCodes.NoAction);
+                                return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.OperationCancelledByUser, effectiveHostAndRequest, "Canceled", source, ServerTypeMethodType), APIActionCodes.NoAction);
                             }
 
                             retryCallError = true;
@@ -323,11 +323,11 @@ namespace Core.DL
                                 // Only a definite false means no network; null or true falls
                                 // through to the recorded error.
                                 if (serverOnline.HasValue && !serverOnline.Value)
-                                    return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.Network, 3, requestInformation, "No network connection", source, ServerTypeMethodType), APIActionCodes.NoAction);
+                                    return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.Network, (long)NetworkErrorCodes.NonCoreServer, requestInformation, "No network connection", source, ServerTypeMethodType), APIActionCodes.NoAction);
 
                                 // A recorded HTTP status or parse error takes priority over the
                                 // last exception message.
-                                CallError callError = internalCallError ?? new CallError(CallError.ErrorTypes.Network, 0, requestInformation, retryCallErrorMessage, source, ServerTypeMethodType);
+                                CallError callError = internalCallError ?? new CallError(CallError.ErrorTypes.Network, (long)NetworkErrorCodes.GeneralError, requestInformation, retryCallErrorMessage, source, ServerTypeMethodType);
                                 _networkTroubles.Invoke(this, null);
                                 return new ApiCallCompletedEventArgs(callError, APIActionCodes.NoAction);
                             }
@@ -337,7 +337,7 @@ namespace Core.DL
                         effectiveHostAndRequest = null;
                     }
 
-                    CallError finalCallError = internalCallError ?? new CallError(CallError.ErrorTypes.Network, 0, requestInformation, "Too many timeout attempts or retries for API call", source, ServerTypeMethodType);
+                    CallError finalCallError = internalCallError ?? new CallError(CallError.ErrorTypes.Network, (long)NetworkErrorCodes.GeneralError, requestInformation, "Too many timeout attempts or retries for API call", source, ServerTypeMethodType);
                     _networkTroubles.Invoke(this, null);
                     return new ApiCallCompletedEventArgs(finalCallError, APIActionCodes.NoAction);
                 }
@@ -345,7 +345,7 @@ namespace Core.DL
                 {
                     // Caller cancellation while waiting for the semaphore or checking the server
                     // ends here, without source details.
-                    return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.BL, 5, requestInformation, "Canceled", null, null), APIActionCodes.NoAction);
+                    return new ApiCallCompletedEventArgs(new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.OperationCancelledByUser, requestInformation, "Canceled", null, null), APIActionCodes.NoAction);
                 }
                 finally
                 {

@@ -142,7 +142,7 @@ namespace Core.DL
 						try
 						{
 							ApiCallCompletedEventArgs apiCallCompletedEventArgs = await ApiCheckTask(CancellationToken.None);
-							if (apiCallCompletedEventArgs.Error == null || apiCallCompletedEventArgs.Error.Code != 566L)
+							if (apiCallCompletedEventArgs.Error == null || apiCallCompletedEventArgs.Error.Code != (long)APIErrorCodes.CustomUserMessage)
 							{
 								break;
 							}

@@ -37,13 +37,13 @@ namespace Core.DL
 			}
       // API 566, BL 5 and API 2 are built without a user notification; every other error is logged
       // and queued.
-      if (ErrorType == ErrorTypes.API && Code == 566) {
+      if (ErrorType == ErrorTypes.API && Code == (long)BL.APIErrorCodes.CustomUserMessage) {
         return;
       }
-      if (ErrorType == ErrorTypes.BL && Code == 5) {
+      if (ErrorType == ErrorTypes.BL && Code == (long)BL.BLErrorCodes.OperationCancelledByUser) {
         return;
       }
-      if (ErrorType == ErrorTypes.API && Code == 2) {
+      if (ErrorType == ErrorTypes.API && Code == (long)BL.APIErrorCodes.WrongLoginOrPassword) {
         return;
       }
       ProcessNotification(Url, Message);

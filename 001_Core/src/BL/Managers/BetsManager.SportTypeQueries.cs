@@ -60,7 +60,7 @@ namespace Core.BL.Managers
             // disallowed segment gets a business-layer CallError with no list and a zero count,
             // and no request is made.
             if (!SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto))
-                return new GetTotoListCompletedEventArgs(null, 0, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
+                return new GetTotoListCompletedEventArgs(null, 0, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.ForbiddenSection, null, null, null, null));
 
             // Only reached when the Toto section is allowed. The result, including any error from
             // the data layer, is returned unchanged.

@@ -517,7 +517,7 @@ namespace Core.BL.Managers
                 catch (Exception exc)
                 {
                     Logging.Error(exc.Message);
-                    this.Error = new DL.CallError(DL.CallError.ErrorTypes.Parse, 2L, null, exc.Message, null, null);
+                    this.Error = new DL.CallError(DL.CallError.ErrorTypes.Parse, (long)ParseErrorCodes.MessageStructureError, null, exc.Message, null, null);
                     this.ItemsCount = 0L;
                     this.WinBetsList = null;
                 }

@@ -224,7 +224,7 @@ namespace Core.BL.Managers
                         null,
                         false,
                         "",
-                        new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null)
+                        new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationRequired, null, null, null, null)
                     );
             }
         }
@@ -288,7 +288,7 @@ namespace Core.BL.Managers
                         null,
                         false,
                         "",
-                        new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null)
+                        new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationRequired, null, null, null, null)
                     );
             }
         }
@@ -403,7 +403,7 @@ namespace Core.BL.Managers
             else
             {
                 return new CloseDialogCompletedEventArgs(
-                        new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null)
+                        new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationRequired, null, null, null, null)
                     );
             }
         }
@@ -445,7 +445,7 @@ namespace Core.BL.Managers
                 return new HistoryRequestCompletedEventArgs(
                         false,
                         "",
-                        new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null)
+                        new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationRequired, null, null, null, null)
                     );
             }
         }
