@@ -107,6 +107,7 @@ namespace Core.DAL
 
                                     if (BaseParser.HasOptionalAttribute(o, "win", typeof(long), msg)) {
                                         long win = (Int64)((Dictionary<string, object>)o)["win"];
+                                        tbi.Win = win;
                                         // The server's "win" is 1-based: 1 marks the first team, 2
                                         // a draw, 3 the second team. For example win = 2 gives
                                         // case 1 and sets IsDrawChecked. Any other value,
@@ -134,12 +135,6 @@ namespace Core.DAL
                                     if (BaseParser.HasOptionalAttribute(o, "p2", typeof(double), msg)) {
                                         tbi.PSecond = Convert.ToDouble(((Dictionary<string, object>)o)["p2"]);
                                     }
-
-                                // Like the check above, "win" is optional, so an event without it
-                                // is kept.
-                                if (BaseParser.HasOptionalAttribute(o, "win", typeof(long), msg)) {
-                                    tbi.Win = (Int64)((Dictionary<string, object>)o)["win"];
-                                }
 
                                     BaseParser.CheckAttribute(o, "sport_id", typeof(Int64), msg);
                                     tbi.IdSport = (Int64)((Dictionary<string, object>)o)["sport_id"];
