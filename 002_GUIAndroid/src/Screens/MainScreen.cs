@@ -255,8 +255,6 @@ namespace GUIAndroid.Screens
 			{
 				btnLiveContainer.Visibility = ViewStates.Invisible;
 			}
-			if (btnLiveContainer != null)
-				btnLiveContainer.Visibility = ViewStates.Invisible;
 
 			// These side menu entries are looked up without null checks, so the layout must
 			// contain both ids.
