@@ -257,22 +257,16 @@ namespace Core.BL.Managers
 		{
 			if (!EnableCaching || _conn == null || Section == null || Data == null) return;
 
-			var task = Task.Run (async ()=>
+			var task = Task.Run (()=>
 				{
-					var newItem = new SectionCover<T>(Data, Section, Timestamp);
+					_conn.CreateTable<SectionCover<T>>(CreateFlags.ImplicitPK | CreateFlags.ImplicitIndex | CreateFlags.AutoIncPK);
 
 					// A row with this section and timestamp is replaced when one already exists,
 					// otherwise a new row is inserted.
-					if (await GetPersistentData<T>(Section, Timestamp) != null)
-					{
-						foreach (var item in _conn.Table<SectionCover<T>>().Where(_ => _.Section == Section && _.Timestamp == Timestamp).ToList())
-							_conn.Delete(item);
-						_conn.Insert(newItem);
-					}
-					else
-					{
-						_conn.Insert(newItem);
-					}
+					foreach (var item in _conn.Table<SectionCover<T>>().Where(_ => _.Section == Section && _.Timestamp == Timestamp).ToList())
+						_conn.Delete(item);
+
+					_conn.Insert(new SectionCover<T>(Data, Section, Timestamp));
 				});
 
 			await task;
