@@ -268,8 +268,7 @@ namespace Core.DL
                 case WebSocketType.LiveBets:
                     return LiveBetsWebSocketInstance;
                 case WebSocketType.LineBets:
-                    // LineBets returns the live-bets socket instance.
-                    return LiveBetsWebSocketInstance;
+                    return LineBetsWebSocketInstance;
                 case WebSocketType.LiveScores:
                     return LiveScoresWebSocketInstance;
             }
