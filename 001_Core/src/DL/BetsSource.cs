@@ -219,7 +219,7 @@ namespace Core.DL
         // Asynchronous
         public Task<ApiCallCompletedEventArgs> GetOfflineEventsDetailedTask(CancellationToken token, Int64[] ids, string langIso3)
         {
-            string strUrl = BaseUrl + API_METHOD_OFFLINE_EVENTS_DETAILED + "?withresults=-1";
+            string strUrl = BaseUrl + API_METHOD_OFFLINE_EVENTS_DETAILED + "?eventIds={0}&withresults=-1";
             strUrl = strUrl + GetLangUrlParam(langIso3);
             if (TEST)
                 strUrl += TestString;
