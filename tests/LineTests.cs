@@ -133,12 +133,26 @@ namespace Tests
                 Assert.True(Core.DL.BaseSource.InitializeWebSocket(Core.DL.WebSocketType.LiveBets, ids));
                 Assert.Same(applied.Task, await Task.WhenAny(applied.Task, Task.Delay(20000)));
                 Assert.True(Core.DL.BaseSource.IsLiveBetsWsActive);
+                // Opening the line socket leaves the live one open.
+                Assert.True(Core.DL.BaseSource.InitializeWebSocket(Core.DL.WebSocketType.LineBets, ids));
+                Assert.True(Core.DL.BaseSource.IsLiveBetsWsActive);
             }
             finally
             {
                 BetsManager.WebSocketMessageReceivedEvent -= pushed;
+                Core.DL.BaseSource.CloseWebSocket(Core.DL.WebSocketType.LineBets);
                 Core.DL.BaseSource.CloseWebSocket(Core.DL.WebSocketType.LiveBets);
             }
+        }
+
+        [Fact]
+        public async Task DetailedPreMatchEventsAreOnlyThoseAskedFor()
+        {
+            var reply = await new Core.DL.BetsSource().GetOfflineEventsDetailedTask(none, new long[] { 1012 }, "eng");
+            var result = await Core.DAL.BetsManager._me.ParsePayloadLiveEventsDetailed(reply, true);
+
+            Assert.Null(result.Error);
+            Assert.Equal(new long[] { 1012 }, result.NewOrModifiedItems.Values.SelectMany(s => s.Championships.Values).SelectMany(c => c.Events.Keys));
         }
 
         [Fact]
