@@ -65,6 +65,8 @@ namespace Tests
                 Assert.True(first.IsSnapshot);
                 await held.ApplyChanges(first);
                 Assert.Contains(Events(held.NewOrModifiedItems), e => e.Id == ServerFixture.EndingEvent && e.Status == SportEvent.EventStatus.Running);
+                // A scores reply held on its own takes the same updates.
+                var heldScores = await ScoresManager.GetLiveScoresTaskAsync(none, 0, "eng");
 
                 // A modifyDate the server no longer knows is answered by a snapshot.
                 var stale = await ScoresManager.GetLiveScoresTaskAsync(none, 12345, "eng");
@@ -77,9 +79,12 @@ namespace Tests
                     var update = await ScoresManager.GetLiveScoresTaskAsync(none, held.HttpModifyDate, "eng");
                     Assert.Null(update.Error);
                     held.HttpModifyDate = update.HttpModifyDate;
+                    await heldScores.ApplyChanges(update);
                     await held.ApplyChanges(update);
                 }
                 Assert.DoesNotContain(Events(held.NewOrModifiedItems), e => e.Id == ServerFixture.EndingEvent);
+                Assert.Equal(Events(held.NewOrModifiedItems).Select(e => e.Id).OrderBy(id => id), Events(heldScores.NewOrModifiedItems).Select(e => e.Id).OrderBy(id => id));
+                Assert.Equal(held.HttpModifyDate, heldScores.HttpModifyDate);
             }
         }
 

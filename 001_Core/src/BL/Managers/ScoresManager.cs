@@ -68,9 +68,35 @@ namespace Core.BL.Managers
 
             override public async Task ApplyChanges(BasePayloadCompletedEventArgs<SportType> modifyInfo, bool GcCollect = false)
             {
-                // Replaces the held new or changed items with the update's set outright rather
-                // than merging them, and leaves the deleted events, timestamp and error untouched.
-                NewOrModifiedItems = modifyInfo.NewOrModifiedItems;
+                // A snapshot replaces the held items outright. An update's new or changed events go
+                // into the held sport types and leagues, and its deleted events are taken out. The
+                // timestamp follows the update; the error is left untouched.
+                if (modifyInfo.IsSnapshot)
+                {
+                    NewOrModifiedItems = modifyInfo.NewOrModifiedItems;
+                }
+                else
+                {
+                    foreach (var sportType in modifyInfo.NewOrModifiedItems.Values)
+                    {
+                        if (!NewOrModifiedItems.ContainsKey(sportType.Id))
+                            NewOrModifiedItems.Add(sportType.Id, new SportType(sportType.Id, sportType.Name));
+                        var heldSportType = NewOrModifiedItems[sportType.Id];
+                        foreach (var championship in sportType.Championships.Values)
+                        {
+                            // The constructor adds the new league to the held sport type.
+                            if (!heldSportType.Championships.ContainsKey(championship.Id))
+                                new Championship(championship.Id, championship.Name, heldSportType);
+                            foreach (var sportEvent in championship.Events.Values)
+                                heldSportType.Championships[championship.Id].Events[sportEvent.Id] = sportEvent;
+                        }
+                    }
+                    foreach (var sportType in NewOrModifiedItems.Values)
+                        foreach (var championship in sportType.Championships.Values)
+                            foreach (var eventId in modifyInfo.DeletedEventsIds)
+                                championship.Events.Remove(eventId);
+                }
+                HttpModifyDate = modifyInfo.HttpModifyDate;
             }
         }
     }
