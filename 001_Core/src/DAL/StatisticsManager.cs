@@ -36,11 +36,11 @@ namespace Core.DAL
 
 		string ReplaceForCalendarTime(string html, string intervalStart, string intervalEndd)
 		{
-			// The date options are inserted just before the first occurrence of this marker; if
-			// the marker is absent the widget gets null HTML rather than an undated picker.
+			// The date options are inserted just before the first occurrence of this marker; a
+			// page without the marker has no date picker and is returned as it came.
 			var matchIndex = html.IndexOf("'--D/t--M/y',");
 			if (matchIndex <= -1)
-				return null;
+				return html;
 
 			return html.Insert(matchIndex, "defaultDate:'" + intervalStart + "',maxDate:'" + intervalEndd + "',");
 		}
