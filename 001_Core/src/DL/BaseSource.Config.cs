@@ -182,7 +182,7 @@ namespace Core.DL
             if (string.IsNullOrWhiteSpace(UserAgent))
                 throw new InvalidOperationException("Check Core.dll.config and Add UserAgent Key");
 
-            var url = "SG/".Replace("{ExtensionType}", server.ToString());
+            var url = "https://{ExtensionType}/SG/".Replace("{ExtensionType}", server.ToString());
 
             try
             {
