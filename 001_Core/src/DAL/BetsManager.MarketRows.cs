@@ -27,14 +27,15 @@ namespace Core.DAL
                         if (BaseParser.HasOptionalAttribute(item.Value, "Id", typeof(long), location))
                             groupid = (long)(item.Value as Dictionary<string, object>)["Id"];
 
-                        // marketName and displaypriority are reassigned here and never reset, so
-                        // an item without Name or DisplayPriority keeps the value from the
-                        // previous item.
+                        // An item without Name or DisplayPriority takes the market's own
+                        // marketName and displaypriority.
+                        var itemName = marketName;
+                        var itemPriority = displaypriority;
                         if (BaseParser.HasOptionalAttribute(item.Value, "Name", typeof(string), location))
-                            marketName = Convert.ToString((item.Value as Dictionary<string, object>)["Name"]);
+                            itemName = Convert.ToString((item.Value as Dictionary<string, object>)["Name"]);
 
                         if(BaseParser.HasOptionalAttribute(item.Value, "DisplayPriority", typeof(long), location))
-                            displaypriority = (long)((item.Value as Dictionary<string,object>)["DisplayPriority"]);
+                            itemPriority = (long)((item.Value as Dictionary<string,object>)["DisplayPriority"]);
 
                         long gameIdKey;
                         // Keys must parse as long. Any other key aborts the whole loop through the
@@ -63,7 +64,7 @@ namespace Core.DAL
                                                     
                         // Row id is the game key alone when there is no rowNumber, otherwise
                         // rowNumber, "_", key. For example rowNumber "3" and key 12 give "3_12".
-                        var r = new Core.BL.SportEvent.GroupsRow(string.IsNullOrEmpty(rowNumber) ? gameIdKey.ToString() : rowNumber + "_" + gameIdKey.ToString(), marketName, groupid, totalnumber, displaypriority, null);
+                        var r = new Core.BL.SportEvent.GroupsRow(string.IsNullOrEmpty(rowNumber) ? gameIdKey.ToString() : rowNumber + "_" + gameIdKey.ToString(), itemName, groupid, totalnumber, itemPriority, null);
 
                         if (_me.templates.ContainsKey(regionid))
                         {
@@ -96,7 +97,7 @@ namespace Core.DAL
                                     if (!string.IsNullOrEmpty(x.Name))
                                         container.Name = x.Name;
                                 }
-                                else if (string.IsNullOrWhiteSpace(marketName) && !string.IsNullOrEmpty(x.Name))
+                                else if (string.IsNullOrWhiteSpace(itemName) && !string.IsNullOrEmpty(x.Name))
                                 {
                                     r.Name = x.Name;
                                 }
