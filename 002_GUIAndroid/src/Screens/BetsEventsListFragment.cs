@@ -415,9 +415,9 @@ namespace GUIAndroid.Screens
 
 			// Cached data is reloaded and then fetched fresh when nothing is held in memory or the
 			// last successful fetch is older than CACHE_AGE. For example, a fetch at 12:00:00 UTC
-			// means a resume at 12:10:01 reloads. When lastRefresh is null and data is present,
-			// the data in memory is shown without a fetch.
-			if (this.SportsFromEvents.Count < 1 || (this.lastRefresh.HasValue && this.lastRefresh.Value < DateTime.UtcNow.AddSeconds (-(double)CACHE_AGE)))
+			// means a resume at 12:10:01 reloads. When lastRefresh is null (SaveCachedEvents
+			// clears it on stop, and cached data has none) the age is unknown, so it reloads too.
+			if (this.SportsFromEvents.Count < 1 || !this.lastRefresh.HasValue || this.lastRefresh.Value < DateTime.UtcNow.AddSeconds (-(double)CACHE_AGE))
 			{
 				// Cached events are shown first when they cover a selected championship, so the
 				// list is filled before the network reply arrives. refreshEvents always runs
