@@ -28,6 +28,9 @@ namespace GUIAndroid.Screens
 
         private long[] ignoreEvents;
 
+        // The one-second tick of the current view; OnDestroyView disposes it.
+        private System.Timers.Timer tmr;
+
         public static LiveEventSelectFragment NewInstance(long[] selectedSports)
         {
             var fragment = new LiveEventSelectFragment { Arguments = new Bundle() };
@@ -62,7 +65,6 @@ namespace GUIAndroid.Screens
 
             lvMain.SetAdapter(this.adapter);
 
-            System.Timers.Timer tmr;
             (tmr = new System.Timers.Timer() { Interval = 1000, Enabled = true }).Elapsed += OnTimerTick;
 
             lvMain.ChildClick += LvMainOnChildClick;
@@ -289,6 +291,12 @@ namespace GUIAndroid.Screens
 
             // OnStop returns before the save completes, because the method is async void.
             await SaveChampionshipsToCacheAsync();
+        }
+
+        public override void OnDestroyView()
+        {
+            base.OnDestroyView();
+            tmr.Dispose();
         }
 
         void OnTimerTick(object sender, System.Timers.ElapsedEventArgs e)
