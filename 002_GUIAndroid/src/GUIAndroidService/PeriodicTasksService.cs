@@ -196,9 +196,11 @@ namespace GUIAndroidService
 				AlarmManager.FromContext(this.ApplicationContext).Cancel(pintent);
 		}
 
+		// The app's own external files folder, where DownloadManager keeps its package too, rather
+		// than the shared root of external storage.
 		public static string GetUpdateFilename()
 		{
-			return Android.OS.Environment.ExternalStorageDirectory.Path + "/GarriNix_Update.apk";
+			return Application.Context.GetExternalFilesDir(null).Path + "/GarriNix_Update.apk";
 		}
 
 		// Any earlier alarm is cancelled first, so at most one settings alarm is ever pending.
